@@ -1,0 +1,109 @@
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+public enum Biome
+{
+    Desert,
+    Pastoral,
+    Jungle,
+}
+
+// Check which biome was selected in the main menu and render that biome's scene
+public class BiomeSelector : MonoBehaviour
+{
+    public BiomeDataSet[] BiomeDataSets;
+    public DynamicTerrain DynamicTerrainControl;
+    public int BiomeToUse;
+
+    private const string SFX_DESERT = "Ambience Desert";
+    private const string SFX_JUNGLE = "Ambience Jungle";
+    private const string SFX_PASTORAL = "Ambience Pastoral";
+    private const string SFX_WATER = "Ambience Water";
+
+    void Awake()
+    {
+        // Read in Awake so the biome index is set before Start builds the scene; the enum's
+        // numeric order must match the switch cases and prefab names below.
+        BiomeToUse = (int)PlatformManager.Instance.SelectedBiome;
+    }
+
+    void Start()
+    {
+        SwitchBiome(BiomeToUse);
+    }
+
+    public void UpdateBiomeQuality()
+    {
+    }
+
+    // Instantiate the appropriate biome dataset gameobject
+    public void SwitchBiome(int newBiomeIndex)
+    {
+
+        // Only the first child is destroyed, so this assumes the selector holds at most one biome
+        // instance. Destroy is deferred to end of frame, so the old biome briefly coexists with
+        // the new one.
+        if (transform.childCount > 0)
+        {
+            Destroy(transform.GetChild(0).gameObject);
+        }
+
+        // Water ambience is shared by every biome and is only started if it isn't already playing,
+        // so switching biomes does not stack copies.
+        if (!MasterAudio.IsSoundGroupPlaying(SFX_WATER))
+            MasterAudio.PlaySoundAndForget(SFX_WATER, 1f);
+
+        switch (newBiomeIndex)
+        {
+            // Cases follow the Biome enum values: 0 Desert, 1 Pastoral, 2 Jungle. Any other index
+            // plays no biome ambience.
+            case 0:
+                MasterAudio.PlaySoundAndForget(SFX_DESERT, 1f);
+                break;
+            case 2:
+                MasterAudio.PlaySoundAndForget(SFX_JUNGLE, 1f);
+                break;
+            case 1:
+                MasterAudio.PlaySoundAndForget(SFX_PASTORAL, 1f);
+                break;
+        }
+
+        // The prefab path is built from the enum name, e.g. index 2 loads "Biomes/Biome_Jungle",
+        // so prefab names must match the enum members exactly.
+        BiomeDataSet _biomeDataSet = Instantiate(Resources.Load<BiomeDataSet>("Biomes/Biome_" + (Biome)newBiomeIndex));
+        _biomeDataSet.gameObject.transform.SetParent(transform);
+
+        int qualIndex = QualitySettings.GetQualityLevel();
+
+        // Quality levels 0 and 1 get the bare-bones biome; level 2 and above keep plants and
+        // effects.
+        if (qualIndex > 1)
+        {
+            _biomeDataSet.ToggleBareBones(false);
+        }
+        else
+        {
+            _biomeDataSet.ToggleBareBones(true);
+        }
+
+        Debug.LogWarning("Quality Level: " + qualIndex);
+
+        // In bare-bones mode the plants are disabled, so DynamicTerrain is detached from them
+        // rather than left pointing at inactive objects.
+        if (_biomeDataSet.IsBareBones)
+        {
+            DynamicTerrainControl.TerrainRenderer = null;
+            DynamicTerrainControl.DynamicPlantsParent = null;
+            DynamicTerrainControl.DynamicPlantsEnabled = false;
+            DynamicTerrainControl.RemoveDynamicPlants();
+        }
+        else
+        {
+            DynamicTerrainControl.TerrainRenderer = _biomeDataSet.TerrainRenderer;
+            DynamicTerrainControl.DynamicPlantsParent = _biomeDataSet.DynamicPlants;
+            DynamicTerrainControl.DynamicPlantsEnabled = true;
+            DynamicTerrainControl.AssignDynamicPlants();
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using I2.Loc;
+
+/// <summary>
+/// Play space variant: like the field guide setup, but uses the wide feedback button and a main
+/// menu button that reads back-to-map in tutorials.
+/// </summary>
+public sealed class PlaySpaceSettings : CommonSettings
+{
+    private const string IMAGE_PATH = "Image_Path";
+
+    private void Awake()
+    {
+        // Raised before the slider and dropdown setup so their change callbacks do not save values
+        // during setup.
+        _initializing = true;
+
+        _fullscreenOffDefault = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Fullscreen_Off_Default");
+        _fullscreenOffHover = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Fullscreen_Off_Hover");
+        _fullscreenOnDefault = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Fullscreen_On_Default");
+        _fullscreenOnHover = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Fullscreen_On_Hover");
+        _offState = new SpriteState() { highlightedSprite = _fullscreenOffHover };
+        _onState = new SpriteState() { highlightedSprite = _fullscreenOnHover };
+
+        AdvancedButton.image.sprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Advanced_Settings_Default");
+        AdvancedButton.spriteState = new SpriteState() { highlightedSprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Advanced_Settings_Hover") };
+
+        ReturnButton.image.sprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Account/Button_Back_Default");
+        ReturnButton.spriteState = new SpriteState() { highlightedSprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Account/Button_Back_Hover") };
+
+
+
+        MusicSlider.value = PlatformManager.Instance.MusicVolume;
+        SFXSlider.value = PlatformManager.Instance.SFXVolume;
+
+        ResetResolutions(Screen.fullScreen);
+
+        // Options are rebuilt in translated text; order must stay Low, Medium, High so each index
+        // matches its quality level.
+        QualityDropdown.ClearOptions();
+        List<string> o = new List<string>();
+        o.Add(LocalizationManager.GetTermTranslation("Quality_Low"));
+        o.Add(LocalizationManager.GetTermTranslation("Quality_Medium"));
+        o.Add(LocalizationManager.GetTermTranslation("Quality_High"));
+        QualityDropdown.AddOptions(o);
+
+        if (AIPlaysFaceUp != null)
+        {
+            AIPlaysFaceUp.gameObject.SetActive(false);
+        }
+        ResolutionLabel.gameObject.SetActive(false);
+        ResolutionDropdown.gameObject.SetActive(false);
+        FullscreenButton.gameObject.SetActive(false);
+
+        FeedbackButton.image.sprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Feedback_Wide_Default");
+        FeedbackButton.spriteState = new SpriteState() { highlightedSprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Feedback_Wide_Hover") };
+
+        QuitButton.image.sprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Quit_Default");
+        QuitButton.spriteState = new SpriteState() { highlightedSprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Quit_Hover") };
+
+        // In a tutorial OnSettingsMainMenu returns to the campaign map, so the button image
+        // matches that.
+        if (PlatformManager.Instance.SelectedSequenceType == EvoSequence.SequenceType.Tutorial)
+        {
+            MainMenuButton.image.sprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Back-to-Map_Default");
+            MainMenuButton.spriteState = new SpriteState() { highlightedSprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Back-to-Map_Hover") };
+        }
+        else
+        {
+            MainMenuButton.image.sprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Main_Default");
+            MainMenuButton.spriteState = new SpriteState() { highlightedSprite = Resources.Load<Sprite>("UI/Buttons/" + LocalizationManager.GetTermTranslation(IMAGE_PATH) + "Settings/Button_Main_Hover") };
+        }
+
+        SingleClickToggle.gameObject.SetActive(false);
+        _initializing = false;
+    }
+
+    /// <summary>
+    /// Outside a match or private game the message is the save-and-leave confirmation, not the
+    /// generic quit one.
+    /// </summary>
+    public override void OnQuitClick()
+    {
+
+        if (PlatformManager.Instance.InMatchmaker)
+        {
+            _leavingMessage = LEAVE_MATCH;
+        }
+        else if (PlatformManager.Instance.InPrivateGame)
+        {
+            _leavingMessage = LEAVE_PRIVATE;
+        }
+        else
+        {
+            _leavingMessage = LEAVE_SAVE;
+        }
+        base.OnQuitClick();
+    }
+}
