@@ -1,11 +1,11 @@
-using ZalreviaRanking;
+using EvoRanking;
 using UnityEngine;
 
 public class RankingInfoUI : MonoBehaviour
 {
-    public ZalreviaRankingView RankingView;
+    public EvoRankingView RankingView;
 
-    private ZalreviaRankingLine _lineToAdd;
+    private EvoRankingLine _lineToAdd;
     private int _currentRank;
     private int _currentPoints;
 
@@ -16,16 +16,16 @@ public class RankingInfoUI : MonoBehaviour
 
         for (int i = 1; i <= PlatformManager.Instance.MaxRankingTotal; i++)
         {
-            _lineToAdd = new ZalreviaRankingLine();
+            _lineToAdd = new EvoRankingLine();
             _lineToAdd.RankIndex = i;
             _lineToAdd.PlayerCurrentRank = _currentRank;
             _lineToAdd.Points = _currentPoints;
-            _lineToAdd.LineType = ZalreviaRankingLineType.RankMini;
+            _lineToAdd.LineType = EvoRankingLineType.RankMini;
 
             // A StatRanking outside 1..MaxRankingTotal marks no line as current.
             if (_currentRank == i)
             {
-                _lineToAdd.LineType = ZalreviaRankingLineType.CurrentRank;
+                _lineToAdd.LineType = EvoRankingLineType.CurrentRank;
             }
 
             AddLineToDataSource(_lineToAdd);
@@ -34,14 +34,14 @@ public class RankingInfoUI : MonoBehaviour
             // below 9.
             if (i == 9)
             {
-                _lineToAdd = new ZalreviaRankingLine();
-                _lineToAdd.LineType = ZalreviaRankingLineType.TournamentBegins;
+                _lineToAdd = new EvoRankingLine();
+                _lineToAdd.LineType = EvoRankingLineType.TournamentBegins;
                 AddLineToDataSource(_lineToAdd);
             }
         }
     }
 
-    void AddLineToDataSource(ZalreviaRankingLine line)
+    void AddLineToDataSource(EvoRankingLine line)
     {
         RankingView.DataSource.Add(line);
         // Zero is the bottom of a ScrollRect, so the list ends scrolled to its last line.

@@ -49,7 +49,7 @@ namespace EvoRanking
 	        // Rank 1: show all available and first locked avatars
 	        // Other: Show previous avatars and one set ahead
 	        int avatarIndex = item.RankIndex == 1 ? PlatformManager.Instance.Rank1Avatar : (PlatformManager.Instance.MaxRankingTotal - item.RankIndex);
-			SpeciesAvatar.sprite = SpeciesAvatarManager.GetAvatarSprite(avatarIndex);
+			SpeciesAvatar.sprite = SpeciesAvatarManager.GetAvatarSprite(avatarIndex, AvatarType.Omnivore);
 			// Set original Player Avatar
 			PlayerAvatar.SetAvatar(PlayerAvatarManager.GetAvatarSprite(PlatformManager.Instance.ProfilePicture), 
 	            PlayerAvatarManager.GetPrimaryColor(PlatformManager.Instance.ProfileColor), 

@@ -49,7 +49,7 @@ namespace EvoRanking
 	            Ribbon.gameObject.SetActive(false);
 	        // Set avatar
 	        if (PlatformManager.Instance.IsAvatarUnlocked(avatarIndex))
-	            SpeciesAvatar.sprite = AvatarManager.GetAvatarSprite(avatarIndex);
+	            SpeciesAvatar.sprite = AvatarManager.GetAvatarSprite(avatarIndex, AvatarType.Omnivore);
 	        else
 	            SpeciesAvatar.sprite = AvatarManager.GetAvatarSprite(avatarIndex, AvatarType.Outline);
 	    }

@@ -200,7 +200,7 @@ namespace Evo.PlaySpace
             GameFormat format = EvoManager.Instance.EvoAPI.GetCurrentGameFormat();
 
             // Check if we're dealing with a game format that unlocks things
-            if (format != GameFormat.SP 
+            if (format != GameFormat.SinglePlayer 
                 && format != GameFormat.MP 
                 && format != GameFormat.Scenario 
                 && format != GameFormat.Sequence)
@@ -209,7 +209,7 @@ namespace Evo.PlaySpace
             }
 
             // Get all the engineid's that got unlocked
-            GameStatistics stats = EvoManager.Instance.GameController.GetGameStatistics();
+            EvoStatistics stats = EvoManager.Instance.GameController.GetGameStatistics();
             if (stats == null)
             {
                 Debug.Log("Game Statistics not found");

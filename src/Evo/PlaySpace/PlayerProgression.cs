@@ -52,7 +52,7 @@ namespace Evo.PlaySpace
                         PlatformManager.Instance.UnlockAvatar(avatar);
                         if (PlatformManager.Instance.AutoUpdateAvatar)
                         {
-                            PlatformManager.Instance.UpdateSpeciesAvatar(avatar);
+                            PlatformManager.Instance.UpdateSpeciesAvatar(avatar, PlatformManager.Instance.SelectedAvatarColor);
                         }
                     }
                 }

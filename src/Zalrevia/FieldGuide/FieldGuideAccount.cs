@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evo.FieldGuide;
 using UnityEngine.UI;
 using TMPro;
 using I2.Loc;

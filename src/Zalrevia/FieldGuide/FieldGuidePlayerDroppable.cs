@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evo.FieldGuide;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TMPro;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Evo.FieldGuide;
 
 namespace Zalrevia.FieldGuide {
 	/// <summary>

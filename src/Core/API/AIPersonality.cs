@@ -1,0 +1,9 @@
+namespace Core.API
+{
+    public enum AIPersonality
+    {
+        Balanced,
+        Aggressive,
+        Defensive,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.API
+{
+    public class CardDealingInfo
+    {
+        public Card Card;
+    }
+}

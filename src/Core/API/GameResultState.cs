@@ -1,0 +1,15 @@
+using System;
+
+namespace Core.API
+{
+    /// <summary>
+    /// Outcome of a finished single player game, registered with the backend or cached offline.
+    /// </summary>
+    [Serializable]
+    public class GameResultState
+    {
+        public bool Won;
+        public int Score;
+        public int PlayerCount;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Core.API
+{
+    public interface IFoodContainer
+    {
+        int GetFood();
+        bool IsFull();
+    }
+}

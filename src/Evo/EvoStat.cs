@@ -1,0 +1,11 @@
+namespace Evo
+{
+    public enum EvoStat
+    {
+        PlayerPopulationScore,
+        PlayerTraitScore,
+        PlayerGainedMeatFood,
+        PlayerGainedPlantFood,
+        PlayerTotalScore,
+    }
+}

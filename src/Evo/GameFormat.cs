@@ -1,0 +1,10 @@
+namespace Evo
+{
+    public enum GameFormat
+    {
+        SinglePlayer,
+        MP,
+        Scenario,
+        Sequence,
+    }
+}

@@ -1,0 +1,340 @@
+using System.Collections.Generic;
+using AI;
+using Core.API;
+using EvoSequence;
+using UnityEngine;
+
+namespace Evo.PlaySpace
+{
+    /// <summary>
+    /// The game scene's controller. Start makes the game from what PlatformManager holds (the AI
+    /// roster in the save, or the selected sequence), hands it to EvoManager and the UI, and deals
+    /// the first round; then it shows each phase and turn on the table, lets the computer players
+    /// take their turns one at a time in Update, and at the game's end applies the result and
+    /// starts the final tally.
+    /// </summary>
+    public class PlaySpaceController : MonoBehaviour
+    {
+        public PlaySpaceUI UIController;
+        public WorldSpaceUI WorldSpaceUI;
+        public TurnTimer TurnTimer;
+        public SceneAnimator SceneAnimator;
+        public SequenceManager SequenceManager;
+        public SpeciesAvatarManager SpeciesAvatars;
+        public BadgeContainer[] BadgeContainers;
+        public CardContainer[] CardContainers;
+        public EvoArrow FoodCardArrow;
+        /// <summary>
+        /// Game seconds between two computer moves at animation speed 1.
+        /// </summary>
+        public float AITurnDelay = 0.5f;
+
+        [HideInInspector]
+        public bool IsIntelligenceActive;
+
+        private const int LOCAL_PLAYER_INDEX = 0;
+        private const string DEFAULT_PLAYER_NAME = "Player";
+
+        private EvoApi _evoApi;
+        private bool _shouldTimersStartOnPlayerTurn = true;
+        private bool _isFoodCardArrowLooping;
+        private float _nextAITurnTime;
+        private ISpecies _hunter;
+
+        public bool IsSequenceMode { get; private set; }
+        public bool IsScriptedSequence { get; private set; }
+        public bool IsScenario { get; private set; }
+
+        private void Start()
+        {
+            PlatformManager platform = PlatformManager.Instance;
+            EvoManager manager = EvoManager.Instance;
+            IsSequenceMode = platform.SelectedSequenceType == SequenceType.Tutorial;
+            List<AIDifficulty> difficulties = new List<AIDifficulty>();
+            List<AIPersonality> personalities = new List<AIPersonality>();
+            int seed;
+            if (IsSequenceMode)
+            {
+                SequenceManager.Initialize(platform.SelectedSequenceIndex);
+                IsScriptedSequence = SequenceManager.IsScripted;
+                IsScenario = !IsScriptedSequence;
+                seed = SequenceManager.Seed;
+                foreach (int difficulty in SequenceManager.AIs)
+                {
+                    difficulties.Add((AIDifficulty)difficulty);
+                    personalities.Add(AIPersonality.Balanced);
+                }
+            }
+            else
+            {
+                seed = Random.Range(0, int.MaxValue);
+                for (int i = 0; i < platform.AICount; i++)
+                {
+                    difficulties.Add(platform.GetAIDifficulty(i));
+                    personalities.Add(platform.GetAIPersonality(i));
+                }
+            }
+
+            GameFormat format = IsSequenceMode ? GameFormat.Sequence : GameFormat.SinglePlayer;
+            _evoApi = new EvoApi(format, IsSequenceMode ? platform.SelectedSequenceIndex : -1, LOCAL_PLAYER_INDEX, seed);
+            manager.EvoAPI = _evoApi;
+            manager.PlaySpaceController = this;
+            manager.LocalPlayerIndex = LOCAL_PLAYER_INDEX;
+            manager.GameController = new GameController(_evoApi);
+
+            List<PlayerState> players = new List<PlayerState>();
+            string name = string.IsNullOrEmpty(platform.PlayerAlias) ? DEFAULT_PLAYER_NAME : platform.PlayerAlias;
+            _evoApi.AddPlayer(new Player(LOCAL_PLAYER_INDEX, PlayerType.Local, OriginalPlayerType.Human, name, _evoApi));
+            players.Add(new PlayerState { Name = name, Type = PlayerType.Local.ToString(), PlayerAvatar = platform.ProfilePicture, PlayerColor = platform.ProfileColor, Wins = platform.StatWinsTotal, Elo = platform.StatElo });
+            for (int i = 0; i < difficulties.Count; i++)
+            {
+                AIPlayer ai = new AIPlayer(i + 1, OriginalPlayerType.AI, difficulties[i], personalities[i], personalities[i] + " " + (i + 1), true, _evoApi);
+                ai.Controller = new AIController(seed + i + 1);
+                _evoApi.AddPlayer(ai);
+                players.Add(new PlayerState { Name = ai.PlayerName, Type = PlayerType.AI.ToString(), Difficulty = difficulties[i].ToString(), Personality = personalities[i].ToString() });
+            }
+            for (int i = 0; i < _evoApi.Players.Count; i++)
+            {
+                BadgeContainers[i].Initialize(_evoApi.Players[i], i == LOCAL_PLAYER_INDEX);
+                CardContainers[i].Initialize(_evoApi.Players[i]);
+            }
+
+            _evoApi.PhaseChanged += OnPhaseChanged;
+            _evoApi.TurnChanged += OnTurnChanged;
+            UIController.InitializeUI(players, this, format, false, null);
+            WorldSpaceUI.PlayerProgression.Initialize();
+            SetFoodCardArrowLooping(false);
+            if (IsSequenceMode)
+            {
+                UIController.InitializeSequence(SequenceManager.CurrentStep);
+                // Without an introduction to close, the first step starts at once.
+                if (IsScriptedSequence && !SequenceManager.HasIntroduction)
+                {
+                    SequenceManager.CloseIntroduction();
+                }
+            }
+            _evoApi.StartGame();
+            manager.IsGameInitialized = true;
+        }
+
+        private void Update()
+        {
+            if (_evoApi == null || _evoApi.IsSaveStateNull())
+            {
+                return;
+            }
+            if (_isFoodCardArrowLooping)
+            {
+                FoodCardArrow.UpdateArrow(Camera.main.WorldToScreenPoint(UIController.DiscardDroppable.transform.position));
+            }
+            // The computer waits while a tap-gated sequence step is being read.
+            if (_evoApi.ActivePhase == Phase.GAME_END || Time.time < _nextAITurnTime || (IsScriptedSequence && SequenceManager.DoesUserHaveATapGate))
+            {
+                return;
+            }
+            foreach (IPlayer player in _evoApi.Players)
+            {
+                AIPlayer ai = player as AIPlayer;
+                if (ai != null && ai.IsHostedLocally && _evoApi.CanTakeTurn(ai))
+                {
+                    _nextAITurnTime = Time.time + AITurnDelay / PlatformManager.Instance.AnimationSpeed;
+                    ai.Controller.TakeTurn(_evoApi, ai);
+                    return;
+                }
+            }
+        }
+
+        public CardContainer GetLocalPlayerCardContainer()
+        {
+            return CardContainers[LOCAL_PLAYER_INDEX];
+        }
+
+        public BadgeContainer GetLocalPlayerBadgeContainer()
+        {
+            return BadgeContainers[LOCAL_PLAYER_INDEX];
+        }
+
+        public void SetShouldTimersStartOnPlayerTurn(bool shouldStart)
+        {
+            _shouldTimersStartOnPlayerTurn = shouldStart;
+        }
+
+        /// <summary>
+        /// Loops the arrow that shows where a card goes to be discarded.
+        /// </summary>
+        public void SetFoodCardArrowLooping(bool isLooping)
+        {
+            _isFoodCardArrowLooping = isLooping;
+            FoodCardArrow.gameObject.SetActive(isLooping);
+        }
+
+        /// <summary>
+        /// After the local player fed, used intelligence or passed: the turn's input is put away.
+        /// </summary>
+        public void OnLocalPlayerTookFeedingAction(bool usedIntelligence)
+        {
+            TurnTimer.OnLocalPlayerTookTurn();
+            WorldSpaceUI.SetEndTurnButtonEnabled(false);
+            if (IsIntelligenceActive || usedIntelligence)
+            {
+                UIController.DisableIntelligenceDiscard(false, false);
+            }
+            // Intelligence food leaves the turn open for feeding or passing.
+            if (usedIntelligence && _evoApi.CanTakeTurn(_evoApi.GetLocalPlayer()))
+            {
+                OnTurnChanged();
+            }
+        }
+
+        /// <summary>
+        /// A click on a species badge in the local player's turn. In trait play it puts the card
+        /// picked in the hand on the species. In feeding it feeds a plant eater from the watering
+        /// hole, picks one of the player's carnivores to hunt with, or, with a hunter picked,
+        /// attacks the species.
+        /// </summary>
+        public void OnSpeciesClicked(PSSpecies badge)
+        {
+            IPlayer localPlayer = _evoApi.GetLocalPlayer();
+            ISpecies species = badge.Species;
+            if (!_evoApi.CanTakeTurn(localPlayer))
+            {
+                return;
+            }
+            if (_evoApi.ActivePhase == Phase.TRAIT_PLAY)
+            {
+                CardContainer hand = GetLocalPlayerCardContainer();
+                if (hand.SelectedCard != null && _evoApi.PlayTrait(localPlayer, hand.SelectedCard, species))
+                {
+                    hand.SelectedCard = null;
+                    RefreshTable();
+                }
+            }
+            else if (species.Owner == localPlayer && species.HasFaceUpTrait(CardType.Carnivore))
+            {
+                _hunter = species;
+            }
+            else if (_hunter != null && _evoApi.CanAttack(_hunter, species, false))
+            {
+                ISpecies hunter = _hunter;
+                _hunter = null;
+                OnLocalPlayerTookFeedingAction(false);
+                _evoApi.Attack(localPlayer, hunter, species);
+            }
+            else if (species.Owner == localPlayer && _evoApi.CanEatFromWateringHole(species))
+            {
+                OnLocalPlayerTookFeedingAction(false);
+                _evoApi.Feed(localPlayer, species);
+            }
+        }
+
+        /// <summary>
+        /// Passes the local player's feeding turn when nothing is left that it could feed.
+        /// </summary>
+        public void CheckSkipTurn()
+        {
+            IPlayer localPlayer = _evoApi.GetLocalPlayer();
+            if (_evoApi.ActivePhase == Phase.FEEDING && _evoApi.CanTakeTurn(localPlayer) && !IsIntelligenceActive && !_evoApi.CanFeed(localPlayer))
+            {
+                _evoApi.SkipFeedingTurn(localPlayer);
+            }
+        }
+
+        private void OnPhaseChanged()
+        {
+            Phase phase = _evoApi.ActivePhase;
+            RefreshTable();
+            SceneAnimator.AnnouncePhase(phase, _evoApi.IsRoundLast());
+            UIController.GameHistoryLog.AddEntry(phase == Phase.FOOD_CARD ? "Round " + _evoApi.CurrentRound : phase.ToString());
+            WorldSpaceUI.SetEndTurnButtonEnabled(false);
+            GetLocalPlayerBadgeContainer().SetNewSpeciesButtonsActive(false);
+            GetLocalPlayerCardContainer().SetEnabled(false);
+            if (phase == Phase.FOOD_CARD)
+            {
+                _shouldTimersStartOnPlayerTurn = true;
+                UIController.SetStatusBarTerm(_evoApi.IsRoundLast() ? PlaySpaceUI.STATUS_FOOD_CARD_LAST_ROUND : PlaySpaceUI.STATUS_FOOD_CARD_START);
+                if (_evoApi.CanTakeTurn(_evoApi.GetLocalPlayer()))
+                {
+                    GetLocalPlayerCardContainer().SetEnabled(true);
+                    UIController.SetDiscardAreaEnabled(true);
+                    UIController.DiscardDroppable.SetupForFoodCard();
+                    StartLocalTimer();
+                }
+            }
+            else if (phase == Phase.GAME_END)
+            {
+                OnGameEnd();
+            }
+            if (IsScriptedSequence)
+            {
+                SequenceManager.OnPhaseChanged(phase);
+            }
+        }
+
+        /// <summary>
+        /// Shows whose turn it is; on the local player's it brings out the input of the phase.
+        /// </summary>
+        private void OnTurnChanged()
+        {
+            RefreshTable();
+            IPlayer current = _evoApi.CurrentPlayer;
+            if (current == null || !current.IsLocalPlayer())
+            {
+                return;
+            }
+            _shouldTimersStartOnPlayerTurn = true;
+            StartLocalTimer();
+            WorldSpaceUI.SetEndTurnButtonEnabled(true);
+            if (_evoApi.ActivePhase == Phase.TRAIT_PLAY)
+            {
+                UIController.SetStatusBarTerm(PlaySpaceUI.STATUS_TRAIT_PLAY_START);
+                GetLocalPlayerBadgeContainer().SetNewSpeciesButtonsActive(true);
+                GetLocalPlayerCardContainer().SetEnabled(true);
+            }
+            else if (current.HasOnlyHungryIntelligentOmnivoresToFeed())
+            {
+                IsIntelligenceActive = true;
+                UIController.EnableIntelligenceDiscard(true);
+                UIController.DiscardDroppable.SetupMultipleCardDropForOmnivoreIntelligence(true);
+            }
+            else
+            {
+                UIController.SetStatusBarTerm(PlaySpaceUI.STATUS_SELECT_HERBIVORE);
+            }
+        }
+
+        private void StartLocalTimer()
+        {
+            if (_shouldTimersStartOnPlayerTurn && PlatformManager.Instance.IsInGame)
+            {
+                TurnTimer.StartTimer(PlatformManager.Instance.OptionTurnTime);
+            }
+        }
+
+        private void RefreshTable()
+        {
+            for (int i = 0; i < _evoApi.Players.Count; i++)
+            {
+                BadgeContainers[i].Refresh();
+                CardContainers[i].Refresh();
+            }
+            WorldSpaceUI.SetWateringHoleFood(_evoApi.WateringHoleFood);
+        }
+
+        /// <summary>
+        /// In this order: rank progression (which records the creatures unlocked), the result of a
+        /// single-player game to PlatformManager, then the final tally.
+        /// </summary>
+        private void OnGameEnd()
+        {
+            WorldSpaceUI.PlayerProgression.OnGameEndEvent();
+            if (_evoApi.GetCurrentGameFormat() == GameFormat.SinglePlayer)
+            {
+                List<IPlayer> leaderboard = new List<IPlayer>();
+                _evoApi.GetGameEndLeaderboard(leaderboard);
+                IPlayer localPlayer = _evoApi.GetLocalPlayer();
+                PlatformManager.Instance.OnRegisterSPGame(new GameResultState { Won = leaderboard[0] == localPlayer, Score = localPlayer.GetScore(), PlayerCount = _evoApi.Players.Count });
+            }
+            UIController.EndGamePipTally.EndGameTally(PlatformManager.Instance.AnimationSpeed);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Evo.PlaySpace
+{
+    public enum SelectableType
+    {
+        None,
+        Card,
+        Species,
+        BodySize,
+        Deck,
+    }
+}

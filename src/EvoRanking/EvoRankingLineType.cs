@@ -1,0 +1,9 @@
+namespace EvoRanking
+{
+	public enum EvoRankingLineType
+	{
+		RankMini,
+		CurrentRank,
+		TournamentBegins
+	}
+}
