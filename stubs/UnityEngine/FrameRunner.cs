@@ -27,6 +27,10 @@ namespace UnityEngine
 
         public static void Step()
         {
+            if (Application.HasQuit)
+            {
+                return; // the application has ended: no more frames
+            }
             Time.Advance(DeltaTime);
             Action[] posted = _posted.ToArray();
             _posted.Clear();

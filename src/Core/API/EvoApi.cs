@@ -42,7 +42,8 @@ namespace Core.API
         /// </summary>
         public event Action PhaseChanged;
         /// <summary>
-        /// Raised when the turn passes or a player plays a food card.
+        /// Raised when the turn passes, a player plays a food card, or a turn goes on after
+        /// intelligence food.
         /// </summary>
         public event Action TurnChanged;
 
@@ -281,6 +282,10 @@ namespace Core.API
             {
                 _passed.Add(player);
                 NextFeedingTurn();
+            }
+            else
+            {
+                TurnChanged?.Invoke();
             }
             return true;
         }

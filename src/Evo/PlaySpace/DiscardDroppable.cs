@@ -67,6 +67,7 @@ namespace Evo.PlaySpace
                 evoApi.PlayFoodCard(localPlayer, cards[0]);
                 return;
             }
+            EvoManager.Instance.PlaySpaceController.OnLocalPlayerTookFeedingAction(true);
             foreach (Card card in cards)
             {
                 ISpecies species = localPlayer.Species.Find(evoApi.CanUseIntelligenceFood);
@@ -75,7 +76,6 @@ namespace Evo.PlaySpace
                     evoApi.IntelligenceFeed(localPlayer, species, card);
                 }
             }
-            EvoManager.Instance.PlaySpaceController.OnLocalPlayerTookFeedingAction(true);
         }
 
         public void OnCancel()

@@ -169,7 +169,8 @@ namespace Evo.PlaySpace
         }
 
         /// <summary>
-        /// After the local player fed, used intelligence or passed: the turn's input is put away.
+        /// Before the local player's feeding action (feeding, intelligence or passing) reaches the
+        /// rules: the turn's input is put away.
         /// </summary>
         public void OnLocalPlayerTookFeedingAction(bool usedIntelligence)
         {
@@ -178,11 +179,6 @@ namespace Evo.PlaySpace
             if (IsIntelligenceActive || usedIntelligence)
             {
                 UIController.DisableIntelligenceDiscard(false, false);
-            }
-            // Intelligence food leaves the turn open for feeding or passing.
-            if (usedIntelligence && _evoApi.CanTakeTurn(_evoApi.GetLocalPlayer()))
-            {
-                OnTurnChanged();
             }
         }
 
