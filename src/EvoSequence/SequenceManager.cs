@@ -19,10 +19,16 @@ namespace EvoSequence
         private const string DRAWING_ARROW = "Arrow";
         private const string DRAWING_CIRCLE = "Circle";
         private const string DRAWING_CROSS_OUT = "CrossOut";
+        /// <summary>
+        /// The pause between closing the introduction and typing the first step, while the
+        /// introduction goes away.
+        /// </summary>
+        private const float INTRO_CLOSE_TIME = 0.25f;
 
         private SequenceData _data;
         private int _stepIndex;
         private float _typed;
+        private float _typingStart;
         private bool _isIntroVisible;
         private bool _hasFailed;
         private bool _isGatePassed;
@@ -55,7 +61,7 @@ namespace EvoSequence
         }
 
         public string CurrentText => CompleteText.Substring(0, (int)_typed);
-        public bool IsTyping => _typed < CompleteText.Length;
+        public bool IsTyping => Time.time >= _typingStart && _typed < CompleteText.Length;
 
         /// <summary>
         /// Loads the sequence; one without a data file is a scenario against one beginner AI.
@@ -74,6 +80,7 @@ namespace EvoSequence
         {
             _isIntroVisible = false;
             _typed = 0f;
+            _typingStart = Time.time + INTRO_CLOSE_TIME;
             if (IsScripted && CurrentStep != null)
             {
                 ShowStepDrawings();

@@ -69,6 +69,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void Reset()
         {
+            sceneLoaded = null; // a new run has no listeners
             _loading = null;
             ActiveHandle = 0;
         }

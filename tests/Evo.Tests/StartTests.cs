@@ -12,7 +12,7 @@ using Xunit;
 /// <summary>Issue 2: the boot of scene 0, the platform login, the first scene and the quit.</summary>
 public class StartTests
 {
-    private static PlatformManager NewData()
+    internal static PlatformManager NewData()
     {
         FrameRunner.Reset();
         Application.persistentDataPath = Directory.CreateTempSubdirectory("start").FullName;
@@ -21,7 +21,7 @@ public class StartTests
     }
 
     /// <summary>Scene 0 as the game is started again on the same data: the host makes PlatformManager.</summary>
-    private static PlatformManager Boot()
+    internal static PlatformManager Boot()
     {
         foreach (GameObject kept in Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct().ToList())
         {
@@ -33,7 +33,7 @@ public class StartTests
         return new GameObject("PlatformManager").AddComponent<PlatformManager>();
     }
 
-    private static int FirstScene()
+    internal static int FirstScene()
     {
         Assert.True(FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex != PlatformManager.INITIALIZATION_SCENE, 600));
         FrameRunner.RunSeconds(1f);

@@ -121,11 +121,6 @@ namespace Core.API
             return _isLastRound;
         }
 
-        public bool HasPlayedFoodCard(IPlayer player)
-        {
-            return _foodCards.ContainsKey(player);
-        }
-
         /// <summary>
         /// Whether every player but the local one has put down a food card this round.
         /// </summary>

@@ -240,6 +240,8 @@ namespace Evo.PlaySpace
             Phase phase = _evoApi.ActivePhase;
             RefreshTable();
             SceneAnimator.AnnouncePhase(phase, _evoApi.IsRoundLast());
+            // The computer waits while the banner shows the new phase.
+            _nextAITurnTime = Time.time + AITurnDelay / PlatformManager.Instance.AnimationSpeed;
             UIController.GameHistoryLog.AddEntry(phase == Phase.FOOD_CARD ? "Round " + _evoApi.CurrentRound : phase.ToString());
             WorldSpaceUI.SetEndTurnButtonEnabled(false);
             GetLocalPlayerBadgeContainer().SetNewSpeciesButtonsActive(false);
