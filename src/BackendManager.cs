@@ -78,7 +78,7 @@ public class BackendManager : MonoBehaviour
     public event Action<DateTime, ChallengeState> OnWeeklyChallengeUpdated;
     public event Action OnJoinMatch;
     public event Action OnCreateMatch;
-    /// <summary>The match's whole conversation so far: senders' PlayFab ids and messages.</summary>
+    /// <summary>The match's whole conversation so far: senders' display names and messages.</summary>
     public event Action<List<string>, List<string>> OnGameMessage;
     public event Action<bool> OnConnectServer;
     public event Action<bool> OnReconnectMatchResult;
@@ -212,6 +212,12 @@ public class BackendManager : MonoBehaviour
                 StartMatch();
             }
         }
+    }
+
+    /// <summary>The connection closes with the app.</summary>
+    private void OnDestroy()
+    {
+        _photon?.Disconnect();
     }
 
     #region Errors and offline caches
@@ -1034,7 +1040,6 @@ public class BackendManager : MonoBehaviour
             _photon.OnFriendListUpdate = FriendsPresence;
         }
         _photon.NickName = displayName;
-        PhotonNetwork.LocalClient = _photon;
         _photon.Connect();
     }
 
@@ -1292,7 +1297,7 @@ public class BackendManager : MonoBehaviour
     {
         if (CurrentRoom != null && !string.IsNullOrEmpty(message))
         {
-            _photon.OpRaiseEvent(CHAT_EVENT, new[] { MyPlayFabID, message }, true);
+            _photon.OpRaiseEvent(CHAT_EVENT, new[] { _photon.NickName, message }, true);
         }
     }
 
@@ -1309,7 +1314,7 @@ public class BackendManager : MonoBehaviour
         }
     }
 
-    /// <summary>The match's conversation so far: senders' PlayFab ids and messages.</summary>
+    /// <summary>The match's conversation so far: senders' display names and messages.</summary>
     public void GetPreviousGameMessages(out List<string> senders, out List<string> messages)
     {
         senders = new List<string>(_chatSenders);

@@ -16,7 +16,8 @@ public enum DisconnectCause
 
 /// <summary>
 /// PUN's static face. Several clients (one per BackendManager) can live in one process, so it
-/// acts on LocalClient: the client that last connected, i.e. this device's player.
+/// acts on LocalClient, this device's player: the first client to connect, until it is disconnected
+/// and another one connects.
 /// </summary>
 public static class PhotonNetwork
 {
@@ -155,14 +156,17 @@ namespace Photon.Realtime
         public Action<int, byte, object> OnEvent;
         public Action<List<PhotonFriendInfo>> OnFriendListUpdate;
 
-        /// <summary>Connects (becoming PhotonNetwork.LocalClient), or fails with ExceptionOnConnect while the server refuses.</summary>
+        /// <summary>Connects (becoming PhotonNetwork.LocalClient unless that one is connected), or fails with ExceptionOnConnect while the server refuses.</summary>
         public bool Connect()
         {
             if (IsConnected)
             {
                 return false;
             }
-            PhotonNetwork.LocalClient = this;
+            if (PhotonNetwork.LocalClient == null || !PhotonNetwork.LocalClient.IsConnected)
+            {
+                PhotonNetwork.LocalClient = this;
+            }
             FrameRunner.Post(() =>
             {
                 if (PlayFabServer.Refuse)

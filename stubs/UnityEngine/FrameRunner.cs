@@ -79,7 +79,11 @@ namespace UnityEngine
         /// <summary>Steps until done() holds; false if it still does not after maxFrames.</summary>
         public static bool RunUntil(Func<bool> done, int maxFrames = 10000)
         {
-            for (int i = 0; i < maxFrames && !done(); i++) Step();
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (done()) return true;
+                Step();
+            }
             return done();
         }
 

@@ -533,9 +533,9 @@ namespace Evo.PlaySpace
             // the final counts before any animation has run.
             _currentDiscoveries[_pointsShown] = list[count];
             discoverySequence.AppendCallback(OnPromoteSFX);
-            // The lambda reads _pointsShown and _rankProgressed's target list when the callback
-            // fires. The field value at that moment is what picks the parent slot.
-            discoverySequence.AppendCallback(() => { list[count].SetParent(CurrentDiscoveryListTouse[_pointsShown]); });
+            // The slot is taken now: by the time the callback fires, _pointsShown has moved on.
+            int slot = _pointsShown;
+            discoverySequence.AppendCallback(() => { list[count].SetParent(CurrentDiscoveryListTouse[slot]); });
 
             _pointsShown++;
 

@@ -20,9 +20,9 @@ namespace Evo.PlaySpace
             get { return _points; }
             set
             {
-                // Once the ranking is above MaxRankingLose, any decrease is ignored, so points can
-                // never fall at those ranks and the demotion branch below is only reached when the
-                // check here does not apply.
+                // Above MaxRankingLose (the ranks furthest from 1) any decrease is ignored, so points
+                // never fall there; only ranks numbered below MaxRankingLose can be demoted, as the
+                // discoveries tab shows.
                 if (Ranking > PlatformManager.Instance.MaxRankingLose && _points > value)
                 {
                     return;
@@ -56,7 +56,7 @@ namespace Evo.PlaySpace
                         }
                     }
                 }
-                else if (value == -1 && Ranking > PlatformManager.Instance.MaxRankingLose)
+                else if (value == -1 && Ranking < PlatformManager.Instance.MaxRankingLose)
                 {
                     // Demotion starts the lower rank with 3 points, and Ranking++ moves one rank
                     // further from 1.
