@@ -72,6 +72,8 @@ internal static class GameScene
             }
             UI.StatusBarLocalization = UI.StatusBarText.gameObject.AddComponent<I2.Loc.Localize>();
             UI.ToolTip.Localize = UI.ToolTip.Text.gameObject.AddComponent<I2.Loc.Localize>();
+            UI.InviteDialog.gameObject.SetActive(false);
+            UI.DisconnectAlert.SetActive(false);
             root.SetActive(true);
         }
     }

@@ -101,7 +101,7 @@ namespace Evo.PlaySpace
 
             _evoApi.PhaseChanged += OnPhaseChanged;
             _evoApi.TurnChanged += OnTurnChanged;
-            UIController.InitializeUI(players, this, format, false, null);
+            UIController.InitializeUI(players, this, format, platform.IsInGame, null);
             WorldSpaceUI.PlayerProgression.Initialize();
             SetFoodCardArrowLooping(false);
             if (IsSequenceMode)
