@@ -772,7 +772,9 @@ public class BackendManager : MonoBehaviour
             { "GamesTotal", StatGamesTotal + 1 },
             { "GamesFinished", StatGamesFinished + 1 },
             { "WinsTotal", StatWinsTotal + (resultState.Won ? 1 : 0) },
-            { "WinStreak", resultState.Won ? StatWinStreak + 1 : 0 }
+            { "WinStreak", resultState.Won ? StatWinStreak + 1 : 0 },
+            { "Ranking", resultState.Ranking },
+            { "Points", resultState.Points }
         }, () => Cache(manager => manager.OfflineGamesCache.Add(resultState)));
     }
 

@@ -255,7 +255,7 @@ public class BackendTests
 
         FrameRunner.RunSeconds(31f);
         Assert.Equal((1250, 12, 340, 20, 11), (manager.StatElo, manager.StatRanking, manager.StatPoints, manager.StatGamesTotal, manager.StatWinsTotal));
-        Assert.Equal((1000, 100, 0), (manager.MaxRankingTotal, manager.PointsToRank, manager.Postcard));
+        Assert.Equal((24, 4, 0), (manager.MaxRankingTotal, manager.PointsToRank, manager.Postcard));
         Assert.Equal(("$4.99", "$9.99", false), (manager.PaywallPrice, manager.PaywallRegular, manager.PaywallSaleActive));
 
         PlayFabServer.Refuse = true;

@@ -1,12 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Core.API;
 using Evo;
 using Evo.PlaySpace;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -51,7 +53,10 @@ internal static class GameScene
         }
         else if (scene.buildIndex == PlatformManager.GAME_SCENE)
         {
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            GameObject eye = new GameObject("Main Camera", typeof(Camera));
+            eye.tag = "MainCamera";
+            eye.transform.position = new Vector3(0f, 20f, -12f);
+            eye.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
             GameObject root = new GameObject("PlaySpace");
             root.SetActive(false);
             Controller = root.AddComponent<PlaySpaceController>();
@@ -62,10 +67,14 @@ internal static class GameScene
             animator.CarnivoreAnimator = Part<CarnivoreAnimator>(animator.transform, "Carnivore");
             Part<SpeciesView>(badge.transform, "View");
             Part<BodySizeSelectable>(badge.transform, "Gem");
-            foreach (Transform mesh in new[] { Controller.FoodCardArrow.arrowHead, Controller.FoodCardArrow.targetMarker, Controller.FoodCardArrow.dashPrefab })
-            {
-                mesh.gameObject.AddComponent<MeshRenderer>();
-            }
+            // The arrow turns toward its target, so its head and marker stand apart from it; a dash is a prefab.
+            EvoArrow arrow = Controller.FoodCardArrow;
+            arrow.arrowHead.SetParent(root.transform, false);
+            arrow.targetMarker.SetParent(root.transform, false);
+            arrow.arrowHead.gameObject.AddComponent<MeshRenderer>();
+            arrow.targetMarker.gameObject.AddComponent<MeshRenderer>();
+            arrow.dashPrefab = new GameObject("Dash", typeof(MeshRenderer), typeof(ArrowDash)).transform;
+            arrow.dashPrefab.gameObject.SetActive(false);
             foreach (BadgeContainer container in Controller.BadgeContainers)
             {
                 container.BadgePool.BadgePrefab = badge;
@@ -74,7 +83,50 @@ internal static class GameScene
             UI.ToolTip.Localize = UI.ToolTip.Text.gameObject.AddComponent<I2.Loc.Localize>();
             UI.InviteDialog.gameObject.SetActive(false);
             UI.DisconnectAlert.SetActive(false);
+            EndGameParts(UI);
+            UI.PlaySpaceSettingsButton.IsPlaySpace = true;
+            UI.PlaySpaceSettingsButton.SettingsMenu.gameObject.AddComponent<Animator>();
             root.SetActive(true);
+        }
+    }
+
+    /// <summary>
+    /// What the end-game menu holds beyond its fields: the nameplate template (an asset, so under an
+    /// inactive holder) with the children the tally reads, the rank cards' four slots, the discovery
+    /// rows' highlights; the panels that open later start closed.
+    /// </summary>
+    private static void EndGameParts(PlaySpaceUI ui)
+    {
+        EndGamePipTally tally = ui.EndGamePipTally;
+        EndGameDiscoveriesTab tab = tally.DiscoveriesTab;
+        Transform assets = Part<Transform>(tally.transform, "Assets");
+        assets.gameObject.SetActive(false);
+        RectTransform plate = Part<RectTransform>(assets, "Nameplate");
+        Part<Image>(plate, "Background");
+        Part<Image>(plate, "Frame");
+        Part<Text>(plate, "Name");
+        Part<ColorAvatar>(Part<RectTransform>(plate, "Avatar"), "ColorAvatar");
+        Part<Image>(plate, "Rank").gameObject.AddComponent<ForfeitToolTip>();
+        Part<Image>(Part<Image>(plate, "Pipstack").transform, "TransferPip");
+        foreach (string total in new[] { "Traits", "Population", "Meat", "Plant", "Equals", "Score" })
+        {
+            Part<Text>(Part<RectTransform>(plate, total), "Total");
+        }
+        tally.EndGameNameTemplatePrefab = plate.gameObject;
+        tab.DiscoveryGainPrefab = Part<Image>(assets, "Gain").rectTransform;
+        tab.DiscoveryLostPrefab = Part<Image>(assets, "Lost").rectTransform;
+        tab.IndexCardsSprites.Add(new Sprite { name = "IndexCard24" });
+        tab.CurrentRankDiscovery = Enumerable.Range(0, 4).Select(i => Part<RectTransform>(tab.CurrentIndexCard, "Slot" + i)).ToList();
+        tab.NextRankDiscovery = Enumerable.Range(0, 4).Select(i => Part<RectTransform>(tab.NextIndexCard, "Slot" + i)).ToList();
+        tab.WinToHumanDiscovery = Enumerable.Range(0, 3).Select(i => Part<RectTransform>(tab.transform, "BeatAHuman" + i)).ToList();
+        tab.LoseToHumanDiscovery = Enumerable.Range(0, 3).Select(i => Part<RectTransform>(tab.transform, "LoseToAHuman" + i)).ToList();
+        foreach (RectTransform row in tab.WinToHumanDiscovery.Concat(tab.LoseToHumanDiscovery).Append(tab.OverallWinDiscovery).Append(tab.MultiplayerADayDiscovery).Append(tab.WinStreakDiscovery))
+        {
+            Part<Image>(row, "Highlight").gameObject.SetActive(false);
+        }
+        foreach (Component closed in new Component[] { tally.Menu, tally.FireworksSystem, tab.GuidePopUpBox, ui.CreatureCreatorUI, ui.RankingInfoUI })
+        {
+            closed.gameObject.SetActive(false);
         }
     }
 
@@ -118,7 +170,7 @@ internal static class GameScene
         go.transform.SetParent(parent, false);
         if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(t))
         {
-            go.AddComponent<UnityEngine.UI.Image>();
+            go.AddComponent<Image>();
         }
         Component part = go.GetComponent(t) ?? go.AddComponent(t);
         if (t.Assembly == Game)
@@ -150,6 +202,7 @@ internal static class GameScene
 
     private static object Make(Type t, string name, Transform parent)
     {
+        t = t == typeof(CommonSettings) ? typeof(PlaySpaceSettings) : t;
         if (t == typeof(GameObject))
         {
             return Part(typeof(Transform), parent, name).gameObject;
@@ -169,42 +222,34 @@ internal static class GameScene
         {
             return t == typeof(Sprite) ? new Sprite { name = name } : new Texture2D(1024, 64);
         }
-        if (typeof(UnityEngine.Object).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t))
-        {
-            return Activator.CreateInstance(t, true);
-        }
         if (typeof(ScriptableObject).IsAssignableFrom(t) || t.IsClass && t.Assembly == Game && t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null)
         {
+            // An asset's art lists hold an entry for every rank.
             object asset = Activator.CreateInstance(t, true);
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(List<Sprite>) || f.FieldType == typeof(List<Color>)))
             {
-                if (f.FieldType == typeof(List<Sprite>) || f.FieldType == typeof(List<Color>) || f.FieldType == typeof(Vector3[]))
-                {
-                    f.SetValue(asset, Many(f.FieldType, f.Name, parent, 1001));
-                }
-                else if (f.GetValue(asset) == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
-                {
-                    f.SetValue(asset, Activator.CreateInstance(f.FieldType));
-                }
+                f.SetValue(asset, Many(f.FieldType, f.Name, parent, 1001));
             }
             Wire(asset, parent);
             (asset as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return asset;
         }
-        return t.IsArray && (t.GetElementType() == typeof(GameObject) || typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType())) ? Many(t, name, parent, typeof(Component).IsAssignableFrom(t.GetElementType()) || t.GetElementType() == typeof(GameObject) ? 5 : 14) : null;
+        if (typeof(UnityEngine.Object).IsAssignableFrom(t) || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+        {
+            return Activator.CreateInstance(t, true);
+        }
+        bool art = t.GetElementType() == typeof(Sprite) || t.GetElementType() == typeof(Texture2D);
+        return t == typeof(Vector3[]) || t.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType()) ? Many(t, name, parent, art ? 14 : 5) : null;
     }
-    /// <summary>An array or list of parts, sprites or colours, or five positions.</summary>
-    private static object Many(Type t, string name, Transform parent, int count)
+
+    /// <summary>An array or list of parts, art, white colours, or positions in a row.</summary>
+    private static IList Many(Type t, string name, Transform parent, int count)
     {
         Type element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-        if (element == typeof(Vector3))
-        {
-            return new[] { Vector3.zero, Vector3.right, Vector3.one, Vector3.up, Vector3.forward };
-        }
         IList items = t.IsArray ? Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(t);
         for (int i = 0; i < count; i++)
         {
-            object item = element == typeof(Color) ? Color.white : Make(element, name + i, parent);
+            object item = element == typeof(Color) ? Color.white : element == typeof(Vector3) ? Vector3.right * i : Make(element, name + i, parent);
             if (t.IsArray)
             {
                 items[i] = item;

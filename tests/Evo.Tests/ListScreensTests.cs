@@ -261,6 +261,7 @@ namespace Evo.Tests
             FrameRunner.Reset();
             Application.persistentDataPath = Directory.CreateTempSubdirectory("lists").FullName;
             PlayFabServer.TitleData["MaxRankingTotal"] = "12";
+            PlayFabServer.TitleData["Rank1Avatar"] = "11";
             SceneManager.LoadSceneAsync(PlatformManager.MENU_SCENE);
             FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE);
             new GameObject("PlatformManager").AddComponent<PlatformManager>();

@@ -11,5 +11,8 @@ namespace Core.API
         public bool Won;
         public int Score;
         public int PlayerCount;
+        /// <summary>The player's rank and points after this game's progression.</summary>
+        public int Ranking;
+        public int Points;
     }
 }

@@ -330,7 +330,7 @@ namespace Evo.PlaySpace
                 List<IPlayer> leaderboard = new List<IPlayer>();
                 _evoApi.GetGameEndLeaderboard(leaderboard);
                 IPlayer localPlayer = _evoApi.GetLocalPlayer();
-                PlatformManager.Instance.OnRegisterSPGame(new GameResultState { Won = leaderboard[0] == localPlayer, Score = localPlayer.GetScore(), PlayerCount = _evoApi.Players.Count });
+                PlatformManager.Instance.OnRegisterSPGame(new GameResultState { Won = leaderboard[0] == localPlayer, Score = localPlayer.GetScore(), PlayerCount = _evoApi.Players.Count, Ranking = WorldSpaceUI.PlayerProgression.Ranking, Points = WorldSpaceUI.PlayerProgression.Points });
             }
             UIController.EndGamePipTally.EndGameTally(PlatformManager.Instance.AnimationSpeed);
         }
