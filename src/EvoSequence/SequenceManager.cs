@@ -34,6 +34,7 @@ namespace EvoSequence
         private bool _isGatePassed;
 
         public int SequenceIndex { get; private set; }
+        public int StepIndex => _stepIndex;
         public bool HasFinished { get; private set; }
         public bool IsScripted => _data.Scripted;
         public bool ShowDinoMeeple => _data.ShowDinoMeeple;
@@ -64,15 +65,16 @@ namespace EvoSequence
         public bool IsTyping => Time.time >= _typingStart && _typed < CompleteText.Length;
 
         /// <summary>
-        /// Loads the sequence; one without a data file is a scenario against one beginner AI.
+        /// Loads the sequence; one without a data file is a scenario against one beginner AI. A
+        /// resumed sequence starts at its saved step, without the introduction.
         /// </summary>
-        public void Initialize(int sequenceIndex)
+        public void Initialize(int sequenceIndex, int resumeStep = -1)
         {
             SequenceIndex = sequenceIndex;
             TextAsset file = Resources.Load<TextAsset>(SEQUENCE_PATH + sequenceIndex);
             _data = file != null ? JsonUtility.FromJson<SequenceData>(file.text) : new SequenceData();
-            _isIntroVisible = HasIntroduction;
-            _stepIndex = 0;
+            _isIntroVisible = HasIntroduction && resumeStep < 0;
+            _stepIndex = Mathf.Max(resumeStep, 0);
             _typed = 0f;
         }
 

@@ -106,7 +106,9 @@ internal static class GameScene
         Part<Image>(plate, "Frame");
         Part<Text>(plate, "Name");
         Part<ColorAvatar>(Part<RectTransform>(plate, "Avatar"), "ColorAvatar");
-        Part<Image>(plate, "Rank").gameObject.AddComponent<ForfeitToolTip>();
+        Image rank = Part<Image>(plate, "Rank");
+        rank.enabled = false;
+        rank.gameObject.AddComponent<ForfeitToolTip>();
         Part<Image>(Part<Image>(plate, "Pipstack").transform, "TransferPip");
         foreach (string total in new[] { "Traits", "Population", "Meat", "Plant", "Equals", "Score" })
         {
@@ -124,7 +126,7 @@ internal static class GameScene
         {
             Part<Image>(row, "Highlight").gameObject.SetActive(false);
         }
-        foreach (Component closed in new Component[] { tally.Menu, tally.FireworksSystem, tab.GuidePopUpBox, ui.CreatureCreatorUI, ui.RankingInfoUI })
+        foreach (Component closed in new Component[] { tally.Menu, tally.FireworksSystem, tab.GuidePopUpBox, ui.CreatureCreatorUI, ui.CreatureCreatorUI.LeftArrow, ui.CreatureCreatorUI.RightArrow, ui.RankingInfoUI })
         {
             closed.gameObject.SetActive(false);
         }

@@ -316,4 +316,38 @@ public class PlaySpaceTests
         Func<IPlayer, (int, int, int)> rank = p => (p.GetScore(), p.GetTraitCount(), p.GetPopulationCount());
         Assert.All(board.Zip(board.Skip(1)), pair => Assert.True(rank(pair.First).CompareTo(rank(pair.Second)) >= 0));
     }
+    private static string Table() => $"{Api.CurrentRound} {Api.ActivePhase} {Api.CardsInDeck} {Api.WateringHoleFood} " + string.Join("; ", Api.Players.Select(p =>
+        $"{p.PlayerName} {p.GetScore()} {p.Hand.Count} " + string.Join(",", p.Species.Select(s => $"{s.BodySize}/{s.Population}/{s.GetFood()}/" + string.Join("+", s.Traits.Select(t => t.CardType))))));
+
+    [Fact]
+    public void ALeftGameIsSavedAsPlayedResumesFromTheMenuAndIsClearedAtItsEnd()
+    {
+        PlatformManager pm = GameScene.Start();
+        Assert.True(GameScene.PlayUntil(() => Api.CurrentRound == 2 && Api.ActivePhase == Phase.TRAIT_PLAY && Api.CanTakeTurn(Local)));
+        (string table, string history) = (Table(), UI.GameHistoryLog.LogText.text);
+        ((PlaySpaceSettings)UI.PlaySpaceSettingsButton.SettingsMenu).OnMainMenuClick();
+        InScene(PlatformManager.MENU_SCENE);
+        pm = StartTests.Boot();
+        InScene(PlatformManager.MENU_SCENE);
+        Assert.True(pm.HasSavedGame);
+        pm.ReloadSavedGame = true;
+        pm.LoadPlaySpace();
+        InScene(PlatformManager.GAME_SCENE);
+        Assert.Equal((table, history, false), (Table(), UI.GameHistoryLog.LogText.text, pm.ReloadSavedGame));
+        Assert.True(Hand.IsEnabled && PS.WorldSpaceUI.EndTurnButton.activeSelf);
+        GameScene.PlayToEnd();
+        Assert.False(pm.HasSavedGame);
+    }
+
+    [Fact]
+    public void ASavedSequenceResumesOnTheNextStartDuringTheTutorial()
+    {
+        PlatformManager pm = GameScene.Start(m => (m.SelectedSequenceType, m.SelectedSequenceIndex, m.TutorialProgress) = (EvoSequence.SequenceType.Tutorial, 2, 2));
+        Assert.True(LocalTurnIn(Phase.FEEDING));
+        string table = Table();
+        pm = StartTests.Boot();
+        InScene(PlatformManager.GAME_SCENE);
+        Assert.Equal((table, EvoSequence.SequenceType.Tutorial, 2, false), (Table(), pm.SelectedSequenceType, pm.SelectedSequenceIndex, pm.ReloadSavedSequence));
+        Assert.True(PS.IsScenario && pm.HasSavedSequence);
+    }
 }

@@ -77,20 +77,85 @@ namespace Core.API
 
         public void StartGame()
         {
-            int index = 0;
-            foreach (FieldInfo trait in typeof(CardType).GetFields())
-            {
-                string cardType = (string)trait.GetValue(null);
-                for (int copy = 0; copy < COPIES_PER_TRAIT; copy++)
-                {
-                    // Carnivores carry little food (0-2), other cards 1-6.
-                    int food = cardType == CardType.Carnivore ? copy % 3 : 1 + (copy + index) % 6;
-                    _deck.Add(new Card(index++, cardType, food));
-                }
-            }
+            _deck.AddRange(NewCards());
             Shuffle(_deck);
             _started = true;
             StartRound();
+        }
+
+        /// <summary>
+        /// The rules state for the save.
+        /// </summary>
+        public GameSnapshot GetSnapshot()
+        {
+            GameSnapshot save = new GameSnapshot { Round = CurrentRound, Phase = ActivePhase, Turn = _turn, FirstPlayer = _firstPlayer, IsLastRound = _isLastRound,
+                WateringHole = _wateringHole.GetFood(), Deck = Indices(_deck), Discards = Indices(_discards) };
+            foreach (IPlayer player in _players)
+            {
+                AIPlayer ai = player as AIPlayer;
+                Card food;
+                PlayerSnapshot saved = new PlayerSnapshot { MeatFood = player.MeatFood, PlantFood = player.PlantFood, HasPassed = _passed.Contains(player),
+                    PlayedFoodCard = _foodCards.TryGetValue(player, out food), Hand = Indices(player.Hand) };
+                if (ai != null)
+                {
+                    saved.Difficulty = ai.Difficulty;
+                    saved.Personality = ai.Personality;
+                }
+                if (food != null)
+                {
+                    saved.FoodCard = food.Index;
+                }
+                foreach (Species species in player.Species)
+                {
+                    saved.Species.Add(new SpeciesSnapshot { BodySize = species.BodySize, Population = species.Population, Food = species.GetFood(),
+                        FaceUpCount = species.FaceUpCount, UsedIntelligence = species.UsedIntelligence, Traits = Indices(species.Traits) });
+                }
+                save.Players.Add(saved);
+            }
+            return save;
+        }
+
+        /// <summary>
+        /// In place of StartGame: puts a saved game on the table, its players added in their saved
+        /// order. Raises no events.
+        /// </summary>
+        public void Restore(GameSnapshot save)
+        {
+            List<Card> cards = NewCards();
+            Func<List<int>, IEnumerable<Card>> toCards = indices => indices.Select(index => cards[index]);
+            CurrentRound = save.Round;
+            ActivePhase = save.Phase;
+            _turn = save.Turn;
+            _firstPlayer = save.FirstPlayer;
+            _isLastRound = save.IsLastRound;
+            _wateringHole.AddFood(save.WateringHole);
+            _deck.AddRange(toCards(save.Deck));
+            _discards.AddRange(toCards(save.Discards));
+            for (int i = 0; i < _players.Count; i++)
+            {
+                Player player = (Player)_players[i];
+                PlayerSnapshot saved = save.Players[i];
+                player.MeatFood = saved.MeatFood;
+                player.PlantFood = saved.PlantFood;
+                player.Hand.AddRange(toCards(saved.Hand));
+                if (saved.HasPassed)
+                {
+                    _passed.Add(player);
+                }
+                if (saved.PlayedFoodCard)
+                {
+                    _foodCards[player] = saved.FoodCard >= 0 ? cards[saved.FoodCard] : null;
+                }
+                foreach (SpeciesSnapshot savedSpecies in saved.Species)
+                {
+                    Species species = new Species(player) { BodySize = savedSpecies.BodySize, Population = savedSpecies.Population,
+                        FaceUpCount = savedSpecies.FaceUpCount, UsedIntelligence = savedSpecies.UsedIntelligence };
+                    species.Eat(savedSpecies.Food);
+                    species.Traits.AddRange(toCards(savedSpecies.Traits));
+                    player.Species.Add(species);
+                }
+            }
+            _started = true;
         }
 
         public IPlayer GetLocalPlayer()
@@ -109,7 +174,7 @@ namespace Core.API
         }
 
         /// <summary>
-        /// True until StartGame has dealt the first round.
+        /// True until StartGame has dealt the first round or Restore has put a saved game down.
         /// </summary>
         public bool IsSaveStateNull()
         {
@@ -578,6 +643,30 @@ namespace Core.API
         {
             ActivePhase = phase;
             PhaseChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Every card of the game, each at its index.
+        /// </summary>
+        private static List<Card> NewCards()
+        {
+            List<Card> cards = new List<Card>();
+            foreach (FieldInfo trait in typeof(CardType).GetFields())
+            {
+                string cardType = (string)trait.GetValue(null);
+                for (int copy = 0; copy < COPIES_PER_TRAIT; copy++)
+                {
+                    // Carnivores carry little food (0-2), other cards 1-6.
+                    int food = cardType == CardType.Carnivore ? copy % 3 : 1 + (copy + cards.Count) % 6;
+                    cards.Add(new Card(cards.Count, cardType, food));
+                }
+            }
+            return cards;
+        }
+
+        private static List<int> Indices(IEnumerable<Card> cards)
+        {
+            return cards.Select(card => card.Index).ToList();
         }
 
         private void Shuffle(List<Card> cards)

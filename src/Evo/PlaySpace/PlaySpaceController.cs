@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AI;
 using Core.API;
 using EvoSequence;
@@ -9,9 +10,10 @@ namespace Evo.PlaySpace
     /// <summary>
     /// The game scene's controller. Start makes the game from what PlatformManager holds (the AI
     /// roster in the save, or the selected sequence), hands it to EvoManager and the UI, and deals
-    /// the first round; then it shows each phase and turn on the table, lets the computer players
-    /// take their turns one at a time in Update, and at the game's end applies the result and
-    /// starts the final tally.
+    /// the first round, or puts down the saved game the player chose to resume; then it shows each
+    /// phase and turn on the table, keeps the game in the save, lets the computer players take
+    /// their turns one at a time in Update, and at the game's end applies the result and starts the
+    /// final tally.
     /// </summary>
     public class PlaySpaceController : MonoBehaviour
     {
@@ -50,12 +52,13 @@ namespace Evo.PlaySpace
             PlatformManager platform = PlatformManager.Instance;
             EvoManager manager = EvoManager.Instance;
             IsSequenceMode = platform.SelectedSequenceType == SequenceType.Tutorial;
+            GameSnapshot saved = TakeSavedGame(platform);
             List<AIDifficulty> difficulties = new List<AIDifficulty>();
             List<AIPersonality> personalities = new List<AIPersonality>();
             int seed;
             if (IsSequenceMode)
             {
-                SequenceManager.Initialize(platform.SelectedSequenceIndex);
+                SequenceManager.Initialize(platform.SelectedSequenceIndex, saved != null ? saved.Step : -1);
                 IsScriptedSequence = SequenceManager.IsScripted;
                 IsScenario = !IsScriptedSequence;
                 seed = SequenceManager.Seed;
@@ -73,6 +76,11 @@ namespace Evo.PlaySpace
                     difficulties.Add(platform.GetAIDifficulty(i));
                     personalities.Add(platform.GetAIPersonality(i));
                 }
+            }
+            if (saved != null)
+            {
+                difficulties = saved.Players.Skip(1).Select(player => player.Difficulty).ToList();
+                personalities = saved.Players.Skip(1).Select(player => player.Personality).ToList();
             }
 
             GameFormat format = IsSequenceMode ? GameFormat.Sequence : GameFormat.SinglePlayer;
@@ -101,20 +109,76 @@ namespace Evo.PlaySpace
 
             _evoApi.PhaseChanged += OnPhaseChanged;
             _evoApi.TurnChanged += OnTurnChanged;
-            UIController.InitializeUI(players, this, format, platform.IsInGame, null);
+            UIController.InitializeUI(players, this, format, platform.IsInGame, saved != null ? saved.History : null);
             WorldSpaceUI.PlayerProgression.Initialize();
             SetFoodCardArrowLooping(false);
             if (IsSequenceMode)
             {
                 UIController.InitializeSequence(SequenceManager.CurrentStep);
                 // Without an introduction to close, the first step starts at once.
-                if (IsScriptedSequence && !SequenceManager.HasIntroduction)
+                if (IsScriptedSequence && !SequenceManager.IsIntroVisible)
                 {
                     SequenceManager.CloseIntroduction();
                 }
             }
-            _evoApi.StartGame();
             manager.IsGameInitialized = true;
+            if (saved == null)
+            {
+                _evoApi.StartGame();
+            }
+            else
+            {
+                _evoApi.Restore(saved);
+                ShowPhase();
+                OnTurnChanged();
+            }
+        }
+
+        /// <summary>
+        /// The saved game when the player chose to resume it. The resume flags go off; turning off
+        /// ReloadSavedSequence also clears the selected sequence, which the resumed one keeps.
+        /// </summary>
+        private GameSnapshot TakeSavedGame(PlatformManager platform)
+        {
+            string save = IsSequenceMode ? (platform.ReloadSavedSequence ? platform.SavedSequence : null) : (platform.ReloadSavedGame ? platform.SavedGame : null);
+            platform.ReloadSavedGame = false;
+            if (platform.ReloadSavedSequence)
+            {
+                int index = platform.SelectedSequenceIndex;
+                platform.ReloadSavedSequence = false;
+                platform.SelectedSequenceType = SequenceType.Tutorial;
+                platform.SelectedSequenceIndex = index;
+            }
+            return string.IsNullOrEmpty(save) ? null : JsonUtility.FromJson<GameSnapshot>(save);
+        }
+
+        /// <summary>
+        /// Keeps the game in the save after each phase and turn change, and clears it at the game's
+        /// end; a game being left (no longer initialized) keeps its last save.
+        /// </summary>
+        private void SaveGame()
+        {
+            if (!EvoManager.Instance.IsGameInitialized)
+            {
+                return;
+            }
+            string json = null;
+            if (_evoApi.ActivePhase != Phase.GAME_END)
+            {
+                GameSnapshot save = _evoApi.GetSnapshot();
+                save.Step = SequenceManager.StepIndex;
+                save.History = UIController.GameHistoryLog.History;
+                json = JsonUtility.ToJson(save);
+            }
+            if (IsSequenceMode)
+            {
+                PlatformManager.Instance.SavedSequenceIndex = json != null ? SequenceManager.SequenceIndex : -1;
+                PlatformManager.Instance.SavedSequence = json;
+            }
+            else
+            {
+                PlatformManager.Instance.SavedGame = json;
+            }
         }
 
         private void Update()
@@ -238,11 +302,22 @@ namespace Evo.PlaySpace
         private void OnPhaseChanged()
         {
             Phase phase = _evoApi.ActivePhase;
+            UIController.GameHistoryLog.AddEntry(phase == Phase.FOOD_CARD ? "Round " + _evoApi.CurrentRound : phase.ToString());
+            ShowPhase();
+            if (IsScriptedSequence)
+            {
+                SequenceManager.OnPhaseChanged(phase);
+            }
+            SaveGame();
+        }
+
+        private void ShowPhase()
+        {
+            Phase phase = _evoApi.ActivePhase;
             RefreshTable();
             SceneAnimator.AnnouncePhase(phase, _evoApi.IsRoundLast());
             // The computer waits while the banner shows the new phase.
             _nextAITurnTime = Time.time + AITurnDelay / PlatformManager.Instance.AnimationSpeed;
-            UIController.GameHistoryLog.AddEntry(phase == Phase.FOOD_CARD ? "Round " + _evoApi.CurrentRound : phase.ToString());
             WorldSpaceUI.SetEndTurnButtonEnabled(false);
             GetLocalPlayerBadgeContainer().SetNewSpeciesButtonsActive(false);
             GetLocalPlayerCardContainer().SetEnabled(false);
@@ -262,10 +337,6 @@ namespace Evo.PlaySpace
             {
                 OnGameEnd();
             }
-            if (IsScriptedSequence)
-            {
-                SequenceManager.OnPhaseChanged(phase);
-            }
         }
 
         /// <summary>
@@ -273,6 +344,7 @@ namespace Evo.PlaySpace
         /// </summary>
         private void OnTurnChanged()
         {
+            SaveGame();
             RefreshTable();
             IPlayer current = _evoApi.CurrentPlayer;
             if (current == null || !current.IsLocalPlayer())
