@@ -115,7 +115,8 @@ public class BackendManager : MonoBehaviour
     public int OptionsChallenge => DataInt("challenge");
 
     public int StatElo => Stat("Elo");
-    public int StatRanking => Stat("Ranking");
+    /// <summary>A player with no ranking yet stands at the bottom rank, where progression starts.</summary>
+    public int StatRanking => _stats.ContainsKey("Ranking") ? Stat("Ranking") : MaxRankingTotal;
     public int StatPoints => Stat("Points");
     public int StatGamesTotal => Stat("GamesTotal");
     public int StatGamesFinished => Stat("GamesFinished");
