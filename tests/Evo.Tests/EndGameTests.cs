@@ -262,7 +262,7 @@ public class EndGameTests
     public void DiscoveriesTab_ShowsTheRank_LaysEachGainedPipInTheNextSlot_FlipsToTheNewRankWithItsSpecies_AndBackOnALoss()
     {
         Ranked(20, 3);
-        Assert.Equal("Rank #20" + NL + "Field Sketcher", Tab.CurrentRankTitle.text);
+        Assert.Equal("Rank #20" + NL + "Title 20", Tab.CurrentRankTitle.text);
         Assert.Equal("Beat Beginner AI\nor\nWin a multiplayer game", Tab.NextDiscoveryText.text);
         Assert.Equal(new[] { 1, 1, 1, 0 }, Tab.CurrentRankDiscovery.Select(slot => slot.childCount));
         Assert.Equal(340f, Tab.DiscoveryMask.sizeDelta.y);
@@ -274,8 +274,8 @@ public class EndGameTests
         Assert.True(Tally.DiscoveriesContentParent.gameObject.activeSelf);
         Assert.False(Tally.FinalScoresContentParent.gameObject.activeSelf);
         Assert.True(Tab.GuidePopUpBox.gameObject.activeSelf);
-        Assert.Equal("Congratulations, Field Sketcher! \nYou are promoted to\nSpecimen Keeper!", Tab.GuidePopUpText.text);
-        Assert.Equal("Rank 19" + NL + "Specimen Keeper", Tab.NextRankTitle.text);
+        Assert.Equal("Congratulations, Title 20! \nYou are promoted to\nTitle 19!", Tab.GuidePopUpText.text);
+        Assert.Equal("Rank 19" + NL + "Title 19", Tab.NextRankTitle.text);
 
         FrameRunner.RunSeconds(6f);
         Assert.Equal(new[] { 1, 1, 1, 1 }, Tab.CurrentRankDiscovery.Select(slot => slot.childCount));
@@ -300,7 +300,7 @@ public class EndGameTests
         Tab.OnEndGameDiscoveriesTally(1f);
         FrameRunner.RunSeconds(5f);
         Assert.True(Tab.LoseToHumanDiscovery[0].GetChild(0).gameObject.activeSelf);
-        Assert.Equal("Rank 9" + NL + "Professor", Tab.NextRankTitle.text);
+        Assert.Equal("Rank 9" + NL + "Title 9", Tab.NextRankTitle.text);
         Assert.Equal(new[] { true, true, true, false }, Tab.NextRankDiscovery.Select(slot => slot.GetChild(0).gameObject.activeSelf));
     }
 
