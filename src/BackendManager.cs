@@ -78,7 +78,7 @@ public class BackendManager : MonoBehaviour
     public event Action<DateTime, ChallengeState> OnWeeklyChallengeUpdated;
     public event Action OnJoinMatch;
     public event Action OnCreateMatch;
-    /// <summary>The match's whole conversation so far: senders' display names and messages.</summary>
+    /// <summary>The match's whole conversation so far: senders' PlayFab ids and messages.</summary>
     public event Action<List<string>, List<string>> OnGameMessage;
     public event Action<bool> OnConnectServer;
     public event Action<bool> OnReconnectMatchResult;
@@ -1300,7 +1300,7 @@ public class BackendManager : MonoBehaviour
     {
         if (CurrentRoom != null && !string.IsNullOrEmpty(message))
         {
-            _photon.OpRaiseEvent(CHAT_EVENT, new[] { _photon.NickName, message }, true);
+            _photon.OpRaiseEvent(CHAT_EVENT, new[] { MyPlayFabID, message }, true);
         }
     }
 
@@ -1317,7 +1317,7 @@ public class BackendManager : MonoBehaviour
         }
     }
 
-    /// <summary>The match's conversation so far: senders' display names and messages.</summary>
+    /// <summary>The match's conversation so far: senders' PlayFab ids and messages.</summary>
     public void GetPreviousGameMessages(out List<string> senders, out List<string> messages)
     {
         senders = new List<string>(_chatSenders);

@@ -1624,7 +1624,7 @@ public class PlatformManager : MonoBehaviour
     /// <summary>
     ///     Gathers all previously sent game messages, if any have been sent.
     /// </summary>
-    /// <param name="senders">Gets a list of senders display names as a list of strings.</param>
+    /// <param name="senders">Gets a list of senders playfab Hex ID's as a list of strings.</param>
     /// <param name="messages">Gets a list of messages sent as a list of strings.</param>
     public void GetPreviousGameMessages(out List<string> senders, out List<string> messages)
     {

@@ -8,7 +8,7 @@ using UnityEngine;
 
 /// <summary>
 /// The in-match chat window. It shows the match's conversation from PlatformManager, senders
-/// known by their display names and the local player's own lines as outgoing, and sends what the
+/// known by their PlayFab ids and the local player's own lines as outgoing, and sends what the
 /// player types.
 /// </summary>
 public class PlaySpaceChat : MonoBehaviour
@@ -79,11 +79,11 @@ public class PlaySpaceChat : MonoBehaviour
     {
         PlatformManager platform = PlatformManager.Instance;
         EvoChatLine line = new EvoChatLine();
-        line.Incoming = senderID != platform.PlayerAlias;
+        line.Incoming = senderID != platform.MyPlayFabID;
         line.Message = message;
         line.Time = DateTime.Now;
         line.PlayerID = senderID;
-        int index = platform.MatchNames.IndexOf(senderID);
+        int index = platform.MatchIDs.IndexOf(senderID);
         if (index >= 0)
         {
             line.PlayerAvatar = platform.MatchAvatars[index];

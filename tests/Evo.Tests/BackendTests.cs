@@ -89,6 +89,7 @@ public class BackendTests
     {
         PlatformManager manager = Ann();
         string ann = manager.MyPlayFabID;
+        Assert.True(Until(() => Account(ann).Data.GetValueOrDefault("profile_color") == manager.ProfileColor.ToString()));
         manager.TutorialProgress = 6;
         manager.ProfilePicture = 7;
         Assert.True(Until(() => Account(ann).Data.GetValueOrDefault("profile_picture") == "7"));
@@ -257,6 +258,7 @@ public class BackendTests
         Assert.Equal((1250, 12, 340, 20, 11), (manager.StatElo, manager.StatRanking, manager.StatPoints, manager.StatGamesTotal, manager.StatWinsTotal));
         Assert.Equal((24, 4, 0), (manager.MaxRankingTotal, manager.PointsToRank, manager.Postcard));
         Assert.Equal(("$4.99", "$9.99", false), (manager.PaywallPrice, manager.PaywallRegular, manager.PaywallSaleActive));
+        Assert.Equal(2, manager.WeeklyChallenge.ChallengeIndex);
 
         PlayFabServer.Refuse = true;
         manager = StartTests.Boot();
@@ -342,7 +344,7 @@ public class BackendTests
     }
 
     [Fact]
-    public void MatchmakerPairsTwoClientsWhoChatByName()
+    public void MatchmakerPairsTwoClientsWhoChat()
     {
         PlatformManager manager = Match(out BackendManager bob);
         Assert.True(manager.InMatchmaker && manager.IsHost && !bob.IsHost);
@@ -358,7 +360,7 @@ public class BackendTests
         Assert.True(Until(() => manager.GameMessages.Count == 1));
         bob.SendGameMessage("You too");
         Assert.True(Until(() => manager.GameMessages.Count == 2));
-        Assert.Equal(new[] { manager.PlayerAlias, "Bob" }, manager.GameMessageSenders);
+        Assert.Equal(new[] { manager.MyPlayFabID, bob.MyPlayFabID }, manager.GameMessageSenders);
         Assert.Equal(new[] { "Good luck", "You too" }, manager.GameMessages);
         bob.GetPreviousGameMessages(out List<string> senders, out List<string> messages);
         Assert.Equal(manager.GameMessageSenders, senders);
@@ -471,6 +473,7 @@ public class BackendTests
         manager.Onboarded = true;
         manager = StartTests.Boot();
         Assert.Equal(PlatformManager.MENU_SCENE, StartTests.FirstScene());
+        manager.ProfilePicture = manager.ProfileColor = -1;
 
         new GameObject("DemoEnding").AddComponent<DemoEndingScreen>().OnContinueClick();
         Assert.Equal((0, 0, EvoSequence.SequenceType.Tutorial, 0), (manager.TutorialProgress, manager.TutorialProgressCached, manager.SelectedSequenceType, manager.SelectedSequenceIndex));
