@@ -61,6 +61,7 @@ public class StartTests
     public void NewDeviceStartsOfflineOnTheCampaignMapWithARandomProfile()
     {
         PlatformManager manager = NewData();
+        manager.ProfilePicture = manager.ProfileColor = -1;
 
         Assert.Equal(PlatformManager.CAMPAIGN_SCENE, FirstScene());
         Assert.False(manager.IsLoggedIn);
@@ -158,5 +159,6 @@ public class StartTests
         FrameRunner.RunSeconds(0.8f);
         Assert.False(Application.HasQuit);
         Assert.True(FrameRunner.RunUntil(() => Application.HasQuit, 60));
+        Assert.False(backend.IsConnected);
     }
 }
