@@ -160,10 +160,23 @@ public class EndGameTests
     }
 
     [Fact]
+    public void AWonGeneratedScenarioKeepsItsPoint()
+    {
+        Ranked(20, 0);
+        (PM.SelectedSequenceType, PM.SelectedSequenceIndex) = (EvoSequence.SequenceType.Tutorial, 2);
+        Tally.OnRestartGameClick();
+        Assert.True(FrameRunner.RunUntil(() => GameScene.Controller.IsScenario && EvoManager.Instance.IsGameInitialized, 3000));
+        PlayToWin();
+        Assert.Equal(1, Progression.Points);
+        Assert.True(FrameRunner.RunUntil(() => PM.StatPoints == 1, 1200));
+    }
+
+    [Fact]
     public void ProgressionInMultiplayer_AddsAPointForTheWinTheStreakAndEachHumanBeaten_PromotingOnTheWay()
     {
         Ranked(20, 3);
         Rank(20, 3, 2);
+        Assert.Null(End(GameFormat.MP, "Local"));
 
         PlayerProgressionData data = End(GameFormat.MP, "Local", "Bo");
 

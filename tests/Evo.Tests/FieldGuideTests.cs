@@ -281,15 +281,21 @@ public class FieldGuideTests
         Assert.Equal("Dunes\n\nA desert biome.", m.AlertText.text);
         Assert.Contains(7, PM.ReadNews);
 
+        PlayFabAccount account = PlayFabServer.Find(PM.MyPlayFabID);
+        account.Statistics["MPTime"] = 5400;
+        Assert.True(FrameRunner.RunUntil(() => m.MainMenu.MPStatusText.text == "Next free game in 1 h 30 min", 1200));
+        account.Statistics["MPCurrency"] = 1;
+        Assert.True(FrameRunner.RunUntil(() => m.MainMenu.OnlineButton.image.sprite.name.EndsWith("Game-Free_Default"), 1200));
         m.MainMenu.OnOnlineGameClick();
         Assert.Contains("ScrollOut", m.OnlineScroll.ScrollAnimator.Triggers);
         Assert.Equal(1f, m.OnlineScroll.MultiplayerScreen.GetComponent<CanvasGroup>().alpha);
     }
 
     [Fact]
-    public void OnlineGameWithoutAnEmailAsksToCompleteTheAccount()
+    public void OnlineGameAsksToCompleteAnAccountWithoutEmailThenReportsAnOldVersion()
     {
         Boot();
+        PlayFabServer.TitleData["MinimumVersion"] = "2.0";
         FieldGuideManager m = Menu();
         PM.Login(true);
         Assert.True(FrameRunner.RunUntil(() => PM.IsLoggedIn, 300));
@@ -300,6 +306,10 @@ public class FieldGuideTests
         m.OnAlertConfirm();
         Assert.False(m.AlertPanel.activeSelf);
         Assert.True(Shown(m.AccountRegistration));
+
+        Register();
+        m.MainMenu.OnOnlineGameClick();
+        Assert.Equal(Term("Alert_Out_Of_Date"), m.AlertText.text);
     }
 
     [Theory]
@@ -436,7 +446,9 @@ public class FieldGuideTests
         Assert.True(FrameRunner.RunUntil(() => m.AlertPanel.activeSelf, 100));
         Assert.Equal(Term("Password_Sent"), m.AlertText.text);
         a.OnSpeciesAvatarClick();
-        Assert.True(m.SpeciesAvatarPicker.gameObject.activeSelf);
+        a.OnPlayerAvatarClick();
+        a.OnPlayerColorClick();
+        Assert.True(m.SpeciesAvatarPicker.gameObject.activeSelf && m.PlayerAvatarPicker.activeSelf && m.PlayerColorPicker.activeSelf);
         a.OnLinkAccountClick();
         Assert.True(Shown(m.LinkedAccounts));
         m.ChangeMenu(m.CurrentFieldGuidePage, a.PageData);
@@ -543,6 +555,13 @@ public class FieldGuideTests
         explore.OnTutorialClick(2);
         Assert.Equal((EvoSequence.SequenceType.Tutorial, 2, 0), (PM.SelectedSequenceType, PM.SelectedSequenceIndex, PM.SelectedSequencePart));
         Assert.True(FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.LOADING_SCENE, 600));
+
+        m = Menu();
+        PM.SavedSequence = "saved";
+        m.LocalScroll.MainPage.OnCampaignClick();
+        Assert.Equal(Term("Alert_Resume_Sequence"), m.AlertText.text);
+        m.OnAlertConfirm();
+        Assert.True(PM.ReloadSavedSequence);
     }
 
     [Fact]
@@ -626,6 +645,8 @@ public class FieldGuideTests
         Assert.True(s.AdvancedTransform.gameObject.activeSelf && !s.MainTransform.gameObject.activeSelf);
         s.OnFeedbackClick();
         Assert.True(s.Feedback.IsOpen);
+        button.OnSettingsClick();
+        Assert.False(s.ScreenBlocker.gameObject.activeSelf);
         s.OnQuitClick();
         Assert.Equal("Leave_Quit_Confirm", s.LeaveMessage.Term);
         s.OnLeaveConfirm();

@@ -129,10 +129,17 @@ namespace Evo.Tests
             Assert.Equal(EasyLayout.HorizontalAligns.Left, outgoing.Layout.RowAlign);
             Assert.Same(avatars.PlayerSprites[0], outgoing.Avatar.AvatarImage.sprite);
 
+            int changes = 0;
+            view.DataSource.OnChange += () => changes++;
             view.Filter = line => !line.Incoming;
+            Assert.Equal(1, changes);
             rows = Rows<EvoChatLineView>(view);
             Assert.Single(rows);
             Assert.NotNull(rows[0].GetComponentInChildren<EvoChatLineOutgoing>());
+            // The surplus row's message was freed; a freed one is reused.
+            Assert.False(outgoing.gameObject.activeSelf);
+            view.Filter = null;
+            Assert.Same(incoming, Rows<EvoChatLineView>(view)[0].GetComponentInChildren<EvoChatLineIncoming>());
         }
 
         [Fact]

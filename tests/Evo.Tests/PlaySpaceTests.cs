@@ -74,7 +74,7 @@ public class PlaySpaceTests
         Until(() => Api.ActivePhase == Phase.FEEDING && Api.CanTakeTurn(Local));
         int food = Api.WateringHoleFood;
         UI.OnConfirmPlayerAction();
-        Assert.Equal(food, Api.WateringHoleFood);
+        Assert.Equal((food, "PLAYER"), (Api.WateringHoleFood, UI.StatusBarText.text));
         Assert.False(Api.CanTakeTurn(Local));
     }
 

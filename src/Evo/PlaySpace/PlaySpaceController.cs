@@ -234,12 +234,13 @@ namespace Evo.PlaySpace
 
         /// <summary>
         /// Before the local player's feeding action (feeding, intelligence or passing) reaches the
-        /// rules: the turn's input is put away.
+        /// rules: the turn's input is put away and the status bar shows the player's name.
         /// </summary>
         public void OnLocalPlayerTookFeedingAction(bool usedIntelligence)
         {
             TurnTimer.OnLocalPlayerTookTurn();
             WorldSpaceUI.SetEndTurnButtonEnabled(false);
+            UIController.ShowLocalPlayerNameOnStatusBar();
             if (IsIntelligenceActive || usedIntelligence)
             {
                 UIController.DisableIntelligenceDiscard(false, false);
@@ -392,12 +393,12 @@ namespace Evo.PlaySpace
 
         /// <summary>
         /// In this order: rank progression (which records the creatures unlocked), the result of a
-        /// single-player game to PlatformManager, then the final tally.
+        /// single-player game (a scenario is one) to PlatformManager, then the final tally.
         /// </summary>
         private void OnGameEnd()
         {
             WorldSpaceUI.PlayerProgression.OnGameEndEvent();
-            if (_evoApi.GetCurrentGameFormat() == GameFormat.SinglePlayer)
+            if (_evoApi.GetCurrentGameFormat() == GameFormat.SinglePlayer || IsScenario)
             {
                 List<IPlayer> leaderboard = new List<IPlayer>();
                 _evoApi.GetGameEndLeaderboard(leaderboard);
