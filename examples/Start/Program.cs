@@ -9,7 +9,9 @@ public static class Program
     public static int Main()
     {
         SceneManager.SetBuildScenes("Initialization", "Loading", "Menu", "Game", "Campaign");
+        bool saved = Core.API.EvoSaveState.DoesSaveFileExist;
         PlatformManager manager = new GameObject("PlatformManager").AddComponent<PlatformManager>();
+        string savedProfile = saved ? " (the save held " + manager.ProfilePicture + "/" + manager.ProfileColor + ")" : " (no save yet)";
 
         bool loaded = FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex != PlatformManager.INITIALIZATION_SCENE, 3000);
         FrameRunner.RunSeconds(1f);
@@ -22,6 +24,7 @@ public static class Program
         Console.WriteLine("Onboarded:        " + manager.Onboarded);
         Console.WriteLine("ProfilePicture:   " + manager.ProfilePicture);
         Console.WriteLine("ProfileColor:     " + manager.ProfileColor);
+        Console.WriteLine("Save at start:    " + (saved ? "read from the previous start" : "new") + savedProfile);
         return loaded ? 0 : 1;
     }
 }
