@@ -11,19 +11,6 @@ public class BiomeDataSet : MonoBehaviour
     public Material BareBonesTerrainMaterial, DynamicTerrainMaterial;
     public bool IsBareBones;
 
-    // A set loaded from a Resources prefab is not wired: its parts are the children so named.
-    private void Awake()
-    {
-        if (TerrainRenderer == null)
-        {
-            DynamicPlants = transform.Find("DynamicPlants");
-            StaticPlants = transform.Find("StaticPlants");
-            Effects = transform.Find("Effects");
-            TerrainRenderer = transform.Find("Terrain").GetComponent<MeshRenderer>();
-            BareBonesTerrainMaterial = Resources.Load<Material>("Biomes/BareBonesTerrain");
-        }
-    }
-
     // Turn off biome objects deemed unnecessary for performance reasons
     public void ToggleBareBones(bool isBareBones)
     {

@@ -43,13 +43,19 @@ namespace UnityEngine
             return art;
         }
 
-        /// <summary>Reads lines "Root/Child: Type, Type" into an inactive template tree outside every scene.</summary>
+        /// <summary>
+        /// Reads lines "Root/Child: Type, Type; Field=Root/Other; Field=@Asset/Path" into an inactive
+        /// template tree outside every scene. A field takes the object at that path in the tree (or
+        /// its component of the field's type), or with @ the asset Resources loads from that path.
+        /// </summary>
         private static GameObject LoadPrefab(string file)
         {
             var objects = new Dictionary<string, GameObject>();
+            var fields = new List<(Component target, string field, string value)>();
             foreach (string line in File.ReadAllLines(file).Where(l => l.Trim().Length > 0))
             {
-                string[] parts = line.Split(':');
+                string[] sections = line.Split(';');
+                string[] parts = sections[0].Split(':');
                 string path = parts[0].Trim();
                 int slash = path.LastIndexOf('/');
                 var go = new GameObject(path.Substring(slash + 1));
@@ -57,10 +63,25 @@ namespace UnityEngine
                 else go.transform.SetParentRaw(objects[path.Substring(0, slash)].transform);
                 objects[path] = go;
                 string types = parts.Length > 1 ? parts[1] : "";
+                var added = new List<Component>();
                 foreach (string name in types.Split(',').Select(n => n.Trim()).Where(n => n.Length > 0))
                 {
-                    go.AttachNew(FindType(name) ?? throw new InvalidOperationException("Unknown component " + name + " in " + file));
+                    added.Add(go.AttachNew(FindType(name) ?? throw new InvalidOperationException("Unknown component " + name + " in " + file)));
                 }
+                foreach (string[] pair in sections.Skip(1).Select(f => f.Split('=')))
+                {
+                    string field = pair[0].Trim();
+                    fields.Add((added.First(c => c.GetType().GetField(field) != null), field, pair[1].Trim()));
+                }
+            }
+            foreach (var (target, field, value) in fields)
+            {
+                var info = target.GetType().GetField(field);
+                Type type = info.FieldType;
+                object set = value.StartsWith("@") ? Load(value.Substring(1), type)
+                    : type == typeof(GameObject) ? objects[value]
+                    : (object)objects[value].GetComponent(type);
+                info.SetValue(target, set);
             }
             return objects.Values.First();
         }
