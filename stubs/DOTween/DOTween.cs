@@ -9,7 +9,7 @@ namespace DG.Tweening
 
     public enum Ease { Linear, InQuad, OutQuad, InOutQuad }
 
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+    public enum LogBehaviour { ErrorsOnly }
 
     public static class DOTween
     {

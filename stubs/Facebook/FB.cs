@@ -12,8 +12,6 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
 
-        public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
-
         /// <summary>Initializes on the next frame, then calls onInitComplete.</summary>
         public static void Init(InitDelegate onInitComplete = null)
         {
@@ -32,7 +30,6 @@ namespace Facebook.Unity
 
         private sealed class LoginResult : ILoginResult
         {
-            public bool Cancelled => true;
             public string Error => null;
             public AccessToken AccessToken => null;
         }
@@ -40,7 +37,6 @@ namespace Facebook.Unity
 
     public interface IResult
     {
-        bool Cancelled { get; }
         string Error { get; }
     }
 
@@ -51,8 +47,6 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        public static AccessToken CurrentAccessToken { get; private set; }
-
         public string TokenString { get; private set; }
     }
 }

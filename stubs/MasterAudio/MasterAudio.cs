@@ -102,12 +102,8 @@ namespace DarkTonic.MasterAudio
 
     public interface ICustomEventReceiver
     {
-        void CheckForIllegalCustomEvents();
         void ReceiveEvent(string customEventName, Vector3 originPoint);
         bool SubscribesToEvent(string customEventName);
-        void RegisterReceiver();
-        void UnregisterReceiver();
-        IList<AudioEventGroup> GetAllEvents();
     }
 
     public class AudioEventGroup

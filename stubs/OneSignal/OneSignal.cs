@@ -3,7 +3,7 @@ using System;
 
 public class OneSignal
 {
-    public enum OSInFocusDisplayOption { None, InAppAlert, Notification }
+    public enum OSInFocusDisplayOption { Notification }
 
     public static OSInFocusDisplayOption inFocusDisplayType;
 

@@ -41,10 +41,10 @@ namespace PlayFab.ClientModels
 
     public class UserTitleInfo { public string DisplayName; }
     public class UserPrivateAccountInfo { public string Email; }
-    public class UserAndroidDeviceInfo { public string AndroidDeviceId; }
-    public class UserIosDeviceInfo { public string IosDeviceId; }
-    public class UserSteamInfo { public string SteamId; }
-    public class UserFacebookInfo { public string FacebookId; }
+    public class UserAndroidDeviceInfo { }
+    public class UserIosDeviceInfo { }
+    public class UserSteamInfo { }
+    public class UserFacebookInfo { }
 
     public class UserDataRecord { public string Value; }
     public class StatisticValue { public string StatisticName; public int Value; }
@@ -61,7 +61,7 @@ namespace PlayFab.ClientModels
 
     /// <summary>A registration logs the client in, but carries no payload: log in after it to read the account.</summary>
     public class RegisterPlayFabUserRequest { public string Email; public string Password; public string DisplayName; }
-    public class RegisterPlayFabUserResult { public string PlayFabId; }
+    public class RegisterPlayFabUserResult { }
     /// <summary>DisplayName (optional) is checked and set with the credentials, all or nothing.</summary>
     public class AddUsernamePasswordRequest { public string Email; public string Password; public string DisplayName; }
     public class SendAccountRecoveryEmailRequest { public string Email; }
@@ -94,7 +94,7 @@ namespace PlayFab.ClientModels
     public class RemoveFriendRequest { public string FriendPlayFabId; }
     public class GetFriendsListRequest { }
     public class GetFriendsListResult { public List<FriendInfo> Friends; }
-    public class FriendInfo { public string FriendPlayFabId; public PlayerProfileModel Profile; }
+    public class FriendInfo { public PlayerProfileModel Profile; }
 
     public class GetAccountInfoRequest { public string TitleDisplayName; }
     public class GetAccountInfoResult { public UserAccountInfo AccountInfo; }

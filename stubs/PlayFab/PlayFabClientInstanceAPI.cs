@@ -120,7 +120,7 @@ namespace PlayFab
                 account.Password = request.Password;
                 account.DisplayName = request.DisplayName;
                 _account = account;
-                return new RegisterPlayFabUserResult { PlayFabId = account.PlayFabId };
+                return new RegisterPlayFabUserResult();
             }, false);
         }
 
@@ -306,7 +306,7 @@ namespace PlayFab
             Call(onSuccess, onError, a => new GetFriendsListResult
             {
                 Friends = a.Friends.Select(Find).Where(f => f != null)
-                    .Select(f => new FriendInfo { FriendPlayFabId = f.PlayFabId, Profile = Profile(f) }).ToList()
+                    .Select(f => new FriendInfo { Profile = Profile(f) }).ToList()
             });
         }
 

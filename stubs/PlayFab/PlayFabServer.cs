@@ -197,10 +197,10 @@ namespace PlayFab
                 PlayFabId = a.PlayFabId,
                 TitleInfo = new UserTitleInfo { DisplayName = a.DisplayName },
                 PrivateInfo = new UserPrivateAccountInfo { Email = a.Email },
-                AndroidDeviceInfo = Link("Android") == null ? null : new UserAndroidDeviceInfo { AndroidDeviceId = Link("Android") },
-                IosDeviceInfo = Link("iOS") == null ? null : new UserIosDeviceInfo { IosDeviceId = Link("iOS") },
-                SteamInfo = Link("Steam") == null ? null : new UserSteamInfo { SteamId = Link("Steam") },
-                FacebookInfo = Link("Facebook") == null ? null : new UserFacebookInfo { FacebookId = Link("Facebook") }
+                AndroidDeviceInfo = Link("Android") == null ? null : new UserAndroidDeviceInfo(),
+                IosDeviceInfo = Link("iOS") == null ? null : new UserIosDeviceInfo(),
+                SteamInfo = Link("Steam") == null ? null : new UserSteamInfo(),
+                FacebookInfo = Link("Facebook") == null ? null : new UserFacebookInfo()
             };
         }
 

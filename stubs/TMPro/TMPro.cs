@@ -13,7 +13,7 @@ namespace TMPro
         Bold = 1
     }
 
-    public abstract class TMP_Text : MaskableGraphic
+    public abstract class TMP_Text : Graphic
     {
         public virtual string text { get; set; } = "";
         public FontStyles fontStyle { get; set; }
@@ -49,14 +49,11 @@ namespace TMPro
         }
 
         public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
 
         private string _text = "";
 
         public ContentType contentType { get; set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        /// <summary>Fired by the host (or a test) when the player finishes typing.</summary>
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
         public string text
         {

@@ -3,6 +3,5 @@ namespace UIWidgets
 {
     public interface IItemHeight
     {
-        float Height { get; set; }
     }
 }

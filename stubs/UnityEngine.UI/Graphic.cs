@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.UI graphics: Graphic, MaskableGraphic, VertexHelper, Image, RawImage, Text.
+// Stands in for UnityEngine.UI graphics: Graphic, VertexHelper, Image, RawImage, Text.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -22,19 +22,17 @@ namespace UnityEngine.UI
         protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture { get; set; }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public virtual string text { get; set; } = "";
     }

@@ -47,37 +47,15 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        /// <summary>A click reaches onClick only while the button is active and interactable.</summary>
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && interactable) onClick.Invoke();
-        }
     }
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool> { }
-
-        private bool _isOn;
-
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return _isOn; }
-            set
-            {
-                if (_isOn == value) return;
-                _isOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
     }
 
     public class Slider : Selectable
@@ -145,7 +123,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable, IPointerClickHandler
+    public class InputField : Selectable
     {
         /// <summary>Clicking the field selects it for typing.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)

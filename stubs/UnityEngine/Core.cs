@@ -42,9 +42,6 @@ namespace UnityEngine
 
         /// <summary>Integer range: max exclusive.</summary>
         public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }
-
-        /// <summary>Float range: max inclusive.</summary>
-        public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
     }
 
     public static class Application

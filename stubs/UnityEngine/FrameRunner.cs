@@ -87,9 +87,6 @@ namespace UnityEngine
             return done();
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to the active scripts, as a phone backgrounding the app.</summary>
-        public static void Pause(bool paused) { Send("OnApplicationPause", false, paused); }
-
         /// <summary>Destroys every object; clears scenes, time, coroutines, PlayerPrefs in memory, screen, input and hooked stand-ins.</summary>
         public static void Reset()
         {

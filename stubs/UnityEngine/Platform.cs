@@ -70,9 +70,8 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.Rendering
 {
+    /// <summary>No value is used; it keeps the namespace that BiomeSelector names.</summary>
     public enum ShadowCastingMode
     {
-        Off,
-        On
     }
 }

@@ -119,6 +119,47 @@ public class PlaySpaceTests
     }
 
     [Fact]
+    public void AnIntelligentCarnivoreLiftsDiscardsAndAttacksADefendedSpecies()
+    {
+        GameScene.Start();
+        Assert.True(LocalTurnIn(Phase.TRAIT_PLAY));
+        PSSpecies hunter = Badge;
+        ISpecies prey = Api.Players[1].Species[0];
+        prey.Traits.Add(new Card(CardType.HardShell, 1));
+        foreach (string trait in new[] { CardType.Carnivore, CardType.Intelligence })
+        {
+            Local.Hand.Add(new Card(trait, 1));
+            Hand.OnCardClick(Local.Hand.Count - 1);
+            hunter.OnClick();
+        }
+        // Size 5 beats the AI's first-round size (4 at most), but not with Hard Shell.
+        for (int i = 0; i < 4; i++)
+        {
+            Local.Hand.Add(new Card(CardType.Foraging, 1));
+            Assert.True(Api.IncreaseBodySize(Local, Local.Hand.Last(), hunter.Species));
+        }
+        UI.OnConfirmPlayerAction();
+        Until(() => Api.ActivePhase == Phase.FEEDING && Api.CanTakeTurn(Local), 3000);
+        Func<float> lift = () => hunter.SpeciesAnimator.CarnivoreAnimator.transform.localPosition.y;
+        hunter.OnClick();
+        FrameRunner.RunSeconds(1f);
+        Assert.Equal(("Discard for intelligence or end your turn.", 0.5f), (UI.StatusBarText.text, lift()));
+        PS.WorldSpaceUI.OnCancelClick();
+        FrameRunner.RunSeconds(1f);
+        Assert.Equal(0f, lift());
+
+        (int population, Card discard) = (prey.Population, Local.Hand[0]);
+        hunter.OnClick();
+        Hand.OnCardClick(0);
+        PS.BadgeContainers[1].GetComponentsInChildren<PSSpecies>().First(b => b.Species == prey).OnClick();
+        // The round may end at once, so the prey may have shrunk further to what it ate.
+        Assert.True(prey.Population < population && !Local.Hand.Contains(discard));
+        Assert.Equal((1, false), (Local.MeatFood, PS.WorldSpaceUI.CancelButton.gameObject.activeSelf));
+        FrameRunner.RunSeconds(1f);
+        Assert.Equal(0.5f, lift());
+    }
+
+    [Fact]
     public void TheTutorialTypesItsIntroductionGuidesFailsAgainAndCompletes()
     {
         GameScene.Start(m => m.SelectedSequenceType = EvoSequence.SequenceType.Tutorial);

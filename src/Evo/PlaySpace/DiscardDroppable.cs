@@ -6,13 +6,15 @@ namespace Evo.PlaySpace
     /// <summary>
     /// The discard area. In the food-card phase it takes the one card the player will put down (a
     /// new card replaces the last); for omnivore intelligence it takes a card for each intelligent
-    /// non-carnivore that can still eat. Confirming plays what it holds.
+    /// non-carnivore that can still eat; for a carnivore's intelligence attack it takes one card.
+    /// Confirming plays what it holds.
     /// </summary>
     public class DiscardDroppable : EvoBehavior
     {
         private readonly List<Card> _cards = new List<Card>();
         private int _maxCards = 1;
         private bool _isForIntelligence;
+        private bool _isForCarnivore;
 
         public bool IsWaitingForConfirmation
         {
@@ -23,7 +25,18 @@ namespace Evo.PlaySpace
         {
             _cards.Clear();
             _maxCards = 1;
-            _isForIntelligence = false;
+            _isForIntelligence = _isForCarnivore = false;
+        }
+
+        /// <summary>
+        /// One card for the intelligence attack of the carnivore picked.
+        /// </summary>
+        public void SetupForCarnivoreIntelligence()
+        {
+            _cards.Clear();
+            _maxCards = 1;
+            _isForIntelligence = _isForCarnivore = true;
+            UI.SetStatusBarTerm(PlaySpaceUI.STATUS_CARNIVORE_INTELLIGENCE_OR_END_TURN);
         }
 
         /// <summary>
@@ -34,6 +47,7 @@ namespace Evo.PlaySpace
         {
             _cards.Clear();
             _isForIntelligence = true;
+            _isForCarnivore = false;
             IPlayer localPlayer = EvoManager.Instance.EvoAPI.GetLocalPlayer();
             _maxCards = localPlayer.Species.FindAll(EvoManager.Instance.EvoAPI.CanUseIntelligenceFood).Count;
             gameObject.SetActive(true);
@@ -65,6 +79,15 @@ namespace Evo.PlaySpace
             {
                 gameObject.SetActive(false);
                 evoApi.PlayFoodCard(localPlayer, cards[0]);
+                return;
+            }
+            if (_isForCarnivore)
+            {
+                // Until the species to attack is picked, the card stays on the discard.
+                if (!EvoManager.Instance.PlaySpaceController.AttackWithIntelligence(cards[0]))
+                {
+                    _cards.AddRange(cards);
+                }
                 return;
             }
             EvoManager.Instance.PlaySpaceController.OnLocalPlayerTookFeedingAction(true);

@@ -42,6 +42,7 @@ namespace Evo.PlaySpace
         private bool _isFoodCardArrowLooping;
         private float _nextAITurnTime;
         private ISpecies _hunter;
+        private ISpecies _prey;
 
         public bool IsSequenceMode { get; private set; }
         public bool IsScriptedSequence { get; private set; }
@@ -250,8 +251,8 @@ namespace Evo.PlaySpace
         /// <summary>
         /// A click on a species badge in the local player's turn. In trait play it puts the card
         /// picked in the hand on the species. In feeding it feeds a plant eater from the watering
-        /// hole, picks one of the player's carnivores to hunt with, or, with a hunter picked,
-        /// attacks the species.
+        /// hole, picks one of the player's carnivores to hunt with (offering intelligence when it
+        /// opens targets), or, with a hunter picked, attacks the species.
         /// </summary>
         public void OnSpeciesClicked(PSSpecies badge)
         {
@@ -273,6 +274,14 @@ namespace Evo.PlaySpace
             else if (species.Owner == localPlayer && species.HasFaceUpTrait(CardType.Carnivore))
             {
                 _hunter = species;
+                _prey = null;
+                // Intelligence is offered when it opens targets the carnivore can't attack otherwise.
+                if (_evoApi.GetTargets(species, true).Count > _evoApi.GetTargets(species, false).Count)
+                {
+                    IsIntelligenceActive = true;
+                    UIController.EnableIntelligenceDiscard(true, badge);
+                    UIController.DiscardDroppable.SetupForCarnivoreIntelligence();
+                }
             }
             else if (_hunter != null && _evoApi.CanAttack(_hunter, species, false))
             {
@@ -281,11 +290,37 @@ namespace Evo.PlaySpace
                 OnLocalPlayerTookFeedingAction(false);
                 _evoApi.Attack(localPlayer, hunter, species);
             }
+            else if (_hunter != null && IsIntelligenceActive && _evoApi.CanAttack(_hunter, species, true))
+            {
+                _prey = species;
+                if (UIController.DiscardDroppable.IsWaitingForConfirmation)
+                {
+                    UIController.DiscardDroppable.OnConfirmation();
+                }
+            }
             else if (species.Owner == localPlayer && _evoApi.CanEatFromWateringHole(species))
             {
                 OnLocalPlayerTookFeedingAction(false);
                 _evoApi.Feed(localPlayer, species);
             }
+        }
+
+        /// <summary>
+        /// The carnivore picked attacks the species picked, the card discarded for intelligence; it
+        /// keeps its lift. False while no species is picked.
+        /// </summary>
+        public bool AttackWithIntelligence(Card discard)
+        {
+            if (_prey == null)
+            {
+                return false;
+            }
+            ISpecies hunter = _hunter, prey = _prey;
+            _hunter = _prey = null;
+            UIController.DisableIntelligenceDiscard(false, true);
+            OnLocalPlayerTookFeedingAction(false);
+            _evoApi.Attack(_evoApi.GetLocalPlayer(), hunter, prey, discard);
+            return true;
         }
 
         /// <summary>
