@@ -1,4 +1,4 @@
-// Stands in for the Facebook SDK (Facebook.Unity): initializes, but never signs anyone in (a log-in answers cancelled).
+// Stands in for the Facebook SDK (Facebook.Unity): initializes, but never signs anyone in (a log-in brings no access token).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,7 +22,7 @@ namespace Facebook.Unity
             });
         }
 
-        /// <summary>The player's answer comes on the next frame: cancelled, as no one signs in here.</summary>
+        /// <summary>The player's answer comes on the next frame, with no access token: no one signs in here.</summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             FrameRunner.Post(() => callback?.Invoke(new LoginResult()));

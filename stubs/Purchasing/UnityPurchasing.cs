@@ -103,12 +103,6 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product product)
-        {
-            purchasedProduct = product;
-        }
-
-        public Product purchasedProduct { get; }
     }
 
     public static class UnityPurchasing
@@ -172,7 +166,7 @@ namespace UnityEngine.Purchasing
                     }
                     else if (product.hasReceipt)
                     {
-                        _listener.ProcessPurchase(new PurchaseEventArgs(product));
+                        _listener.ProcessPurchase(new PurchaseEventArgs());
                     }
                     else
                     {

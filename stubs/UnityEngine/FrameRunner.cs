@@ -112,11 +112,11 @@ namespace UnityEngine
                 .SelectMany(g => g._components.OfType<Behaviour>()).Where(b => b.isActiveAndEnabled);
         }
 
-        internal static void Send(string message, bool startedOnly, params object[] args)
+        internal static void Send(string message, bool startedOnly)
         {
             foreach (Behaviour b in Live().Where(b => (b._startCalled || !startedOnly) && Behaviour.FindMessage(b.GetType(), message) != null).ToArray())
             {
-                if (b.isActiveAndEnabled) b.Send(message, args);
+                if (b.isActiveAndEnabled) b.Send(message);
             }
         }
 

@@ -14,11 +14,10 @@ namespace UnityEngine
         private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
         private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         private Material() : this((Shader)null) { }
 
-        public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
@@ -127,7 +126,7 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        public Vector3 center, size;
+        public Vector3 size;
     }
 
     public struct Ray
@@ -150,7 +149,7 @@ namespace UnityEngine
         }
 
         /// <summary>A unit box around the object, scaled as it is.</summary>
-        public Bounds bounds => new Bounds { center = transform.position, size = transform.lossyScale };
+        public Bounds bounds => new Bounds { size = transform.lossyScale };
     }
 
     public class MeshRenderer : Renderer { }
