@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 using static PlayFab.PlayFabErrorCode;
 
-/// <summary>Issue 3: the backend's jobs, from PlatformManager's members, against the server and billing stand-ins.</summary>
+/// <summary>The backend's jobs, from PlatformManager's members, against the server and billing stand-ins.</summary>
 public class BackendTests
 {
     private const string Password = "secret1";

@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 using States = CampaignMapInteractableObject.CampaignMapInteractableObjectStates;
 
 /// <summary>
-/// Issue 8: the campaign map scene, built as the scene holds it whenever PlatformManager loads it,
+/// The campaign map scene, built as the scene holds it whenever PlatformManager loads it,
 /// with PlatformManager and the stand-ins behind it.
 /// </summary>
 [Collection("FrameRunner")]

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 7: the end of a game: rank progression, the final tally, the discoveries tab, the creature
+/// The end of a game: rank progression, the final tally, the discoveries tab, the creature
 /// showcase and the menu after the tally.
 /// </summary>
 public class EndGameTests

@@ -18,7 +18,7 @@ using Zalrevia.FieldGuide;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Issue 4: the field-guide menu, built as the menu scene holds it, with PlatformManager and the
+/// The field-guide menu, built as the menu scene holds it, with PlatformManager and the
 /// server stand-in behind it.
 /// </summary>
 [Collection("FrameRunner")]

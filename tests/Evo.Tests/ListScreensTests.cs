@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Evo.Tests
 {
-    /// <summary>Issue 5: the chat, friend picker, news and ranking lists, avatars and glow.</summary>
+    /// <summary>The chat, friend picker, news and ranking lists, avatars and glow.</summary>
     [Collection("FrameRunner")]
     public class ListScreensTests
     {

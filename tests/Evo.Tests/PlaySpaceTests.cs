@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 6: the play space, from the loading scene to GAME_END, and its parts.</summary>
+/// <summary>The play space, from the loading scene to GAME_END, and its parts.</summary>
 public class PlaySpaceTests
 {
     private static EvoApi Api => GameScene.Api;

@@ -9,7 +9,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Issue 2: the boot of scene 0, the platform login, the first scene and the quit.</summary>
+/// <summary>The boot of scene 0, the platform login, the first scene and the quit.</summary>
 public class StartTests
 {
     internal static PlatformManager NewData()
