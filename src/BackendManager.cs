@@ -270,6 +270,19 @@ public class BackendManager : MonoBehaviour
         }
     }
 
+    /// <summary>Shows the error; when the server could not be reached, keeps the change for the next login.</summary>
+    private Action<PlayFabError> ErrorOrCache(Action<PlatformManager> change)
+    {
+        return error =>
+        {
+            OnError(error);
+            if (Unreachable(error))
+            {
+                Cache(change);
+            }
+        };
+    }
+
     /// <summary>Sends what was kept while the server could not be reached.</summary>
     private void SendOfflineChanges()
     {
@@ -854,36 +867,22 @@ public class BackendManager : MonoBehaviour
     public void AddFriend(string playFabID)
     {
         Begin();
-        _client.AddFriend(new AddFriendRequest { FriendPlayFabId = playFabID }, Done(RefreshFriends), error =>
+        _client.AddFriend(new AddFriendRequest { FriendPlayFabId = playFabID }, Done(RefreshFriends), ErrorOrCache(manager =>
         {
-            OnError(error);
-            if (Unreachable(error))
-            {
-                Cache(manager =>
-                {
-                    manager.OfflineAddFriendCache.Add(playFabID);
-                    manager.OfflineAddFriend = true;
-                });
-            }
-        });
+            manager.OfflineAddFriendCache.Add(playFabID);
+            manager.OfflineAddFriend = true;
+        }));
     }
 
     public void RemoveFriend(string playFabID)
     {
         Begin();
         Friends.RemoveAll(f => f.PlayFabID == playFabID);
-        _client.RemoveFriend(new RemoveFriendRequest { FriendPlayFabId = playFabID }, Done(RefreshFriends), error =>
+        _client.RemoveFriend(new RemoveFriendRequest { FriendPlayFabId = playFabID }, Done(RefreshFriends), ErrorOrCache(manager =>
         {
-            OnError(error);
-            if (Unreachable(error))
-            {
-                Cache(manager =>
-                {
-                    manager.OfflineRemoveFriendCache.Add(playFabID);
-                    manager.OfflineRemoveFriend = true;
-                });
-            }
-        });
+            manager.OfflineRemoveFriendCache.Add(playFabID);
+            manager.OfflineRemoveFriend = true;
+        }));
     }
 
     /// <summary>Looks a player up by display name: FoundPlayer, or an AccountNotFound error.</summary>
@@ -975,14 +974,7 @@ public class BackendManager : MonoBehaviour
         {
             Cache(manager => manager.OfflineMessage = false);
             RefreshMessages();
-        }), error =>
-        {
-            OnError(error);
-            if (Unreachable(error))
-            {
-                Cache(manager => manager.OfflineMessage = true);
-            }
-        });
+        }), ErrorOrCache(manager => manager.OfflineMessage = true));
     }
 
     /// <summary>A muted player's messages no longer arrive.</summary>
