@@ -323,7 +323,11 @@ public class BackendManager : MonoBehaviour
                 manager.OfflineRemoveFriend = false;
                 Resend(manager.OfflineRemoveFriendCache, RemoveFriend);
             }
-            Resend(manager.OfflineGamesCache, OnRegisterSPGame);
+            if (manager.OfflineRanking)
+            {
+                manager.OfflineRanking = false;
+                Resend(manager.OfflineGamesCache, OnRegisterSPGame);
+            }
         });
     }
 
@@ -789,7 +793,11 @@ public class BackendManager : MonoBehaviour
             { "WinStreak", resultState.Won ? StatWinStreak + 1 : 0 },
             { "Ranking", resultState.Ranking },
             { "Points", resultState.Points }
-        }, () => Cache(manager => manager.OfflineGamesCache.Add(resultState)));
+        }, () => Cache(manager =>
+        {
+            manager.OfflineGamesCache.Add(resultState);
+            manager.OfflineRanking = true;
+        }));
     }
 
     #endregion

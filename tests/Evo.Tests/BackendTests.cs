@@ -268,6 +268,22 @@ public class BackendTests
     }
 
     [Fact]
+    public void AGameFinishedWhileTheServerIsUnreachableIsKeptAndSentAtTheNextStart()
+    {
+        PlatformManager manager = Ann();
+        PlayFabServer.Refuse = true;
+        manager.OnRegisterSPGame(new GameResultState { Won = true, Ranking = 23, Points = 1 });
+        FrameRunner.Run(5);
+
+        PlayFabServer.Refuse = false;
+        manager = StartTests.Boot();
+        StartTests.FirstScene();
+        PlayFabAccount account = Account(manager.MyPlayFabID);
+        Assert.True(Until(() => account.Statistics.TryGetValue("GamesTotal", out int games) && games == 1));
+        Assert.Equal((1, 23, 1), (account.Statistics["WinsTotal"], account.Statistics["Ranking"], account.Statistics["Points"]));
+    }
+
+    [Fact]
     public void FriendsAreFoundAddedWithTheirProfileAndOnlineStateAndRemoved()
     {
         PlatformManager manager = Ann(out BackendManager bob);
