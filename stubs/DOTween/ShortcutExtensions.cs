@@ -38,11 +38,7 @@ namespace DG.Tweening
             });
 
         public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration) =>
-            new Tweener(t, duration, () =>
-            {
-                Vector2 start = t.anchoredPosition;
-                return k => t.anchoredPosition = start + (endValue - start) * k;
-            });
+            ToVector3(t, () => t.anchoredPosition, v => t.anchoredPosition = v, endValue, duration);
 
         public static Tweener DOAnchorPosX(this RectTransform t, float endValue, float duration) =>
             ToFloat(t, () => t.anchoredPosition.x, x => t.anchoredPosition = new Vector2(x, t.anchoredPosition.y), endValue, duration);

@@ -76,7 +76,6 @@ namespace PlayFab
                 {
                     account = NewAccount();
                     account.Links[kind] = id;
-                    return LogIn(account);
                 }
                 return LogIn(Required(account));
             }, false);

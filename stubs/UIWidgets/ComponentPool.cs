@@ -6,16 +6,12 @@ namespace UIWidgets
 {
     public class ComponentPool<T> : MonoBehaviour where T : ComponentPool<T>
     {
-        private List<T> _free;
+        private readonly List<T> _free = new List<T>();
         private T _template;
 
         /// <summary>Called on the template: a freed copy or a new clone, active under parent.</summary>
         public T Instance(Transform parent)
         {
-            if (_free == null)
-            {
-                _free = new List<T>();
-            }
             T item;
             if (_free.Count > 0)
             {

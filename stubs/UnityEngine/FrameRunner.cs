@@ -106,10 +106,19 @@ namespace UnityEngine
             ResetHooks?.Invoke();
         }
 
-        private static IEnumerable<Behaviour> Live()
+        /// <summary>isActiveAndEnabled behaviours, walking each object's hierarchy once.</summary>
+        private static List<Behaviour> Live()
         {
-            return GameObject._all.ToArray().Where(g => g.activeInHierarchy)
-                .SelectMany(g => g._components.OfType<Behaviour>()).Where(b => b.isActiveAndEnabled);
+            var live = new List<Behaviour>();
+            foreach (GameObject g in GameObject._all)
+            {
+                if (!g.activeInHierarchy) continue;
+                foreach (Component c in g._components)
+                {
+                    if (c is Behaviour b && b.enabled && b._awoken && !b._destroyed) live.Add(b);
+                }
+            }
+            return live;
         }
 
         internal static void Send(string message, bool startedOnly)

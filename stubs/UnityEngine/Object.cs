@@ -89,9 +89,7 @@ namespace UnityEngine
                 var copy = (Object)(IsEngineType(type) ? RuntimeHelpers.GetUninitializedObject(type) : Activator.CreateInstance(type, true));
                 copy._id = ++_nextId;
                 copy.name = original.name + "(Clone)";
-                (original as ISerializationCallbackReceiver)?.OnBeforeSerialize();
                 CopyFields(original, copy, type, map);
-                (copy as ISerializationCallbackReceiver)?.OnAfterDeserialize();
                 return copy;
             }
             GameObject root = CloneTree(srcGo, map);

@@ -9,6 +9,7 @@ namespace UnityEngine
     public static class Resources
     {
         private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
 
         private static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -86,15 +87,18 @@ namespace UnityEngine
             return objects.Values.First();
         }
 
-        /// <summary>A full name wins over a simple name.</summary>
+        /// <summary>A full name wins over a simple name. Found types are kept: scanning every assembly is slow.</summary>
         private static Type FindType(string name)
         {
+            if (_types.TryGetValue(name, out Type known)) return known;
             Type[] components = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a =>
             {
                 try { return a.GetTypes(); }
                 catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
             }).Where(t => typeof(Component).IsAssignableFrom(t)).ToArray();
-            return components.FirstOrDefault(t => t.FullName == name) ?? components.FirstOrDefault(t => t.Name == name);
+            Type found = components.FirstOrDefault(t => t.FullName == name) ?? components.FirstOrDefault(t => t.Name == name);
+            if (found != null) _types[name] = found;
+            return found;
         }
 
         internal static void Reset() { _cache.Clear(); }
