@@ -1,16 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DarkTonic.MasterAudio;
 using PlayFab;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 using States = CampaignMapInteractableObject.CampaignMapInteractableObjectStates;
+using static SceneParts;
 
 /// <summary>
 /// The campaign map scene, built as the scene holds it whenever PlatformManager loads it,
@@ -43,18 +41,9 @@ public class CampaignTests : IDisposable
     /// <summary>The game started again on the same device and data (a new process, the server keeps its accounts).</summary>
     private void Restart(int expectedScene)
     {
-        foreach (GameObject root in Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct().ToList())
-        {
-            Object.Destroy(root);
-        }
-        FrameRunner.Step();
         typeof(TrailerViewer).GetProperty("HasViewed").SetValue(null, false);
-        AsyncOperation scene0 = SceneManager.LoadSceneAsync(PlatformManager.INITIALIZATION_SCENE);
-        FrameRunner.RunUntil(() => scene0.isDone);
-        new GameObject("PlatformManager").AddComponent<PlatformManager>();
-        Assert.True(FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex != PlatformManager.INITIALIZATION_SCENE, 600));
-        FrameRunner.RunSeconds(1f);
-        Assert.Equal(expectedScene, SceneManager.GetActiveScene().buildIndex);
+        StartTests.Boot();
+        Assert.Equal(expectedScene, StartTests.FirstScene());
     }
 
     private void BuildCampaignScene(Scene scene, LoadSceneMode mode)
@@ -83,45 +72,6 @@ public class CampaignTests : IDisposable
         hole.NormalEdgeColor = Grey;
         hole.HighlightedEdgeColor = Yellow;
         return hole;
-    }
-
-    /// <summary>A component on a new inactive object, its public fields wired as a scene wires them.</summary>
-    private static T Make<T>(string name, Component parent = null) where T : Component
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(false);
-        if (parent)
-        {
-            go.transform.SetParent(parent.transform, false);
-        }
-        T c = go.AddComponent<T>();
-        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            Type t = f.FieldType;
-            if (f.GetCustomAttribute<HideInInspector>() != null || t.Assembly == typeof(T).Assembly || !typeof(Object).IsAssignableFrom(t))
-            {
-                continue;
-            }
-            GameObject child = new GameObject(f.Name, typeof(RectTransform));
-            child.transform.SetParent(go.transform, false);
-            if (t == typeof(GameObject))
-            {
-                f.SetValue(c, child);
-            }
-            else if (typeof(Component).IsAssignableFrom(t))
-            {
-                if (typeof(Selectable).IsAssignableFrom(t))
-                {
-                    child.AddComponent<Image>();
-                }
-                f.SetValue(c, child.AddComponent(t));
-            }
-            else if (typeof(Object).IsAssignableFrom(t))
-            {
-                f.SetValue(c, Activator.CreateInstance(t, true));
-            }
-        }
-        return c;
     }
 
     /// <summary>A new player past the trailer, facing the first-run choice.</summary>

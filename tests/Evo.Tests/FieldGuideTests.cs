@@ -16,6 +16,7 @@ using UnityEngine.UI;
 using Xunit;
 using Zalrevia.FieldGuide;
 using Object = UnityEngine.Object;
+using static SceneParts;
 
 /// <summary>
 /// The field-guide menu, built as the menu scene holds it, with PlatformManager and the
@@ -47,55 +48,6 @@ public class FieldGuideTests
         FrameRunner.Run(5);
     }
 
-    /// <summary>A component on a new inactive object, its public fields wired as a scene wires them.</summary>
-    private static T Make<T>(string name, Component parent = null) where T : Component
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform), typeof(CanvasGroup));
-        go.SetActive(false);
-        if (parent)
-        {
-            go.transform.SetParent(parent.transform, false);
-        }
-        return Wire(go.AddComponent<T>());
-    }
-
-    private static T Wire<T>(T c) where T : Component
-    {
-        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            Type t = f.FieldType;
-            if (f.GetCustomAttribute<HideInInspector>() != null || (f.GetValue(c) is Object o && o) || (t.Assembly == typeof(ColorAvatar).Assembly && t != typeof(ColorAvatar)))
-            {
-                continue;
-            }
-            if (t == typeof(GameObject))
-            {
-                f.SetValue(c, Child(c, f.Name).gameObject);
-            }
-            else if (typeof(Component).IsAssignableFrom(t))
-            {
-                Transform child = Child(c, f.Name);
-                if (typeof(Selectable).IsAssignableFrom(t))
-                {
-                    child.gameObject.AddComponent<Image>();
-                }
-                f.SetValue(c, Wire(child.gameObject.AddComponent(t == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : t)));
-            }
-            else if (typeof(Object).IsAssignableFrom(t))
-            {
-                f.SetValue(c, Activator.CreateInstance(t, true));
-            }
-        }
-        return c;
-    }
-
-    private static Transform Child(Component parent, string name)
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go.transform;
-    }
-
     private static T Page<T>(FieldGuideManager m, string name, bool shown = false) where T : FieldGuidePages
     {
         T page = Make<T>(name, m);
@@ -108,13 +60,6 @@ public class FieldGuideTests
     private static List<Sprite> Sprites(string name, int count)
     {
         return Enumerable.Range(0, count).Select(i => new Sprite { name = name + i }).ToList();
-    }
-
-    private static T Asset<T>() where T : ScriptableObject
-    {
-        T asset = (T)Activator.CreateInstance(typeof(T), true);
-        typeof(T).GetMethod("OnEnable", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(asset, null);
-        return asset;
     }
 
     private static FieldGuidePlayerDroppable Slot(Component page, int index)

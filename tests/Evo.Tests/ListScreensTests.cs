@@ -14,6 +14,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 namespace Evo.Tests
 {
@@ -40,14 +41,6 @@ namespace Evo.Tests
         private static Sprite Art(string path)
         {
             return Resources.Load<Sprite>(path);
-        }
-
-        /// <summary>An asset as Unity loads it: made, then OnEnable.</summary>
-        private static T Asset<T>() where T : ScriptableObject, new()
-        {
-            T asset = new T();
-            typeof(T).GetMethod("OnEnable", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(asset, null);
-            return asset;
         }
 
         private static PlayerAvatarManager PlayerAvatars()

@@ -28,8 +28,8 @@ public class StartTests
             Object.Destroy(kept);
         }
         FrameRunner.Step();
-        SceneManager.LoadSceneAsync(PlatformManager.INITIALIZATION_SCENE);
-        FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.INITIALIZATION_SCENE);
+        AsyncOperation scene0 = SceneManager.LoadSceneAsync(PlatformManager.INITIALIZATION_SCENE);
+        FrameRunner.RunUntil(() => scene0.isDone);
         return new GameObject("PlatformManager").AddComponent<PlatformManager>();
     }
 
