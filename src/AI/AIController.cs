@@ -54,7 +54,7 @@ namespace AI
                 return player.Hand[_random.Next(player.Hand.Count)];
             }
             bool hunts = player.Species.Any(species => species.HasTrait(CardType.Carnivore));
-            return hunts ? player.Hand.OrderBy(card => card.FoodValue).First() : player.Hand.OrderByDescending(card => card.FoodValue).First();
+            return hunts ? LeastFood(player.Hand) : player.Hand.OrderByDescending(card => card.FoodValue).First();
         }
 
         private bool WantsTrait(AIPlayer player, string trait)
@@ -96,7 +96,7 @@ namespace AI
                 // species for it.
                 if (card.CardType == CardType.Carnivore && player.Hand.Count > 1 && !player.Species.Any(s => s.Traits.Count == 0 || s.HasTrait(CardType.Carnivore)))
                 {
-                    evoApi.AddSpecies(player, player.Hand.Where(c => c != card).OrderBy(c => c.FoodValue).First());
+                    evoApi.AddSpecies(player, LeastFood(player.Hand.Where(c => c != card)));
                 }
                 foreach (ISpecies species in player.Species)
                 {
@@ -110,7 +110,7 @@ namespace AI
                     }
                 }
             }
-            Card discard = player.Hand.OrderBy(card => card.FoodValue).First();
+            Card discard = LeastFood(player.Hand);
             if (player.Species.Count < 2)
             {
                 return evoApi.AddSpecies(player, discard);
@@ -159,7 +159,7 @@ namespace AI
             ISpecies thinker = player.Species.FirstOrDefault(evoApi.CanUseIntelligenceFood);
             if (thinker != null)
             {
-                return evoApi.IntelligenceFeed(player, thinker, player.Hand.OrderBy(card => card.FoodValue).First());
+                return evoApi.IntelligenceFeed(player, thinker, LeastFood(player.Hand));
             }
             foreach (ISpecies carnivore in player.Species)
             {
@@ -176,9 +176,17 @@ namespace AI
                 ISpecies target = IsCareful(player)
                     ? targets.OrderBy(t => t.Owner == player ? 1 : 0).ThenByDescending(t => t.BodySize).First()
                     : targets[_random.Next(targets.Count)];
-                return evoApi.Attack(player, carnivore, target, useIntelligence ? player.Hand.OrderBy(card => card.FoodValue).First() : null);
+                return evoApi.Attack(player, carnivore, target, useIntelligence ? LeastFood(player.Hand) : null);
             }
             return false;
+        }
+
+        /// <summary>
+        /// The card with the least food, the cheapest to give up.
+        /// </summary>
+        private static Card LeastFood(IEnumerable<Card> cards)
+        {
+            return cards.OrderBy(card => card.FoodValue).First();
         }
     }
 }

@@ -35,7 +35,6 @@ namespace Core.API
         private int _firstPlayer;
         private int _turn;
         private bool _isLastRound;
-        private bool _started;
 
         /// <summary>
         /// Raised after ActivePhase changes (a new round raises it with FOOD_CARD).
@@ -79,7 +78,6 @@ namespace Core.API
         {
             _deck.AddRange(NewCards());
             Shuffle(_deck);
-            _started = true;
             StartRound();
         }
 
@@ -155,7 +153,6 @@ namespace Core.API
                     player.Species.Add(species);
                 }
             }
-            _started = true;
         }
 
         public IPlayer GetLocalPlayer()
@@ -178,7 +175,7 @@ namespace Core.API
         /// </summary>
         public bool IsSaveStateNull()
         {
-            return !_started;
+            return CurrentRound == 0;
         }
 
         public bool IsRoundLast()
@@ -466,7 +463,7 @@ namespace Core.API
 
         public bool CanFeed(IPlayer player)
         {
-            return player.Species.Any(species => CanFeedWithoutIntelligence(species) || CanUseIntelligenceFood(species) || GetTargets(species, true).Count > 0);
+            return player.Species.Any(species => CanEatFromWateringHole(species) || CanUseIntelligenceFood(species) || GetTargets(species, true).Count > 0);
         }
 
         private bool CanPlayCard(IPlayer player, Card card, ISpecies species)

@@ -30,7 +30,6 @@ namespace Evo.PlaySpace
             SpeciesAnimator = GetComponentInChildren<SpeciesAnimator>(true);
             SpeciesView = GetComponentInChildren<SpeciesView>(true);
             BodySizeGem = GetComponentInChildren<BodySizeSelectable>(true).transform;
-            SpeciesView.Refresh(species);
         }
 
         public void OnClick()
