@@ -42,6 +42,9 @@ namespace UnityEngine
 
         /// <summary>Integer range: max exclusive.</summary>
         public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }
+
+        /// <summary>A reset run draws the same numbers every time, so a run can be repeated.</summary>
+        internal static void Reset() { _random = new System.Random(0); }
     }
 
     public static class Application

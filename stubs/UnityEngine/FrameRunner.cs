@@ -100,6 +100,7 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Application.Reset();
             Input.Reset();
+            Random.Reset();
             Screen.SetResolution(1920, 1080, true);
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
             QualitySettings.SetQualityLevel(2);
