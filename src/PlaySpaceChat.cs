@@ -62,6 +62,10 @@ public class PlaySpaceChat : MonoBehaviour
             return;
         }
 
+        PlatformManager platform = PlatformManager.Instance;
+        List<string> ids = platform.MatchIDs;
+        List<int> avatars = platform.MatchAvatars;
+        List<int> colors = platform.MatchColors;
         lines.BeginUpdate();
         if (messages.Count < lines.Count)
         {
@@ -69,25 +73,28 @@ public class PlaySpaceChat : MonoBehaviour
         }
         for (int i = lines.Count; i < messages.Count; i++)
         {
-            lines.Add(CreateLine(senders[i], messages[i]));
+            lines.Add(CreateLine(senders[i], messages[i], ids, avatars, colors));
         }
         lines.EndUpdate();
         ChatView.ScrollRect.verticalNormalizedPosition = 0;
     }
 
-    private EvoChatLine CreateLine(string senderID, string message)
+    /// <summary>
+    /// A chat line, outgoing when this player sent it, with the sender's avatar and colour found
+    /// by the sender's place among the players' ids.
+    /// </summary>
+    public static EvoChatLine CreateLine(string senderID, string message, List<string> ids, List<int> avatars, List<int> colors)
     {
-        PlatformManager platform = PlatformManager.Instance;
         EvoChatLine line = new EvoChatLine();
-        line.Incoming = senderID != platform.MyPlayFabID;
+        line.Incoming = senderID != PlatformManager.Instance.MyPlayFabID;
         line.Message = message;
         line.Time = DateTime.Now;
         line.PlayerID = senderID;
-        int index = platform.MatchIDs.IndexOf(senderID);
+        int index = ids.IndexOf(senderID);
         if (index >= 0)
         {
-            line.PlayerAvatar = platform.MatchAvatars[index];
-            line.PlayerColor = platform.MatchColors[index];
+            line.PlayerAvatar = avatars[index];
+            line.PlayerColor = colors[index];
         }
         return line;
     }
