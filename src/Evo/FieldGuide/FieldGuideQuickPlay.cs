@@ -55,6 +55,16 @@ namespace Evo.FieldGuide
             ShowAI();
         }
 
+        /// <summary>
+        /// The start button: a new single-player game against the slots' AIs, the camera moving
+        /// to the table while the play space loads.
+        /// </summary>
+        public void OnStartClick()
+        {
+            PlatformManager.Instance.SelectedSequenceType = EvoSequence.SequenceType.None;
+            Parent.Manager.LoadGameScene(new Vector3(-500.0f, -240.0f, -750.0f));
+        }
+
         public string GetNameKey(AIDifficulty difficulty, AIPersonality personality)
         {
             return AI_NAME + personality;

@@ -140,6 +140,14 @@ public class BodySizeSelectable : SpeciesSelectable
         return false;
     }
 
+    /// <summary>
+    /// A click on the gem plays the card picked in the hand on the species' body size.
+    /// </summary>
+    public void OnClick()
+    {
+        EvoManager.Instance.PlaySpaceController.OnBodySizeClicked(Species);
+    }
+
     public void DisableToolTip()
     {
         EvoManager.Instance.PlaySpaceController.UIController.SetToolTipEnabled(false);

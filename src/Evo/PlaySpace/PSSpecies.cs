@@ -37,6 +37,14 @@ namespace Evo.PlaySpace
             EvoManager.Instance.PlaySpaceController.OnSpeciesClicked(this);
         }
 
+        /// <summary>
+        /// A click on the species' population plays the card picked in the hand on it.
+        /// </summary>
+        public void OnPopulationClick()
+        {
+            EvoManager.Instance.PlaySpaceController.OnPopulationClicked(this);
+        }
+
         public void Reset()
         {
             Species = null;

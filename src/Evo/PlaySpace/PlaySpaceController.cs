@@ -264,12 +264,7 @@ namespace Evo.PlaySpace
             }
             if (_evoApi.ActivePhase == Phase.TRAIT_PLAY)
             {
-                CardContainer hand = GetLocalPlayerCardContainer();
-                if (hand.SelectedCard != null && _evoApi.PlayTrait(localPlayer, hand.SelectedCard, species))
-                {
-                    hand.SelectedCard = null;
-                    RefreshTable();
-                }
+                PlaySelectedCard(_evoApi.PlayTrait, species);
             }
             else if (species.Owner == localPlayer && species.HasFaceUpTrait(CardType.Carnivore))
             {
@@ -302,6 +297,38 @@ namespace Evo.PlaySpace
             {
                 OnLocalPlayerTookFeedingAction(false);
                 _evoApi.Feed(localPlayer, species);
+            }
+        }
+
+        /// <summary>
+        /// A click on a species' body-size gem in trait play: the card picked in the hand is
+        /// discarded to raise the species' body size.
+        /// </summary>
+        public void OnBodySizeClicked(PSSpecies badge)
+        {
+            PlaySelectedCard(_evoApi.IncreaseBodySize, badge.Species);
+        }
+
+        /// <summary>
+        /// A click on a species' population in trait play: the card picked in the hand is
+        /// discarded to raise the species' population.
+        /// </summary>
+        public void OnPopulationClicked(PSSpecies badge)
+        {
+            PlaySelectedCard(_evoApi.IncreasePopulation, badge.Species);
+        }
+
+        /// <summary>
+        /// Plays the card picked in the hand on the species; a play the rules take puts the card
+        /// down and shows the table, one they refuse keeps the card picked.
+        /// </summary>
+        private void PlaySelectedCard(System.Func<IPlayer, Card, ISpecies, bool> play, ISpecies species)
+        {
+            CardContainer hand = GetLocalPlayerCardContainer();
+            if (hand.SelectedCard != null && play(_evoApi.GetLocalPlayer(), hand.SelectedCard, species))
+            {
+                hand.SelectedCard = null;
+                RefreshTable();
             }
         }
 

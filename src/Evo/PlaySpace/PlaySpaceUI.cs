@@ -748,11 +748,13 @@ namespace Evo.PlaySpace
 				if (PlatformManager.Instance.LostConnection)
 				{
 					_disconnectActive = true;
+					DisconnectText.SetTerm(DISCONNECT_NORMAL);
 					DisconnectAlert.SetActive(true);
 				}
 				else if (PlatformManager.Instance.InactivityKick)
 				{
 					_disconnectActive = true;
+					DisconnectText.SetTerm(DISCONNECT_INACTIVE);
 					DisconnectAlert.SetActive(true);
 					StartCoroutine(KickInactivePlayer());
 				}
