@@ -1122,10 +1122,10 @@ public class BackendManager : MonoBehaviour
         }
     }
 
-    /// <summary>Clears the match, and the account's record of it.</summary>
-    private void EndMatch()
+    /// <summary>Clears the match, and the account's record of it unless keepRecord.</summary>
+    private void EndMatch(bool keepRecord = false)
     {
-        if (!string.IsNullOrEmpty(Data(ACTIVE_GAME)))
+        if (!keepRecord && !string.IsNullOrEmpty(Data(ACTIVE_GAME)))
         {
             Upload(new Dictionary<string, string> { { ACTIVE_GAME, string.Empty } });
         }
@@ -1157,6 +1157,9 @@ public class BackendManager : MonoBehaviour
         EndMatch();
         Rejoin(game, true);
     }
+
+    /// <summary>Lets go of a match that could not be reconnected; the account's record stays for RejoinGame.</summary>
+    public void ForgetMatch() => EndMatch(true);
 
     /// <summary>After a lost connection: reconnects and rejoins the match. False when there is no match to go back to.</summary>
     public bool ReconnectToMatch()

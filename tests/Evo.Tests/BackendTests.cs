@@ -420,7 +420,7 @@ public class BackendTests
     }
 
     [Fact]
-    public void ALostConnectionReturnsToTheGameOrToTheMenuWhenTheSlotIsGone()
+    public void ALostConnectionReturnsToTheGameOrAfterTheLastAttemptToTheMenu()
     {
         PlatformManager manager = Match(out BackendManager bob);
         Assert.True(Until(() => manager.HasMatchStarted, 1200));
@@ -433,11 +433,14 @@ public class BackendTests
         Assert.True(manager.IsInGame);
 
         PlayFabServer.Refuse = true;
+        Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE, 1800));
+        Assert.False(manager.IsInGame);
+        Assert.True(manager.HasActiveGame);
         FrameRunner.RunSeconds(310f);
         PlayFabServer.Refuse = false;
-        Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE, 1200));
-        Assert.False(manager.IsInGame);
-        Assert.True(manager.InactivityKick);
+        manager.RejoinGame();
+        Assert.True(Until(() => manager.InactivityKick, 1200));
+        Assert.False(manager.IsInGame || manager.HasActiveGame);
     }
 
     [Fact]
