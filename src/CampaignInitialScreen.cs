@@ -204,12 +204,15 @@ public class CampaignInitialScreen : MonoBehaviour
 
     private void DisplayReset()
     {
-	    ResetInstructions.SetTerm(RESET_INSTRUCTIONS);
+	    ResetInstructions.SetTerm(RESET_RESULTS);
+	    _resetTimer = 5.0f;
+	    _displayReset = true;
     }
 
     private void HideReset()
     {
-	    ResetInstructions.SetTerm(RESET_RESULTS);
+	    _displayReset = false;
+	    ResetInstructions.SetTerm(RESET_INSTRUCTIONS);
     }
 
     public void OnLoginPasswordVisible()

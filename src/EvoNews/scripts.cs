@@ -538,9 +538,8 @@ public class OnboardingScreen : MonoBehaviour
         }
         else if (_passwordReset && PlatformManager.Instance.LinkedActionComplete)
         {
-            // Success swaps the reset panel's text to the instructions term and clears the field.
-            // HideReset switches to the results term only while _displayReset is set.
-            _passwordReset = true;
+            // Success clears the field and shows the sent term; HideReset returns to the instructions.
+            _passwordReset = false;
             ResetEmailField.text = string.Empty;
             ResetButton.gameObject.SetActive(true);
             ResetBackButton.gameObject.SetActive(true);
@@ -806,12 +805,15 @@ public class OnboardingScreen : MonoBehaviour
 
     private void DisplayReset()
     {
-        ResetInstructions.SetTerm(RESET_INSTRUCTIONS);
+        ResetInstructions.SetTerm(RESET_RESULTS);
+        _resetTimer = 5f;
+        _displayReset = true;
     }
 
     private void HideReset()
     {
-        ResetInstructions.SetTerm(RESET_RESULTS);
+        _displayReset = false;
+        ResetInstructions.SetTerm(RESET_INSTRUCTIONS);
     }
 
     public void OnLoginPasswordVisible()

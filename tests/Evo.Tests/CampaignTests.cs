@@ -238,7 +238,26 @@ public class CampaignTests : IDisposable
         Assert.Equal(new[] { "ann@mail.org" }, PlayFabServer.RecoveryEmails);
         Assert.True(screen.ResetBackButton.gameObject.activeSelf);
         Assert.Equal("", screen.ResetEmailField.text);
+        Assert.Equal("Password_Sent", screen.ResetInstructions.Term);
+        // The reset timer counts down once the error shown before has gone.
+        FrameRunner.RunSeconds(10.1f);
         Assert.Equal("Password_Reset", screen.ResetInstructions.Term);
+    }
+
+    [Fact]
+    public void OnboardingResetPanelSaysTheEmailWasSentThenShowsTheInstructions()
+    {
+        OnboardingScreen screen = Onboarding();
+        AddAnn();
+        screen.OnResetSelect();
+        screen.EmailReset = "ann@mail.org";
+        screen.OnResetPassword();
+        Assert.True(Until(() => screen.ResetButton.gameObject.activeSelf));
+        Assert.Equal("Password_Sent", screen.ResetInstructions.Term);
+        screen.ResetEmailField.text = "bob@mail.org";
+        FrameRunner.RunSeconds(5.1f);
+        Assert.Equal("Password_Reset", screen.ResetInstructions.Term);
+        Assert.Equal("bob@mail.org", screen.ResetEmailField.text);
     }
 
     [Fact]
