@@ -381,6 +381,13 @@ public class FieldGuideTests
         Assert.Equal("Wallace", account.DisplayName);
         Assert.Equal("wallace@mail.org", account.ContactEmail);
         Assert.Equal("Wallace", m.PlayerName.text);
+        PlayFabServer.Accounts.Add(new PlayFabAccount { PlayFabId = "BOB", DisplayName = "Bob" });
+        a.OnUpdateDisplayName("Bob");
+        FrameRunner.Run(10);
+        Assert.Equal(("Wallace", "Name not available"), (a.DisplayNameField.text, a.UserInfoError.text));
+        a.OnUpdateEmail("wallace.mail.org");
+        FrameRunner.Run(10);
+        Assert.Equal(("wallace@mail.org", "Invalid email address"), (a.EmailField.text, a.UserInfoError.text));
 
         a.OnAutoUpdateAvatarClick();
         a.OnGoldenSpeciesClick();

@@ -248,12 +248,14 @@ namespace Zalrevia.FieldGuide {
 			// text changes are not written back as user edits.
 			if(FieldGuideManager.UpdatingPlayerValues) { return; }
 
+			_displayNameToPlayFab = true;
 			PlatformManager.Instance.PlayerAlias = newName;
 			FieldGuideManager.SetName(newName);
 		}
 		public void OnUpdateEmail(string email) {
 			if(FieldGuideManager.UpdatingPlayerValues) { return; }
 
+			_emailToPlayFab = true;
 			PlatformManager.Instance.Email = email;
 			FieldGuideManager.SetEmail(email);
 		}
