@@ -274,6 +274,7 @@ public class NewSpeciesGlow : MonoBehaviour
 
     public void UpdateGlow(Evo.PlaySpace.GlowState glowState)
     {
+        _currentGlowState = glowState;
         switch (glowState)
         {
             case Evo.PlaySpace.GlowState.None:

@@ -401,6 +401,11 @@ public class FieldGuideTests
         a.OnPlayerAvatarClick();
         a.OnPlayerColorClick();
         Assert.True(m.SpeciesAvatarPicker.gameObject.activeSelf && m.PlayerAvatarPicker.activeSelf && m.PlayerColorPicker.activeSelf);
+        m.OnPlayerAvatarSelect(9);
+        m.OnPlayerColorSelect(4);
+        Assert.Equal((9, 4), (PM.ProfilePicture, PM.ProfileColor));
+        Assert.Equal("Player9", m.PlayerAvatar.AvatarImage.sprite.name);
+        Assert.False(m.PlayerAvatarPicker.activeSelf || m.PlayerColorPicker.activeSelf);
         a.OnLinkAccountClick();
         Assert.True(Shown(m.LinkedAccounts));
         m.ChangeMenu(m.CurrentFieldGuidePage, a.PageData);

@@ -249,6 +249,7 @@ namespace Evo.Tests
             Assert.Equal(new[] { false, true, false }, effects.Select(e => e.activeSelf));
             glow.UpdateGlow(Evo.PlaySpace.GlowState.Action);
             Assert.Equal(new[] { false, true, false }, effects.Select(e => e.activeSelf));
+            Assert.Equal(Evo.PlaySpace.GlowState.Action, glow.GetCurrentGlowState());
             glow.UpdateGlow(Evo.PlaySpace.GlowState.None);
             Assert.Equal(new[] { false, false, false }, effects.Select(e => e.activeSelf));
         }

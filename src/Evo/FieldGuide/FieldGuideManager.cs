@@ -293,6 +293,22 @@ namespace Evo.FieldGuide
             PlayerColorPicker.SetActive(enabled);
         }
 
+        /// <summary>A button of the profile picture picker: sets the picture, redraws the avatar and closes the picker.</summary>
+        public void OnPlayerAvatarSelect(int avatar)
+        {
+            PlatformManager.Instance.ProfilePicture = avatar;
+            SetPlayerAvatar(avatar, PlatformManager.Instance.ProfileColor);
+            SetPlayerAvatarEnabled(false);
+        }
+
+        /// <summary>A button of the colour picker: sets the colour, redraws the avatar and closes the picker.</summary>
+        public void OnPlayerColorSelect(int color)
+        {
+            PlatformManager.Instance.ProfileColor = color;
+            SetPlayerAvatar(PlatformManager.Instance.ProfilePicture, color);
+            SetPlayerColorEnabled(false);
+        }
+
         public void SetSpeciesAvatarEnabled(bool enabled)
         {
             SpeciesAvatarPicker.gameObject.SetActive(enabled);
