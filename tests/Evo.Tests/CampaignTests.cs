@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DarkTonic.MasterAudio;
 using PlayFab;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -356,6 +357,11 @@ public class CampaignTests : IDisposable
         screen.OnNameSubmit();
         Assert.True(Until(() => screen.NameSubmit.gameObject.activeSelf));
         Assert.Equal("Onboarding_Name_Profane", screen.NameError.Term);
+        TextMeshProUGUI shown = screen.NameError.gameObject.AddComponent<TextMeshProUGUI>();
+        screen.NameField.text = "Al";
+        screen.OnNameSubmit();
+        Assert.True(Until(() => screen.NameSubmit.gameObject.activeSelf));
+        Assert.Equal("Display names must be between 3 and 25 characters.", shown.text);
         Assert.False(PM.Onboarded);
     }
 
