@@ -1,31 +1,8 @@
-using UnityEngine;
-using UnityEngine.EventSystems;
-
-namespace Zalrevia.FieldGuide
-{
-    /// <summary>
-    /// A friend, by index in PlatformManager.Friends, that the player drags onto a lobby slot; it
-    /// returns to its place when let go.
-    /// </summary>
-    public class FieldGuideFriendDraggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
-    {
-        public int FriendIndex;
-
-        private Vector3 _startPosition;
-
-        public void OnBeginDrag(PointerEventData eventData)
-        {
-            _startPosition = transform.position;
-        }
-
-        public void OnDrag(PointerEventData eventData)
-        {
-            transform.position = eventData.position;
-        }
-
-        public void OnEndDrag(PointerEventData eventData)
-        {
-            transform.position = _startPosition;
-        }
-    }
+namespace Zalrevia.FieldGuide {
+	/// <summary>
+	/// A friend, by index in PlatformManager.Friends, that the player drags onto a lobby slot.
+	/// </summary>
+	public class FieldGuideFriendDraggable : FieldGuideDraggable {
+		public int FriendIndex;
+	}
 }
