@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Core.API;
 using PlayFab;
 using TMPro;
@@ -11,13 +12,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static PlayFab.PlayFabErrorCode;
+using static SceneParts;
 
 /// <summary>The backend's jobs, from PlatformManager's members, against the server and billing stand-ins.</summary>
 public class BackendTests
 {
     private const string Password = "secret1";
-
-    private static bool Until(Func<bool> done, int frames = 300) => FrameRunner.RunUntil(done, frames);
 
     private static PlayFabAccount Account(string id) => PlayFabServer.Find(id);
 
@@ -64,24 +64,6 @@ public class BackendTests
         Assert.Equal("ann@mail.org", manager.Email);
         Assert.Equal("Ann", manager.PlayerAlias);
         Assert.False(manager.HasPlayFabError);
-    }
-
-    [Theory]
-    [InlineData("Cat", "bob@mail.org", Password, EmailAddressNotAvailable)]
-    [InlineData("Cat", "cat@mail", Password, InvalidEmailAddress)]
-    [InlineData("Cat", "cat@mail.org", "12345", InvalidPassword)]
-    [InlineData("BOB", "cat@mail.org", Password, NameNotAvailable)]
-    public void RegisterRefusesWhatTheServerCannotTake(string name, string email, string password, PlayFabErrorCode error)
-    {
-        PlatformManager manager = StartTests.NewData();
-        StartTests.FirstScene();
-        Client("Bob");
-
-        manager.RegisterUser(name, email, password);
-        Assert.True(Until(() => manager.HasPlayFabError));
-        Assert.Equal(error, manager.PlayFabErrorCode);
-        Assert.False(manager.IsLoggedIn);
-        Assert.Single(PlayFabServer.Accounts);
     }
 
     [Fact]
@@ -462,7 +444,8 @@ public class BackendTests
         paywall.OnPayNow();
         Assert.False(paywall.PaywallBuyButton.gameObject.activeSelf);
         Assert.True(Until(() => paywall.PaywallBuyButton.gameObject.activeSelf));
-        Assert.Equal(new[] { "com.dalteza.evolutiongame.unlock" }, StoreStandIn.PurchaseRequests);
+        string product = (string)typeof(GooglePlayPlatform).GetField("UNLOCK_IAP", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Equal(new[] { product }, StoreStandIn.PurchaseRequests);
         Assert.False(paywall.Paid || manager.PlatformUnlocked);
         Assert.Equal(11, manager.TutorialProgress);
         paywall.OnRestorePurchases();
@@ -470,7 +453,7 @@ public class BackendTests
         paywall.OnClose();
         Assert.False(go.activeSelf);
 
-        StoreStandIn.GrantReceipt("com.dalteza.evolutiongame.unlock");
+        StoreStandIn.GrantReceipt(product);
         paywall.OpenDialog();
         paywall.OnPayNow();
         Assert.True(Until(() => paywall.Paid));

@@ -100,8 +100,6 @@ public class CampaignTests : IDisposable
         PlayFabServer.Accounts.Add(new PlayFabAccount { PlayFabId = "ANN", Email = "ann@mail.org", Password = "secret1", DisplayName = "Ann" });
     }
 
-    private static bool Until(Func<bool> done) => FrameRunner.RunUntil(done, 300);
-
     [Fact]
     public void TrailerPlaysWhenVideoAndSongAreReadyAndItsEndLeadsToTheFirstRunChoice()
     {

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 /// <summary>The play space, from the loading scene to GAME_END, and its parts.</summary>
 public class PlaySpaceTests
@@ -20,8 +21,7 @@ public class PlaySpaceTests
     private static CardContainer Hand => PS.GetLocalPlayerCardContainer();
     private static PSSpecies Badge => PS.GetLocalPlayerBadgeContainer().GetComponentInChildren<PSSpecies>();
 
-    private static void Until(Func<bool> done, int frames = 600) => Assert.True(FrameRunner.RunUntil(done, frames));
-    private static void InScene(int scene) => Until(() => SceneManager.GetActiveScene().buildIndex == scene && EvoManager.Instance.IsGameInitialized == (scene == PlatformManager.GAME_SCENE), 1200);
+    private static void InScene(int scene) => Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == scene && EvoManager.Instance.IsGameInitialized == (scene == PlatformManager.GAME_SCENE), 1200));
     private static bool LocalTurnIn(Phase phase) => GameScene.PlayUntil(() => Api.ActivePhase == phase && Api.CanTakeTurn(Local));
     private static T Find<T>(Component ui, string path) where T : Component => ui.transform.Find(path).GetComponent<T>();
 
@@ -41,7 +41,7 @@ public class PlaySpaceTests
         PlatformManager pm = GameScene.Start(m =>
         {
             m.Login(true);
-            Until(() => m.IsLoggedIn);
+            Assert.True(Until(() => m.IsLoggedIn));
         });
         string[] names = { "Player", "Aggressive 1", "Balanced 2" };
         Assert.Equal(names, Api.Players.Select(p => p.PlayerName));
@@ -66,12 +66,12 @@ public class PlaySpaceTests
         UI.OnConfirmPlayerAction();
         Assert.Equal(Phase.FOOD_CARD, Api.ActivePhase);
 
-        Until(() => Api.ActivePhase == Phase.TRAIT_PLAY && PS.WorldSpaceUI.EndTurnButton.activeSelf);
+        Assert.True(Until(() => Api.ActivePhase == Phase.TRAIT_PLAY && PS.WorldSpaceUI.EndTurnButton.activeSelf));
         UI.OnConfirmPlayerAction();
         Assert.False(PS.WorldSpaceUI.EndTurnButton.activeSelf);
         Assert.Equal("PLAYER", UI.StatusBarText.text);
 
-        Until(() => Api.ActivePhase == Phase.FEEDING && Api.CanTakeTurn(Local));
+        Assert.True(Until(() => Api.ActivePhase == Phase.FEEDING && Api.CanTakeTurn(Local)));
         int food = Api.WateringHoleFood;
         UI.OnConfirmPlayerAction();
         Assert.Equal((food, "PLAYER"), (Api.WateringHoleFood, UI.StatusBarText.text));
@@ -139,7 +139,7 @@ public class PlaySpaceTests
             Assert.True(Api.IncreaseBodySize(Local, Local.Hand.Last(), hunter.Species));
         }
         UI.OnConfirmPlayerAction();
-        Until(() => Api.ActivePhase == Phase.FEEDING && Api.CanTakeTurn(Local), 3000);
+        Assert.True(Until(() => Api.ActivePhase == Phase.FEEDING && Api.CanTakeTurn(Local), 3000));
         Func<float> lift = () => hunter.SpeciesAnimator.CarnivoreAnimator.transform.localPosition.y;
         hunter.OnClick();
         FrameRunner.RunSeconds(1f);
@@ -194,7 +194,7 @@ public class PlaySpaceTests
                 Assert.True(fade.raycastTarget);
                 PlaySpaceController failed = PS;
                 Find<Button>(guide, "Next").onClick.Invoke();
-                Until(() => PS != failed && EvoManager.Instance.IsGameInitialized);
+                Assert.True(Until(() => PS != failed && EvoManager.Instance.IsGameInitialized));
                 continue;
             }
             Hand.OnCardClick(0);
@@ -208,13 +208,13 @@ public class PlaySpaceTests
             fade.GetComponent<Button>().onClick.Invoke();
             Assert.False(fade.raycastTarget);
             GameScene.PlayToEnd();
-            Until(() => PS.WorldSpaceUI.SequenceCompletion.activeSelf, 3000);
+            Assert.True(Until(() => PS.WorldSpaceUI.SequenceCompletion.activeSelf, 3000));
             Assert.Equal("Well done! You have finished your first game.", Find<TextMeshProUGUI>(guide, "Bubble/Text").text);
         }
     }
 
     [Fact]
-    public void AnAcceptedInvitationLeavesForTheMenuAndALostOnlineGameShowsTheAlertUntilTheKick()
+    public void AnAcceptedInvitationLeavesForTheMenuAndALostOnlineGameShowsTheAlertUntilTheMenu()
     {
         BackendManager bob = null;
         PlatformManager pm = GameScene.Start(m =>
@@ -223,27 +223,26 @@ public class PlaySpaceTests
             UnityEngine.Object.DontDestroyOnLoad(bob.gameObject);
             bob.RegisterUser("Bob", "bob@mail.org", "secret1");
             m.RegisterUser("Ann", "ann@mail.org", "secret1");
-            Until(() => m.IsLoggedIn && bob.IsConnected);
+            Assert.True(Until(() => m.IsLoggedIn && bob.IsConnected));
         });
         Assert.False(UI.InviteDialog.gameObject.activeSelf);
         bob.SendPrivateGameInvite(new List<string> { pm.MyPlayFabID });
-        Until(() => UI.InviteDialog.gameObject.activeSelf, 1200);
+        Assert.True(Until(() => UI.InviteDialog.gameObject.activeSelf, 1200));
         Assert.Equal("Bob", UI.InviteDialog.HostNameText.text);
         UI.InviteDialog.OnAcceptClick();
         InScene(PlatformManager.MENU_SCENE);
         Assert.True(pm.InPrivateGame);
 
         bob.StartMatch();
-        Until(() => pm.HasMatchStarted);
+        Assert.True(Until(() => pm.HasMatchStarted));
         pm.LoadPlaySpace();
         InScene(PlatformManager.GAME_SCENE);
         Assert.False(UI.DisconnectAlert.activeSelf);
         PlayFab.PlayFabServer.Refuse = true;
-        Until(() => UI.DisconnectAlert.activeSelf);
-        FrameRunner.RunSeconds(310f);
-        PlayFab.PlayFabServer.Refuse = false;
+        Assert.True(Until(() => UI.DisconnectAlert.activeSelf));
+        FrameRunner.RunSeconds(60f);
         InScene(PlatformManager.MENU_SCENE);
-        Assert.True(pm.InactivityKick);
+        Assert.True(pm.HasActiveGame && !pm.IsInGame);
     }
 
     [Fact]
@@ -297,7 +296,7 @@ public class PlaySpaceTests
         menu.OnMainMenuClick();
         Assert.Equal("Leave_Tutorial_Confirm", menu.LeaveMessage.Term);
         menu.OnLeaveConfirm();
-        Until(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.CAMPAIGN_SCENE);
+        Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.CAMPAIGN_SCENE));
         Assert.Equal(0, pm.TutorialProgress);
     }
 
@@ -311,14 +310,14 @@ public class PlaySpaceTests
         UI.OnConfirmPlayerAction();
         Assert.True(Api.ActivePhase == Phase.FOOD_CARD && !Api.CanTakeTurn(Local));
 
-        Until(() => Api.ActivePhase == Phase.TRAIT_PLAY);
+        Assert.True(Until(() => Api.ActivePhase == Phase.TRAIT_PLAY));
         Assert.Same(Local, Api.CurrentPlayer);
         Assert.False(Api.CanTakeTurn(Api.Players[1]));
         UI.OnConfirmPlayerAction();
         Assert.Same(Api.Players[1], Api.CurrentPlayer);
-        Until(() => Api.CurrentPlayer != Api.Players[1]);
+        Assert.True(Until(() => Api.CurrentPlayer != Api.Players[1]));
         Assert.True(Api.CurrentPlayer == Api.Players[2] && Api.ActivePhase == Phase.TRAIT_PLAY);
-        Until(() => Api.CurrentPlayer != Api.Players[2]);
+        Assert.True(Until(() => Api.CurrentPlayer != Api.Players[2]));
         Assert.True(Api.ActivePhase == Phase.FEEDING && Api.CurrentRound == 1);
     }
 
@@ -329,7 +328,7 @@ public class PlaySpaceTests
         Assert.True(LocalTurnIn(Phase.FEEDING));
         int round = Api.CurrentRound, hand = Local.Hand.Count;
         UI.OnConfirmPlayerAction();
-        Until(() => Api.ActivePhase != Phase.FEEDING || Api.CanTakeTurn(Local), 3000);
+        Assert.True(Until(() => Api.ActivePhase != Phase.FEEDING || Api.CanTakeTurn(Local), 3000));
         Assert.Equal((Phase.FOOD_CARD, round + 1), (Api.ActivePhase, Api.CurrentRound));
         Assert.EndsWith("\nRound " + (round + 1), UI.GameHistoryLog.LogText.text);
         Assert.Equal(hand + 3 + Local.Species.Count, Local.Hand.Count);

@@ -50,6 +50,9 @@ internal static class SceneParts
         return c;
     }
 
+    /// <summary>Runs frames until done, at most the given number; true once done.</summary>
+    internal static bool Until(Func<bool> done, int frames = 300) => FrameRunner.RunUntil(done, frames);
+
     /// <summary>An asset as Unity loads it: made, then OnEnable.</summary>
     internal static T Asset<T>() where T : ScriptableObject
     {
