@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Core.API;
 using Evo.FieldGuide;
 using EvoNews;
@@ -29,16 +28,13 @@ public class FieldGuideTests
 
     private static PlatformManager PM => PlatformManager.Instance;
 
-    /// <summary>Resets the runner, then starts PlatformManager in the menu scene, logged out.</summary>
-    private static void Boot(bool offline = false)
+    /// <summary>A new save past the tutorial: the game starts on the menu, logged out.</summary>
+    private static void MenuScene(bool offline = false)
     {
-        FrameRunner.Reset();
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("fieldguide").FullName;
+        StartTests.NewData().Onboarded = true;
+        PM.TutorialProgress = 4;
         PlayFabServer.Refuse = offline;
-        SceneManager.LoadSceneAsync(PlatformManager.MENU_SCENE);
-        FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE);
-        new GameObject("PlatformManager").AddComponent<PlatformManager>();
-        FrameRunner.Run(10);
+        Assert.Equal(PlatformManager.MENU_SCENE, StartTests.FirstScene());
     }
 
     private static void Register(string name = "Ann", string email = "ann@mail.org")
@@ -75,8 +71,8 @@ public class FieldGuideTests
         page.Parent = scroll;
         if (slots)
         {
-            typeof(T).GetField("Slots").SetValue(page, Enumerable.Range(0, 3).Select(i => Slot(page, i)).ToList());
-            typeof(T).GetField("SmallPaints").SetValue(page, Sprites("Paint", 4));
+            Set(page, "Slots", Enumerable.Range(0, 3).Select(i => Slot(page, i)).ToList());
+            Set(page, "SmallPaints", Sprites("Paint", 4));
         }
         page.gameObject.SetActive(true);
         return page;
@@ -105,7 +101,7 @@ public class FieldGuideTests
         EvoNewsAnnouncement announce = Make<EvoNewsAnnouncement>("Announcement", news.DefaultItem);
         announce.Parent = news;
         announce.gameObject.SetActive(true);
-        typeof(EvoNewsLineView).GetField("AnnounceTemplate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(news.DefaultItem, announce);
+        Set(news.DefaultItem, "AnnounceTemplate", announce);
         news.DefaultItem.gameObject.SetActive(true);
         news.gameObject.SetActive(true);
         m.MainMenu.gameObject.SetActive(true);
@@ -169,7 +165,7 @@ public class FieldGuideTests
     [Fact]
     public void TabsMoveBetweenPagesAndTheStoreTabOpensThePaywall()
     {
-        Boot();
+        MenuScene();
         FieldGuideManager m = Menu();
         FieldGuideTabs tabs = Make<FieldGuideTabs>("Tabs", m);
         tabs.Manager = m;
@@ -193,7 +189,7 @@ public class FieldGuideTests
     [Fact]
     public void MainMenuOfflineShowsTheCountdownAndOpensTheLocalScroll()
     {
-        Boot(true);
+        MenuScene(true);
         FieldGuideManager m = Menu();
         FieldGuideMainMenu menu = m.MainMenu;
 
@@ -213,7 +209,7 @@ public class FieldGuideTests
     [Fact]
     public void MainMenuNewsShowsTheAnnouncementMarksItReadAndOnlineGameOpensTheOnlineScroll()
     {
-        Boot();
+        MenuScene();
         PlayFabServer.News.Add(new TitleNewsItem { NewsId = "7", Timestamp = DateTime.UtcNow, Title = "Dunes", Body = "A desert biome." });
         Register();
         FieldGuideManager m = Menu();
@@ -239,7 +235,7 @@ public class FieldGuideTests
     [Fact]
     public void OnlineGameAsksToCompleteAnAccountWithoutEmailThenReportsAnOldVersion()
     {
-        Boot();
+        MenuScene();
         PlayFabServer.TitleData["MinimumVersion"] = "2.0";
         FieldGuideManager m = Menu();
         PM.Login(true);
@@ -267,7 +263,7 @@ public class FieldGuideTests
     [InlineData(true, null, "ann@mail.org", "", "Error_0002")]
     public void RegisterAndLoginShowABadFormsErrorForFiveSecondsAndSendNothing(bool login, string name, string email, string password, string error)
     {
-        Boot();
+        MenuScene();
         FieldGuideRegistration r = Menu().AccountRegistration;
         r.gameObject.SetActive(true);
         TMP_Text text = login ? r.LoginErrorText : r.RegisterErrorText;
@@ -296,7 +292,7 @@ public class FieldGuideTests
     [Fact]
     public void RegistrationCopiesTheProfileIntoTheGuideAndOpensTheMainMenu()
     {
-        Boot();
+        MenuScene();
         FieldGuideManager m = Menu();
         FieldGuideRegistration r = m.AccountRegistration;
         m.ChangeMenu(m.CurrentFieldGuidePage, r.PageData);
@@ -320,7 +316,7 @@ public class FieldGuideTests
     [Fact]
     public void RegistrationShowsTheServersErrorAndTogglesThePassword()
     {
-        Boot();
+        MenuScene();
         Register();
         PM.Logout();
         FrameRunner.Run(5);
@@ -346,7 +342,7 @@ public class FieldGuideTests
     [Fact]
     public void ForgotPasswordSendsTheRecoveryEmailAndConfirmsIt()
     {
-        Boot();
+        MenuScene();
         Register();
         FieldGuideManager m = Menu();
 
@@ -365,7 +361,7 @@ public class FieldGuideTests
     [Fact]
     public void AccountPageShowsAndUpdatesTheAccount()
     {
-        Boot();
+        MenuScene();
         Register();
         FieldGuideManager m = Menu();
         FieldGuideAccount a = m.AccountManagement;
@@ -416,7 +412,7 @@ public class FieldGuideTests
     [Fact]
     public void LinkedAccountsPageLinksAndUnlinksThisDevice()
     {
-        Boot();
+        MenuScene();
         Register();
         FieldGuideManager m = Menu();
         FieldGuideLinkedAccount page = m.LinkedAccounts;
@@ -440,7 +436,7 @@ public class FieldGuideTests
     [Fact]
     public void SpeciesPickerSavesTheChosenAvatarAndPages()
     {
-        Boot();
+        MenuScene();
         PM.UnlockAvatar(3);
         FieldGuideManager m = Menu();
         FieldGuideSpeciesAvatar picker = m.SpeciesAvatarPicker;
@@ -472,7 +468,7 @@ public class FieldGuideTests
     [Fact]
     public void LocalScrollSwapsPagesAndResumesOrStartsGames()
     {
-        Boot();
+        MenuScene();
         FieldGuideManager m = Menu();
         FieldGuideLocalScroll scroll = m.LocalScroll;
         m.OpenLocalScroll();
@@ -502,7 +498,7 @@ public class FieldGuideTests
     [Fact]
     public void CampaignAndTutorialButtonsLoadTheirScenes()
     {
-        Boot();
+        MenuScene();
         FieldGuideManager m = Menu();
         m.LocalScroll.MainPage.OnCampaignClick();
         Assert.True(FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.CAMPAIGN_SCENE, 600));
@@ -524,7 +520,7 @@ public class FieldGuideTests
     [Fact]
     public void LobbySlotsTakeDroppedAIAndFriends()
     {
-        Boot();
+        MenuScene();
         FieldGuideManager m = Menu();
         List<FieldGuidePlayerDroppable> slots = m.LocalScroll.QuickplayScreen.Slots;
         FieldGuideAIDraggable ai = Dragged<FieldGuideAIDraggable>();
@@ -568,7 +564,7 @@ public class FieldGuideTests
     [Fact]
     public void SettingsSaveTheirValuesAndQuitAfterConfirmation()
     {
-        Boot();
+        MenuScene();
         FieldGuideSettings s = Make<FieldGuideSettings>("Settings");
         s.gameObject.AddComponent<Animator>();
         s.MusicSlider.onValueChanged.AddListener(s.OnMusicChange);

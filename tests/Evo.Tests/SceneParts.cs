@@ -50,6 +50,12 @@ internal static class SceneParts
         return c;
     }
 
+    /// <summary>Sets a field as the scene wires it, a [SerializeField] one that is not public too.</summary>
+    internal static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
     /// <summary>Runs frames until done, at most the given number; true once done.</summary>
     internal static bool Until(Func<bool> done, int frames = 300) => FrameRunner.RunUntil(done, frames);
 
