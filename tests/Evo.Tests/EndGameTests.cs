@@ -143,7 +143,7 @@ public class EndGameTests
     private static Text Total(Transform row, int child) => row.GetChild(child).GetChild(0).GetComponent<Text>();
 
     [Fact]
-    public void SinglePlayerWinAtTheBottomRankPromotes_UnlocksTheAvatar_AndTheNextGameStartsThere()
+    public void SinglePlayerWinAtTheBottomRankPromotesUnlocksTheAvatarAndTheNextGameStartsThere()
     {
         Ranked(24, 1, AIDifficulty.Beginner);
         PlayToWin();
@@ -172,7 +172,7 @@ public class EndGameTests
     }
 
     [Fact]
-    public void ProgressionInMultiplayer_AddsAPointForTheWinTheStreakAndEachHumanBeaten_PromotingOnTheWay()
+    public void ProgressionInMultiplayerAddsAPointForTheWinTheStreakAndEachHumanBeatenPromotingOnTheWay()
     {
         Ranked(20, 3);
         Rank(20, 3, 2);
@@ -186,7 +186,7 @@ public class EndGameTests
     }
 
     [Fact]
-    public void LosingToAHumanCostsNothingAboveMaxRankingLose_AndBelowItDemotesFromZero()
+    public void LosingToAHumanCostsNothingAboveMaxRankingLoseAndBelowItDemotesFromZero()
     {
         Ranked(12, 0);
         Assert.True(End(GameFormat.MP, "Bo", "Local").NoDiscoveryLossOrGain());
@@ -198,7 +198,7 @@ public class EndGameTests
     }
 
     [Fact]
-    public void SinglePlayerWinsCountOnlyAgainstTheRanksDifficulty_AndNotAtMaxRankingSingle()
+    public void SinglePlayerWinsCountOnlyAgainstTheRanksDifficultyAndNotAtMaxRankingSingle()
     {
         Ranked(18, 0);
         Assert.Null(End(GameFormat.SinglePlayer, "Local", "Beginner"));
@@ -210,7 +210,7 @@ public class EndGameTests
     }
 
     [Fact]
-    public void TallyOfAPlayedGame_ShowsEachPlayersPipTotals_RanksTheRows_AndFastForwards()
+    public void TallyOfAPlayedGameShowsEachPlayersPipTotalsRanksTheRowsAndFastForwards()
     {
         GameScene.Start();
         GameScene.PlayToEnd();
@@ -243,7 +243,7 @@ public class EndGameTests
     }
 
     [Fact]
-    public void TallyOrdersByScoreThenTraitsThenPopulation_AndStacksEachPipTypesSection()
+    public void TallyOrdersByScoreThenTraitsThenPopulationAndStacksEachPipTypesSection()
     {
         GameScene.Start(pm => pm.AddAI(AIDifficulty.Expert, AIPersonality.Defensive));
         List<Dictionary<EvoStat, int>> stats = EvoManager.Instance.GameController.GetGameStatistics().GetLoggedStats();
@@ -272,7 +272,7 @@ public class EndGameTests
     }
 
     [Fact]
-    public void DiscoveriesTab_ShowsTheRank_LaysEachGainedPipInTheNextSlot_FlipsToTheNewRankWithItsSpecies_AndBackOnALoss()
+    public void DiscoveriesTabShowsTheRankLaysEachGainedPipInTheNextSlotFlipsToTheNewRankWithItsSpeciesAndBackOnALoss()
     {
         Ranked(20, 3);
         Assert.Equal("Rank #20" + NL + "Title 20", Tab.CurrentRankTitle.text);
@@ -318,7 +318,7 @@ public class EndGameTests
     }
 
     [Fact]
-    public void Showcase_KeepsTheCreatureOfAThreeTraitSpecies_AndPagesThroughSightingsAndUnlocks()
+    public void ShowcaseKeepsTheCreatureOfAThreeTraitSpeciesAndPagesThroughSightingsAndUnlocks()
     {
         Ranked(20, 0);
         IPlayer local = GameScene.Api.GetLocalPlayer();
@@ -356,7 +356,7 @@ public class EndGameTests
     }
 
     [Fact]
-    public void AfterTheTally_NewGameReloads_MainMenuLeaves_ShareHandsOnTheScreenshot_AndASequenceChoosesItsNextPart()
+    public void AfterTheTallyNewGameReloadsMainMenuLeavesShareHandsOnTheScreenshotAndASequenceChoosesItsNextPart()
     {
         GameScene.Start();
         Assert.True(Tally.NewGameButton.gameObject.activeSelf);

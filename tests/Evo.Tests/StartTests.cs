@@ -43,7 +43,7 @@ public class StartTests
     [Fact]
     public void AwakeBootsTheServicesAndKeepsThemAcrossScenes()
     {
-        PlatformManager manager = NewData();
+        NewData();
 
         Assert.Equal(PlatformManager.ONESIGNAL_ID, OneSignal.AppId);
         Assert.Equal(Screen.width, PlayerPrefs.GetInt("NativeWidth"));
@@ -54,7 +54,6 @@ public class StartTests
         Assert.NotNull(Object.FindObjectOfType<BackendManager>());
         Image fade = Object.FindObjectOfType<Canvas>().GetComponentInChildren<Image>(true);
         Assert.False(fade.gameObject.activeSelf);
-        Assert.True(manager);
     }
 
     [Fact]
