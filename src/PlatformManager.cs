@@ -353,8 +353,9 @@ public class PlatformManager : MonoBehaviour
         } while(!_backend.IsConnected && _reconnecting && ++_lostAttempts < MAX_LOST_ATTEMPTS);
         
         // Whatever the outcome, the flags are reset and the scene is reloaded: the game scene if
-        // the match was recovered, otherwise the menu, the match let go (the account keeps it for RejoinGame).
-        if(!_backend.IsConnected)
+        // the match was recovered, otherwise the menu. After the last failed attempt the match is
+        // let go; the account keeps it for RejoinGame.
+        if(_lostAttempts == MAX_LOST_ATTEMPTS)
         {
             _backend.ForgetMatch();
         }
