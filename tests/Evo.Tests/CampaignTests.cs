@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DarkTonic.MasterAudio;
 using PlayFab;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -98,8 +99,6 @@ public class CampaignTests : IDisposable
     {
         PlayFabServer.Accounts.Add(new PlayFabAccount { PlayFabId = "ANN", Email = "ann@mail.org", Password = "secret1", DisplayName = "Ann" });
     }
-
-    private static bool Until(Func<bool> done) => FrameRunner.RunUntil(done, 300);
 
     [Fact]
     public void TrailerPlaysWhenVideoAndSongAreReadyAndItsEndLeadsToTheFirstRunChoice()
@@ -238,7 +237,26 @@ public class CampaignTests : IDisposable
         Assert.Equal(new[] { "ann@mail.org" }, PlayFabServer.RecoveryEmails);
         Assert.True(screen.ResetBackButton.gameObject.activeSelf);
         Assert.Equal("", screen.ResetEmailField.text);
+        Assert.Equal("Password_Sent", screen.ResetInstructions.Term);
+        // The reset timer counts down once the error shown before has gone.
+        FrameRunner.RunSeconds(10.1f);
         Assert.Equal("Password_Reset", screen.ResetInstructions.Term);
+    }
+
+    [Fact]
+    public void OnboardingResetPanelSaysTheEmailWasSentThenShowsTheInstructions()
+    {
+        OnboardingScreen screen = Onboarding();
+        AddAnn();
+        screen.OnResetSelect();
+        screen.EmailReset = "ann@mail.org";
+        screen.OnResetPassword();
+        Assert.True(Until(() => screen.ResetButton.gameObject.activeSelf));
+        Assert.Equal("Password_Sent", screen.ResetInstructions.Term);
+        screen.ResetEmailField.text = "bob@mail.org";
+        FrameRunner.RunSeconds(5.1f);
+        Assert.Equal("Password_Reset", screen.ResetInstructions.Term);
+        Assert.Equal("bob@mail.org", screen.ResetEmailField.text);
     }
 
     [Fact]
@@ -337,6 +355,11 @@ public class CampaignTests : IDisposable
         screen.OnNameSubmit();
         Assert.True(Until(() => screen.NameSubmit.gameObject.activeSelf));
         Assert.Equal("Onboarding_Name_Profane", screen.NameError.Term);
+        TextMeshProUGUI shown = screen.NameError.gameObject.AddComponent<TextMeshProUGUI>();
+        screen.NameField.text = "Al";
+        screen.OnNameSubmit();
+        Assert.True(Until(() => screen.NameSubmit.gameObject.activeSelf));
+        Assert.Equal("Display names must be between 3 and 25 characters.", shown.text);
         Assert.False(PM.Onboarded);
     }
 
