@@ -83,6 +83,7 @@ internal static class GameScene
             UI.ToolTip.Localize = UI.ToolTip.Text.gameObject.AddComponent<I2.Loc.Localize>();
             UI.InviteDialog.gameObject.SetActive(false);
             UI.DisconnectAlert.SetActive(false);
+            UI.DisconnectText.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
             EndGameParts(UI);
             UI.PlaySpaceSettingsButton.IsPlaySpace = true;
             UI.PlaySpaceSettingsButton.SettingsMenu.gameObject.AddComponent<Animator>();

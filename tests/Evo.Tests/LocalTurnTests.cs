@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Zalrevia.FieldGuide;
 
-/// <summary>The local player's plays on body size and population, quick play's start, the disconnect alert's text.</summary>
+/// <summary>The local player's plays on body size and population, quick play's start.</summary>
 public class LocalTurnTests
 {
     private static EvoApi Api => GameScene.Api;
@@ -91,33 +91,5 @@ public class LocalTurnTests
         Assert.Equal(GameFormat.SinglePlayer, Api.GetCurrentGameFormat());
         Assert.Equal(new[] { AIDifficulty.Expert, AIDifficulty.Advanced }, Api.Players.Skip(1).Select(p => ((AIPlayer)p).Difficulty));
         GameScene.PlayToEnd();
-    }
-
-    [Fact]
-    public void TheDisconnectAlertSaysTheConnectionIsLost()
-    {
-        BackendManager bob = null;
-        PlatformManager pm = GameScene.Start(m =>
-        {
-            bob = new GameObject("Bob").AddComponent<BackendManager>();
-            Object.DontDestroyOnLoad(bob.gameObject);
-            bob.RegisterUser("Bob", "bob@mail.org", "secret1");
-            m.RegisterUser("Ann", "ann@mail.org", "secret1");
-            Assert.True(FrameRunner.RunUntil(() => m.IsLoggedIn && bob.IsConnected));
-        });
-        bob.SendPrivateGameInvite(new List<string> { pm.MyPlayFabID });
-        Assert.True(FrameRunner.RunUntil(() => GameScene.UI.InviteDialog.gameObject.activeSelf, 1200));
-        GameScene.UI.InviteDialog.OnAcceptClick();
-        Assert.True(FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE && pm.InPrivateGame, 1200));
-        bob.StartMatch();
-        PlaySpaceController before = PS;
-        Assert.True(FrameRunner.RunUntil(() => pm.HasMatchStarted));
-        pm.LoadPlaySpace();
-        Assert.True(FrameRunner.RunUntil(() => PS != before && EvoManager.Instance.IsGameInitialized, 1200));
-        TMPro.TMP_Text text = GameScene.UI.DisconnectText.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
-        PlayFab.PlayFabServer.Refuse = true;
-        Assert.True(FrameRunner.RunUntil(() => GameScene.UI.DisconnectAlert.activeSelf));
-        PlayFab.PlayFabServer.Refuse = false;
-        Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation(PlaySpaceUI.DISCONNECT_NORMAL), text.text);
     }
 }

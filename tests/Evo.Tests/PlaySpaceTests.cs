@@ -240,6 +240,7 @@ public class PlaySpaceTests
         Assert.False(UI.DisconnectAlert.activeSelf);
         PlayFab.PlayFabServer.Refuse = true;
         Assert.True(Until(() => UI.DisconnectAlert.activeSelf));
+        Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation(PlaySpaceUI.DISCONNECT_NORMAL), UI.DisconnectText.GetComponent<TMPro.TMP_Text>().text);
         FrameRunner.RunSeconds(60f);
         InScene(PlatformManager.MENU_SCENE);
         Assert.True(pm.HasActiveGame && !pm.IsInGame);
