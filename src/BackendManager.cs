@@ -20,6 +20,7 @@ public class BackendManager : MonoBehaviour
     private const byte MATCH_PLAYERS = 4;
     private const int PLAYER_TTL = 300000; // ms a dropped player's slot is kept
     private const byte CHAT_EVENT = 1;
+    private const byte MOVE_EVENT = 2;
 
     private const string MODE_KEY = "mode";
     private const string MATCHMAKER_MODE = "matchmaker";
@@ -28,6 +29,7 @@ public class BackendManager : MonoBehaviour
     private const string AVATAR_KEY = "avatar";
     private const string COLOR_KEY = "color";
     private const string READY_KEY = "ready";
+    private const string SEED_KEY = "seed";
 
     private const string TEXT_MAIL = "text";
     private const string INVITE_MAIL = "invite";
@@ -61,6 +63,7 @@ public class BackendManager : MonoBehaviour
     private float _timeToStart;
     private List<string> _chatSenders = new List<string>();
     private List<string> _chatMessages = new List<string>();
+    private List<string> _moves = new List<string>();
 
     public event Action OnRegistered;
     /// <summary>A login by email or Facebook: PlatformManager then links the platform.</summary>
@@ -80,6 +83,8 @@ public class BackendManager : MonoBehaviour
     public event Action OnCreateMatch;
     /// <summary>The match's whole conversation so far: senders' PlayFab ids and messages.</summary>
     public event Action<List<string>, List<string>> OnGameMessage;
+    /// <summary>The match's moves so far (serialized GameMoves), every client's in the order the room relayed them.</summary>
+    public event Action<List<string>> OnGameMove;
     public event Action<bool> OnConnectServer;
     public event Action<bool> OnReconnectMatchResult;
 
@@ -175,6 +180,25 @@ public class BackendManager : MonoBehaviour
     public List<string> MatchNames => RoomPlayers.Select(p => p.NickName).ToList();
     public List<int> MatchAvatars => RoomPlayers.Select(p => PlayerProperty(p, AVATAR_KEY)).ToList();
     public List<int> MatchColors => RoomPlayers.Select(p => PlayerProperty(p, COLOR_KEY)).ToList();
+    /// <summary>The seed the host drew when it started the match, the same for every client.</summary>
+    public int MatchSeed => CurrentRoom != null && CurrentRoom.CustomProperties.TryGetValue(SEED_KEY, out object seed) ? (int)seed : 0;
+    /// <summary>The AIs of the private game's team, from its invitation.</summary>
+    public List<AIDifficulty> MatchAIDifficulties => InvitationAIs.Select(ai => (AIDifficulty)Enum.Parse(typeof(AIDifficulty), ai[0])).ToList();
+    public List<AIPersonality> MatchAIPersonalities => InvitationAIs.Select(ai => (AIPersonality)Enum.Parse(typeof(AIPersonality), ai[1])).ToList();
+
+    private IEnumerable<string[]> InvitationAIs
+    {
+        get
+        {
+            PlayFabInvitation invitation = AcceptedInvitation ?? new PlayFabInvitation();
+            return new[]
+            {
+                new[] { invitation.PlayerOneDifficulty, invitation.PlayerOnePersonality },
+                new[] { invitation.PlayerTwoDifficulty, invitation.PlayerTwoPersonality },
+                new[] { invitation.PlayerThreeDifficulty, invitation.PlayerThreePersonality }
+            }.Where(ai => !string.IsNullOrEmpty(ai[0]));
+        }
+    }
 
     private string Data(string key) => _userData.TryGetValue(key, out string value) ? value : null;
     private int DataInt(string key) => int.TryParse(Data(key), out int value) ? value : 0;
@@ -1091,6 +1115,7 @@ public class BackendManager : MonoBehaviour
         InactivityKick = false;
         _chatSenders = new List<string>();
         _chatMessages = new List<string>();
+        _moves = new List<string>();
         if (rejoined)
         {
             OnReconnectMatchResult?.Invoke(true);
@@ -1189,8 +1214,8 @@ public class BackendManager : MonoBehaviour
         return true;
     }
 
-    /// <summary>Opens a private room and mails the invitation to each player.</summary>
-    public void SendPrivateGameInvite(List<string> friends)
+    /// <summary>Opens a private room and mails the invitation to each player; the team's AIs take the slots after the friends.</summary>
+    public void SendPrivateGameInvite(List<string> friends, List<AIDifficulty> difficulties = null, List<AIPersonality> personalities = null)
     {
         if (!IsConnected || IsInGame || _joining)
         {
@@ -1209,6 +1234,10 @@ public class BackendManager : MonoBehaviour
         Slot(friends, 0, ref invitation.PlayerOneID, ref invitation.PlayerOneName, ref invitation.PlayerOneAvatar, ref invitation.PlayerOneColor);
         Slot(friends, 1, ref invitation.PlayerTwoID, ref invitation.PlayerTwoName, ref invitation.PlayerTwoAvatar, ref invitation.PlayerTwoColor);
         Slot(friends, 2, ref invitation.PlayerThreeID, ref invitation.PlayerThreeName, ref invitation.PlayerThreeAvatar, ref invitation.PlayerThreeColor);
+        List<string[]> ais = (difficulties ?? new List<AIDifficulty>()).Select((difficulty, i) => new[] { difficulty.ToString(), personalities[i].ToString() }).ToList();
+        AISlot(ais, friends.Count, 0, ref invitation.PlayerOneDifficulty, ref invitation.PlayerOnePersonality);
+        AISlot(ais, friends.Count, 1, ref invitation.PlayerTwoDifficulty, ref invitation.PlayerTwoPersonality);
+        AISlot(ais, friends.Count, 2, ref invitation.PlayerThreeDifficulty, ref invitation.PlayerThreePersonality);
 
         _privateGame = _joining = true;
         _matchmaking = false;
@@ -1231,6 +1260,15 @@ public class BackendManager : MonoBehaviour
             name = friend.DisplayName;
             avatar = friend.PlayerAvatar;
             color = friend.PlayerColor;
+        }
+    }
+
+    private static void AISlot(List<string[]> ais, int friends, int slot, ref string difficulty, ref string personality)
+    {
+        if (slot >= friends && slot - friends < ais.Count)
+        {
+            difficulty = ais[slot - friends][0];
+            personality = ais[slot - friends][1];
         }
     }
 
@@ -1266,7 +1304,7 @@ public class BackendManager : MonoBehaviour
     {
         if (IsHost && !_matchStarted)
         {
-            _photon.OpSetCustomPropertiesOfRoom(new Dictionary<string, object> { { STARTED_KEY, true } });
+            _photon.OpSetCustomPropertiesOfRoom(new Dictionary<string, object> { { STARTED_KEY, true }, { SEED_KEY, UnityEngine.Random.Range(0, int.MaxValue) } });
             _photon.OpSetRoomOpen(false);
         }
     }
@@ -1288,6 +1326,7 @@ public class BackendManager : MonoBehaviour
     {
         _localEvents = true;
         OnGameMessage?.Invoke(new List<string>(_chatSenders), new List<string>(_chatMessages));
+        OnGameMove?.Invoke(new List<string>(_moves));
     }
 
     public void DisableLocalEvents()
@@ -1304,6 +1343,15 @@ public class BackendManager : MonoBehaviour
         }
     }
 
+    /// <summary>Sends this player's move to every client in the match (this one included).</summary>
+    public void SendGameMove(string move)
+    {
+        if (CurrentRoom != null)
+        {
+            _photon.OpRaiseEvent(MOVE_EVENT, move, true);
+        }
+    }
+
     private void ReceiveEvent(int actor, byte code, object content)
     {
         if (code == CHAT_EVENT && content is string[] chat)
@@ -1313,6 +1361,14 @@ public class BackendManager : MonoBehaviour
             if (_localEvents)
             {
                 OnGameMessage?.Invoke(new List<string>(_chatSenders), new List<string>(_chatMessages));
+            }
+        }
+        else if (code == MOVE_EVENT && content is string move)
+        {
+            _moves.Add(move);
+            if (_localEvents)
+            {
+                OnGameMove?.Invoke(new List<string>(_moves));
             }
         }
     }

@@ -38,6 +38,7 @@ public class PlatformManager : MonoBehaviour
         
         private List<string> _gameMessageSenders = new List<string>();
         private List<string> _gameMessages = new List<string>();
+        private List<string> _gameMoves = new List<string>();
         private List<string> _previousGameMessageSenders = new List<string>();
         private List<string> _previousGameMessages = new List<string>();
         
@@ -1377,9 +1378,9 @@ public class PlatformManager : MonoBehaviour
     ///  Send invitation to private game to the list of players provided.
     /// </summary>
     /// <param name="friends">A list of playFabIds of the players to invite.</param>
-    public void SendPrivateGameInvite(List<string> friends)
+    public void SendPrivateGameInvite(List<string> friends, List<AIDifficulty> difficulties = null, List<AIPersonality> personalities = null)
     {
-        _backend.SendPrivateGameInvite(friends);
+        _backend.SendPrivateGameInvite(friends, difficulties, personalities);
     }
 
     /// <summary>
@@ -1432,6 +1433,18 @@ public class PlatformManager : MonoBehaviour
     public List<int> MatchColors => _backend.MatchColors;
 
     /// <summary>
+    /// The seed of the started match's table, the same on every client.
+    /// </summary>
+    public int MatchSeed => _backend.MatchSeed;
+
+    /// <summary>
+    /// The AIs of the private game's team, which every client seats.
+    /// </summary>
+    public List<AIDifficulty> MatchAIDifficulties => _backend.MatchAIDifficulties;
+
+    public List<AIPersonality> MatchAIPersonalities => _backend.MatchAIPersonalities;
+
+    /// <summary>
     /// Registers the backend methods to the backend event handler.
     /// </summary>
     public void RegisterBackendMethods()
@@ -1458,6 +1471,7 @@ public class PlatformManager : MonoBehaviour
         _backend.OnCreateMatch += OnCreateMatch;
         
         _backend.OnGameMessage += OnGameMessagesReceived;
+        _backend.OnGameMove += OnGameMovesReceived;
 
         _backend.OnConnectServer += OnConnectResult;
         _backend.OnReconnectMatchResult += OnReconnectMatchResult;
@@ -1610,6 +1624,24 @@ public class PlatformManager : MonoBehaviour
         // index-aligned.
         _gameMessageSenders = players;
         _gameMessages = messages;
+    }
+
+    /// <summary>
+    /// The match's moves so far, as the backend last delivered them.
+    /// </summary>
+    public List<string> GameMoves => _gameMoves;
+
+    public void OnGameMovesReceived(List<string> moves)
+    {
+        _gameMoves = moves;
+    }
+
+    /// <summary>
+    /// Sends the local player's move to the other players in the match.
+    /// </summary>
+    public void SendGameMove(string move)
+    {
+        _backend.SendGameMove(move);
     }
 
     /// <summary>

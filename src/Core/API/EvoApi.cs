@@ -45,6 +45,11 @@ namespace Core.API
         /// intelligence food.
         /// </summary>
         public event Action TurnChanged;
+        /// <summary>
+        /// Raised for each action the rules accept, before it changes the table, with the move that
+        /// repeats it on another client (ApplyMove).
+        /// </summary>
+        public event Action<GameMove> Moved;
 
         public EvoApi(GameFormat format, int sequenceIndex, int localPlayerIndex, int seed)
         {
@@ -220,6 +225,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(PlayFoodCard), player, card);
             _foodCards[player] = card;
             TurnChanged?.Invoke();
             StartTraitPlayWhenFoodCardsPlayed();
@@ -236,6 +242,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(PlayTrait), player, card, species);
             player.Hand.Remove(card);
             species.Traits.Add(card);
             return true;
@@ -250,6 +257,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(AddSpecies), player, discard);
             Discard(player, discard);
             player.Species.Add(new Species(player));
             return true;
@@ -261,6 +269,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(IncreaseBodySize), player, discard, species);
             Discard(player, discard);
             ((Species)species).BodySize++;
             return true;
@@ -272,6 +281,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(IncreasePopulation), player, discard, species);
             Discard(player, discard);
             ((Species)species).Population++;
             return true;
@@ -287,6 +297,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(EndTraitsPlayTurn), player);
             _passed.Add(player);
             if (_passed.Count == _players.Count)
             {
@@ -313,6 +324,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(Feed), player, null, species);
             int amount = Math.Min(species.HasFaceUpTrait(CardType.Foraging) ? 2 : 1, _wateringHole.GetFood());
             int eaten = ((Species)species).Eat(amount);
             _wateringHole.RemoveFood(eaten);
@@ -331,6 +343,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(IntelligenceFeed), player, discard, species);
             Discard(player, discard);
             Species feeder = (Species)species;
             feeder.UsedIntelligence = true;
@@ -400,6 +413,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(Attack), player, intelligenceDiscard, carnivore, target);
             if (useIntelligence)
             {
                 Discard(player, intelligenceDiscard);
@@ -427,6 +441,7 @@ namespace Core.API
             {
                 return false;
             }
+            Move(nameof(SkipFeedingTurn), player);
             _passed.Add(player);
             NextFeedingTurn();
             return true;
@@ -464,6 +479,58 @@ namespace Core.API
         public bool CanFeed(IPlayer player)
         {
             return player.Species.Any(species => CanEatFromWateringHole(species) || CanUseIntelligenceFood(species) || GetTargets(species, true).Count > 0);
+        }
+
+        /// <summary>
+        /// Repeats a move made on another client. False while this table has not reached the round,
+        /// phase and turn it was made in, or when the rules refuse it.
+        /// </summary>
+        public bool ApplyMove(GameMove move)
+        {
+            IPlayer player = _players[move.Seat];
+            if (move.Round != CurrentRound || move.Phase != ActivePhase || !CanTakeTurn(player))
+            {
+                return false;
+            }
+            Card card = player.Hand.FirstOrDefault(c => c.Index == move.Card);
+            ISpecies species = SpeciesAt(move.Seat, move.Species);
+            switch (move.Action)
+            {
+                case nameof(PlayFoodCard):
+                    return PlayFoodCard(player, card);
+                case nameof(PlayTrait):
+                    return PlayTrait(player, card, species);
+                case nameof(AddSpecies):
+                    return AddSpecies(player, card);
+                case nameof(IncreaseBodySize):
+                    return IncreaseBodySize(player, card, species);
+                case nameof(IncreasePopulation):
+                    return IncreasePopulation(player, card, species);
+                case nameof(EndTraitsPlayTurn):
+                    return EndTraitsPlayTurn(player);
+                case nameof(Feed):
+                    return Feed(player, species);
+                case nameof(IntelligenceFeed):
+                    return IntelligenceFeed(player, species, card);
+                case nameof(Attack):
+                    return Attack(player, species, SpeciesAt(move.TargetSeat, move.TargetSpecies), card);
+                case nameof(SkipFeedingTurn):
+                    return SkipFeedingTurn(player);
+                default:
+                    return false;
+            }
+        }
+
+        private void Move(string action, IPlayer player, Card card = null, ISpecies species = null, ISpecies target = null)
+        {
+            Moved?.Invoke(new GameMove { Round = CurrentRound, Phase = ActivePhase, Seat = _players.IndexOf(player), Action = action, Card = card != null ? card.Index : -1,
+                Species = species != null ? player.Species.IndexOf(species) : -1, TargetSeat = target != null ? _players.IndexOf(target.Owner) : -1,
+                TargetSpecies = target != null ? target.Owner.Species.IndexOf(target) : -1 });
+        }
+
+        private ISpecies SpeciesAt(int seat, int index)
+        {
+            return seat >= 0 && index >= 0 && index < _players[seat].Species.Count ? _players[seat].Species[index] : null;
         }
 
         private bool CanPlayCard(IPlayer player, Card card, ISpecies species)
@@ -552,7 +619,8 @@ namespace Core.API
         private void StartFeeding()
         {
             int food = 0;
-            foreach (Card card in _foodCards.Values)
+            // In seat order, so that every client of a match discards them alike.
+            foreach (Card card in _players.Select(player => _foodCards[player]))
             {
                 if (card != null)
                 {

@@ -17,7 +17,7 @@ namespace Core.API
 
         public int PlayerNum { get; private set; }
         public string PlayerName { get; private set; }
-        public PlayerType PlayerType { get; private set; }
+        public PlayerType PlayerType { get; internal set; }
         public OriginalPlayerType OriginalType { get; private set; }
         public List<ISpecies> Species { get; } = new List<ISpecies>();
         public List<Card> Hand { get; } = new List<Card>();

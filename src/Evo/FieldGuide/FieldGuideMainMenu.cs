@@ -80,6 +80,13 @@ namespace Evo.FieldGuide
 
       void Update()
       {
+         // A private game, hosted from the team page or joined by an invitation, opens the online
+         // scroll on its lobby.
+         if (PlatformManager.Instance.InPrivateGame && !FieldGuideManager.OnlineScroll.OpenToPrivateLobby)
+         {
+            FieldGuideManager.OnlineScroll.OpenToPrivateLobby = true;
+            FieldGuideManager.OpenOnlineScroll();
+         }
          // Interactable follows connectivity every frame, independent of the paid or free sprite
          // state.
          OnlineButton.interactable = PlatformManager.Instance.Online;

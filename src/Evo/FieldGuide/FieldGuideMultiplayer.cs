@@ -66,6 +66,27 @@ namespace Evo.FieldGuide
             Slots[index].DeactivateDroppable();
         }
 
+        /// <summary>
+        /// With friends on the team, invites them and the team's AIs to a private game, whose lobby
+        /// the main menu then opens. Without, joins the quick match, whose search runs on while the
+        /// player plays alone.
+        /// </summary>
+        public void OnStartClick()
+        {
+            List<FieldGuidePlayerDroppable> team = Slots.FindAll(slot => slot.IsActive);
+            List<string> friends = team.FindAll(slot => slot.Human).ConvertAll(slot => slot.FriendID);
+            List<FieldGuidePlayerDroppable> ais = team.FindAll(slot => !slot.Human);
+            if (friends.Count > 0)
+            {
+                PlatformManager.Instance.SendPrivateGameInvite(friends, ais.ConvertAll(slot => slot.Difficulty), ais.ConvertAll(slot => slot.Personality));
+            }
+            else
+            {
+                PlatformManager.Instance.FindMatch();
+                Parent.Manager.LoadGameScene(new Vector3(-500.0f, -240.0f, -750.0f));
+            }
+        }
+
         public string GetNameKey(AIDifficulty difficulty, AIPersonality personality)
         {
             return AI_NAME + personality;

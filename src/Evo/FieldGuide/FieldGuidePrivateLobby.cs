@@ -24,6 +24,8 @@ namespace Evo.FieldGuide
         private const string LOBBY_JOINED = "Lobby_Joined";
         private const string LOBBY_INVITED = "Lobby_Invited";
 
+        private bool _starting;
+
         private void Awake()
         {
             elementGroup = GetComponent<CanvasGroup>();
@@ -36,6 +38,66 @@ namespace Evo.FieldGuide
                 Slots[i].LParent = this;
                 Slots[i].PlayerIndex = i;
             }
+        }
+
+        /// <summary>
+        /// Shows the private game's invitation: the host, then each team slot's friend (joined
+        /// once in the match, gone once declined) or AI. When the host has started the match, the
+        /// game scene loads.
+        /// </summary>
+        private void Update()
+        {
+            UpdateOpacity();
+            PlayFabInvitation invitation = PlatformManager.Instance.AcceptedInvitation;
+            if (invitation == null)
+            {
+                return;
+            }
+            string[] ids = { invitation.HostID, invitation.PlayerOneID, invitation.PlayerTwoID, invitation.PlayerThreeID };
+            string[] difficulties = { null, invitation.PlayerOneDifficulty, invitation.PlayerTwoDifficulty, invitation.PlayerThreeDifficulty };
+            string[] personalities = { null, invitation.PlayerOnePersonality, invitation.PlayerTwoPersonality, invitation.PlayerThreePersonality };
+            for (int i = 0; i < Slots.Count && i < ids.Length; i++)
+            {
+                FieldGuidePlayerDroppable slot = Slots[i];
+                bool human = !string.IsNullOrEmpty(ids[i]) && !PlatformManager.Instance.DeclinedInvitations.Contains(ids[i]);
+                bool ai = string.IsNullOrEmpty(ids[i]) && !string.IsNullOrEmpty(difficulties[i]);
+                if (!human && !ai)
+                {
+                    if (slot.IsActive)
+                    {
+                        slot.DeactivateDroppable();
+                    }
+                }
+                else if (!slot.IsActive)
+                {
+                    slot.Human = human;
+                    slot.FriendIndex = -1 - i;
+                    slot.FriendID = ids[i];
+                    if (ai)
+                    {
+                        slot.Difficulty = (AIDifficulty)System.Enum.Parse(typeof(AIDifficulty), difficulties[i]);
+                        slot.Personality = (AIPersonality)System.Enum.Parse(typeof(AIPersonality), personalities[i]);
+                    }
+                    slot.ActivateDroppable();
+                }
+                else
+                {
+                    slot.UpdateDroppable();
+                }
+            }
+            if (PlatformManager.Instance.HasMatchStarted && !_starting)
+            {
+                _starting = true;
+                Parent.Manager.LoadGameScene(new Vector3(-500.0f, -240.0f, -750.0f));
+            }
+        }
+
+        /// <summary>
+        /// The host starts the match; a guest waits for the host.
+        /// </summary>
+        public void OnStartClick()
+        {
+            PlatformManager.Instance.StartMatch();
         }
 
         public string GetNameKey(AIDifficulty difficulty, AIPersonality personality)

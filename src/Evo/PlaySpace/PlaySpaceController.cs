@@ -38,6 +38,12 @@ namespace Evo.PlaySpace
         private const string DEFAULT_PLAYER_NAME = "Player";
 
         private EvoApi _evoApi;
+        private int _localPlayerIndex = LOCAL_PLAYER_INDEX;
+        /// <summary>
+        /// In a match, the PlayFab ids of its humans in their seats' order; null in a game of one.
+        /// </summary>
+        private List<string> _seatIDs;
+        private int _movesPlayed;
         private bool _shouldTimersStartOnPlayerTurn = true;
         private bool _isFoodCardArrowLooping;
         private float _nextAITurnTime;
@@ -69,6 +75,16 @@ namespace Evo.PlaySpace
                     personalities.Add(AIPersonality.Balanced);
                 }
             }
+            else if (platform.IsInGame && platform.HasMatchStarted)
+            {
+                // Every client of the match seats its humans in the room's order, then the team's
+                // AIs, and deals from the match's seed.
+                seed = platform.MatchSeed;
+                _seatIDs = platform.MatchIDs;
+                _localPlayerIndex = _seatIDs.IndexOf(platform.MyPlayFabID);
+                difficulties = platform.MatchAIDifficulties;
+                personalities = platform.MatchAIPersonalities;
+            }
             else
             {
                 seed = Random.Range(0, int.MaxValue);
@@ -84,32 +100,45 @@ namespace Evo.PlaySpace
                 personalities = saved.Players.Skip(1).Select(player => player.Personality).ToList();
             }
 
-            GameFormat format = IsSequenceMode ? GameFormat.Sequence : GameFormat.SinglePlayer;
-            _evoApi = new EvoApi(format, IsSequenceMode ? platform.SelectedSequenceIndex : -1, LOCAL_PLAYER_INDEX, seed);
+            GameFormat format = IsSequenceMode ? GameFormat.Sequence : (_seatIDs != null ? GameFormat.MP : GameFormat.SinglePlayer);
+            _evoApi = new EvoApi(format, IsSequenceMode ? platform.SelectedSequenceIndex : -1, _localPlayerIndex, seed);
             manager.EvoAPI = _evoApi;
             manager.PlaySpaceController = this;
-            manager.LocalPlayerIndex = LOCAL_PLAYER_INDEX;
+            manager.LocalPlayerIndex = _localPlayerIndex;
             manager.GameController = new GameController(_evoApi);
 
             List<PlayerState> players = new List<PlayerState>();
-            string name = string.IsNullOrEmpty(platform.PlayerAlias) ? DEFAULT_PLAYER_NAME : platform.PlayerAlias;
-            _evoApi.AddPlayer(new Player(LOCAL_PLAYER_INDEX, PlayerType.Local, OriginalPlayerType.Human, name, _evoApi));
-            players.Add(new PlayerState { Name = name, Type = PlayerType.Local.ToString(), PlayerAvatar = platform.ProfilePicture, PlayerColor = platform.ProfileColor, Wins = platform.StatWinsTotal, Elo = platform.StatElo });
+            if (_seatIDs != null)
+            {
+                AddMatchHumans(platform, seed, players);
+            }
+            else
+            {
+                string name = string.IsNullOrEmpty(platform.PlayerAlias) ? DEFAULT_PLAYER_NAME : platform.PlayerAlias;
+                _evoApi.AddPlayer(new Player(LOCAL_PLAYER_INDEX, PlayerType.Local, OriginalPlayerType.Human, name, _evoApi));
+                players.Add(new PlayerState { Name = name, Type = PlayerType.Local.ToString(), PlayerAvatar = platform.ProfilePicture, PlayerColor = platform.ProfileColor, Wins = platform.StatWinsTotal, Elo = platform.StatElo });
+            }
             for (int i = 0; i < difficulties.Count; i++)
             {
-                AIPlayer ai = new AIPlayer(i + 1, OriginalPlayerType.AI, difficulties[i], personalities[i], personalities[i] + " " + (i + 1), true, _evoApi);
-                ai.Controller = new AIController(seed + i + 1);
+                int seat = _evoApi.Players.Count;
+                AIPlayer ai = new AIPlayer(seat, OriginalPlayerType.AI, difficulties[i], personalities[i], personalities[i] + " " + seat, true, _evoApi);
+                ai.Controller = new AIController(seed + seat);
                 _evoApi.AddPlayer(ai);
                 players.Add(new PlayerState { Name = ai.PlayerName, Type = PlayerType.AI.ToString(), Difficulty = difficulties[i].ToString(), Personality = personalities[i].ToString() });
             }
             for (int i = 0; i < _evoApi.Players.Count; i++)
             {
-                BadgeContainers[i].Initialize(_evoApi.Players[i], i == LOCAL_PLAYER_INDEX);
+                BadgeContainers[i].Initialize(_evoApi.Players[i], i == _localPlayerIndex);
                 CardContainers[i].Initialize(_evoApi.Players[i]);
             }
 
             _evoApi.PhaseChanged += OnPhaseChanged;
             _evoApi.TurnChanged += OnTurnChanged;
+            if (_seatIDs != null)
+            {
+                _evoApi.Moved += OnMoved;
+                platform.EnableBackendGameEvents();
+            }
             UIController.InitializeUI(players, this, format, platform.IsInGame, saved != null ? saved.History : null);
             WorldSpaceUI.PlayerProgression.Initialize();
             SetFoodCardArrowLooping(false);
@@ -132,6 +161,66 @@ namespace Evo.PlaySpace
                 _evoApi.Restore(saved);
                 ShowPhase();
                 OnTurnChanged();
+            }
+        }
+
+        /// <summary>
+        /// The match's humans: this device's player local, the others proxies whose moves come
+        /// from the match. A proxy is an AI seat hosted elsewhere, so that the AI can play on for a
+        /// human who leaves.
+        /// </summary>
+        private void AddMatchHumans(PlatformManager platform, int seed, List<PlayerState> players)
+        {
+            List<string> names = platform.MatchNames.ConvertAll(name => string.IsNullOrEmpty(name) ? DEFAULT_PLAYER_NAME : name);
+            for (int i = 0; i < _seatIDs.Count; i++)
+            {
+                Player player = new Player(i, PlayerType.Local, OriginalPlayerType.Human, names[i], _evoApi);
+                if (i != _localPlayerIndex)
+                {
+                    player = new AIPlayer(i, OriginalPlayerType.Human, AIDifficulty.Beginner, AIPersonality.Balanced, names[i], false, _evoApi) { PlayerType = PlayerType.Proxy, Controller = new AIController(seed + i) };
+                }
+                _evoApi.AddPlayer(player);
+                players.Add(new PlayerState { Name = names[i], Type = player.PlayerType.ToString(), PlayerAvatar = platform.MatchAvatars[i], PlayerColor = platform.MatchColors[i] });
+            }
+        }
+
+        /// <summary>
+        /// The local player's moves go to the match.
+        /// </summary>
+        private void OnMoved(GameMove move)
+        {
+            if (move.Seat == _localPlayerIndex)
+            {
+                PlatformManager.Instance.SendGameMove(JsonUtility.ToJson(move));
+            }
+        }
+
+        /// <summary>
+        /// Puts the other humans' moves on the table in the order the match relayed them, each once
+        /// the table has reached it. A human no longer in the match (left or dropped) is played on
+        /// by the AI after their last move.
+        /// </summary>
+        private void PlayMatchMoves()
+        {
+            List<string> moves = PlatformManager.Instance.GameMoves;
+            for (; _movesPlayed < moves.Count; _movesPlayed++)
+            {
+                GameMove move = JsonUtility.FromJson<GameMove>(moves[_movesPlayed]);
+                if (_evoApi.Players[move.Seat].PlayerType == PlayerType.Proxy && !_evoApi.ApplyMove(move))
+                {
+                    break;
+                }
+            }
+            List<string> inMatch = PlatformManager.Instance.MatchIDs;
+            List<int> waiting = moves.Skip(_movesPlayed).Select(move => JsonUtility.FromJson<GameMove>(move).Seat).ToList();
+            for (int i = 0; i < _seatIDs.Count; i++)
+            {
+                AIPlayer seat = _evoApi.Players[i] as AIPlayer;
+                if (seat != null && seat.PlayerType == PlayerType.Proxy && !inMatch.Contains(_seatIDs[i]) && !waiting.Contains(i))
+                {
+                    seat.PlayerType = PlayerType.AI;
+                    seat.IsHostedLocally = true;
+                }
             }
         }
 
@@ -159,7 +248,8 @@ namespace Evo.PlaySpace
         /// </summary>
         private void SaveGame()
         {
-            if (!EvoManager.Instance.IsGameInitialized)
+            // A match is kept by the server, not in the save.
+            if (!EvoManager.Instance.IsGameInitialized || _seatIDs != null)
             {
                 return;
             }
@@ -188,6 +278,10 @@ namespace Evo.PlaySpace
             {
                 return;
             }
+            if (_seatIDs != null)
+            {
+                PlayMatchMoves();
+            }
             if (_isFoodCardArrowLooping)
             {
                 FoodCardArrow.UpdateArrow(Camera.main.WorldToScreenPoint(UIController.DiscardDroppable.transform.position));
@@ -211,12 +305,12 @@ namespace Evo.PlaySpace
 
         public CardContainer GetLocalPlayerCardContainer()
         {
-            return CardContainers[LOCAL_PLAYER_INDEX];
+            return CardContainers[_localPlayerIndex];
         }
 
         public BadgeContainer GetLocalPlayerBadgeContainer()
         {
-            return BadgeContainers[LOCAL_PLAYER_INDEX];
+            return BadgeContainers[_localPlayerIndex];
         }
 
         public void SetShouldTimersStartOnPlayerTurn(bool shouldStart)

@@ -166,7 +166,7 @@ namespace Zalrevia.FieldGuide {
 		/// </summary>
 		public void UpdateDroppable() {
 			if(IsActive && Human) {
-				// Negative friend indices (-1 host, -2 player one, -3 player two) refer to the
+				// Negative friend indices (-1 host, -2 player one, -3 player two, -4 player three) refer to the
 				// accepted invitation, not the friends list.
 				if(FriendIndex < 0) {
 					this.PlayerName.text = GetName(FriendIndex);
@@ -297,7 +297,7 @@ namespace Zalrevia.FieldGuide {
 		}
 
 		/// <summary>
-		/// Indices -1 to -3 read the accepted invitation; any other value indexes Friends directly
+		/// Indices -1 to -4 read the accepted invitation; any other value indexes Friends directly
 		/// and throws if out of range.
 		/// </summary>
 		public string GetName(int friendIndex) {
@@ -308,6 +308,8 @@ namespace Zalrevia.FieldGuide {
 					return PlatformManager.Instance.AcceptedInvitation.PlayerOneName;
 				case -3:
 					return PlatformManager.Instance.AcceptedInvitation.PlayerTwoName;
+				case -4:
+					return PlatformManager.Instance.AcceptedInvitation.PlayerThreeName;
 				default:
 					return PlatformManager.Instance.Friends[friendIndex].DisplayName;
 			}
@@ -359,6 +361,8 @@ namespace Zalrevia.FieldGuide {
 						return LParent.Parent.Manager.PlayerAvatars.GetAvatarSprite(PlatformManager.Instance.AcceptedInvitation.PlayerOneAvatar);
 					case -3:
 						return LParent.Parent.Manager.PlayerAvatars.GetAvatarSprite(PlatformManager.Instance.AcceptedInvitation.PlayerTwoAvatar);
+					case -4:
+						return LParent.Parent.Manager.PlayerAvatars.GetAvatarSprite(PlatformManager.Instance.AcceptedInvitation.PlayerThreeAvatar);
 					default:
 						return LParent.Parent.Manager.PlayerAvatars.GetAvatarSprite(PlatformManager.Instance.Friends[friendIndex].PlayerAvatar);
 				}
@@ -381,6 +385,8 @@ namespace Zalrevia.FieldGuide {
 						return LParent.Parent.Manager.PlayerAvatars.GetPrimaryColor(PlatformManager.Instance.AcceptedInvitation.PlayerOneColor);
 					case -3:
 						return LParent.Parent.Manager.PlayerAvatars.GetPrimaryColor(PlatformManager.Instance.AcceptedInvitation.PlayerTwoColor);
+					case -4:
+						return LParent.Parent.Manager.PlayerAvatars.GetPrimaryColor(PlatformManager.Instance.AcceptedInvitation.PlayerThreeColor);
 					default:
 						return LParent.Parent.Manager.PlayerAvatars.GetPrimaryColor(PlatformManager.Instance.Friends[friendIndex].PlayerColor);
 				}
@@ -402,6 +408,8 @@ namespace Zalrevia.FieldGuide {
 						return LParent.Parent.Manager.PlayerAvatars.GetSecondaryColor(PlatformManager.Instance.AcceptedInvitation.PlayerOneColor);
 					case -3:
 						return LParent.Parent.Manager.PlayerAvatars.GetSecondaryColor(PlatformManager.Instance.AcceptedInvitation.PlayerTwoColor);
+					case -4:
+						return LParent.Parent.Manager.PlayerAvatars.GetSecondaryColor(PlatformManager.Instance.AcceptedInvitation.PlayerThreeColor);
 					default:
 						return LParent.Parent.Manager.PlayerAvatars.GetSecondaryColor(PlatformManager.Instance.Friends[friendIndex].PlayerColor);
 				}
