@@ -25,7 +25,7 @@ public class MultiplayerTests
         private List<string> _moves = new List<string>();
         private int _played;
 
-        internal Table(BackendManager bob, params AIDifficulty[] ais)
+        internal Table(BackendManager bob)
         {
             int seed = bob.MatchSeed, seat = bob.MatchIDs.IndexOf(bob.MyPlayFabID);
             Api = new EvoApi(GameFormat.MP, -1, seat, seed);
@@ -33,10 +33,10 @@ public class MultiplayerTests
             {
                 Api.AddPlayer(new Player(i, i == seat ? PlayerType.Local : PlayerType.Proxy, OriginalPlayerType.Human, bob.MatchNames[i], Api));
             }
-            foreach (AIDifficulty difficulty in ais)
+            for (int i = 0; i < bob.MatchAIDifficulties.Count; i++)
             {
                 int n = Api.Players.Count;
-                Api.AddPlayer(new AIPlayer(n, OriginalPlayerType.AI, difficulty, AIPersonality.Balanced, "AI", true, Api) { Controller = new AIController(seed + n) });
+                Api.AddPlayer(new AIPlayer(n, OriginalPlayerType.AI, bob.MatchAIDifficulties[i], bob.MatchAIPersonalities[i], "AI", true, Api) { Controller = new AIController(seed + n) });
             }
             Api.Moved += move => { if (move.Seat == seat) bob.SendGameMove(JsonUtility.ToJson(move)); };
             bob.OnGameMove += moves => _moves = moves;
@@ -44,8 +44,8 @@ public class MultiplayerTests
             Api.StartGame();
         }
 
-        /// <summary>One frame: the moves relayed so far, the AIs' turns, then Bob's food card, pass, or plant food.</summary>
-        internal bool Step()
+        /// <summary>One frame: the moves relayed so far, the AIs' turns, then Bob's food card, pass, or plant food (unless he starves).</summary>
+        internal bool Step(bool feed = true)
         {
             for (; _played < _moves.Count; _played++)
             {
@@ -60,7 +60,7 @@ public class MultiplayerTests
                 ai.Controller.TakeTurn(Api, ai);
             }
             IPlayer bob = Api.GetLocalPlayer();
-            ISpecies eater = bob.Species.FirstOrDefault(Api.CanEatFromWateringHole);
+            ISpecies eater = feed ? bob.Species.FirstOrDefault(Api.CanEatFromWateringHole) : null;
             if (Api.CanTakeTurn(bob))
             {
                 _ = Api.ActivePhase == Phase.FOOD_CARD ? Api.PlayFoodCard(bob, bob.Hand[0]) : Api.ActivePhase == Phase.TRAIT_PLAY ? Api.EndTraitsPlayTurn(bob)
@@ -100,6 +100,40 @@ public class MultiplayerTests
         return JsonUtility.ToJson(save);
     }
 
+    /// <summary>The menu's main page and online scroll, its team page holding three slots and its lobby four.</summary>
+    private static FieldGuideOnlineScroll Menu()
+    {
+        new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
+        FieldGuideManager m = Make<FieldGuideManager>("FieldGuide");
+        m.PlayerAvatars = Asset<PlayerAvatarManager>();
+        m.PlayerAvatars.PlayerSprites = Enumerable.Range(0, 35).Select(i => new Sprite()).ToList();
+        m.PlayerAvatars.PrimaryColors = m.PlayerAvatars.SecondaryColors = Enumerable.Repeat(Color.white, 20).ToList();
+        FieldGuideOnlineScroll online = m.OnlineScroll = Make<FieldGuideOnlineScroll>("OnlineScroll");
+        online.Manager = m;
+        online.MultiplayerScreen = Page<FieldGuideMultiplayer>(online, 3);
+        online.PrivateLobbyScreen = Page<FieldGuidePrivateLobby>(online, 4);
+        online.gameObject.SetActive(true);
+        FieldGuideMainMenu main = m.MainMenu = Make<FieldGuideMainMenu>("MainMenu");
+        main.FieldGuideManager = m;
+        main.NewsView = Make<EvoNewsView>("News", main);
+        main.NewsView.Container = Child(main.NewsView, "Rows");
+        main.NewsView.DefaultItem = Make<EvoNewsLineView>("Row", main.NewsView);
+        main.NewsView.gameObject.SetActive(true);
+        main.gameObject.SetActive(true);
+        return online;
+    }
+
+    private static T Page<T>(FieldGuideOnlineScroll online, int slots) where T : FieldGuideScrollPage
+    {
+        T page = Make<T>(typeof(T).Name, online);
+        page.Parent = online;
+        typeof(T).GetField("Slots").SetValue(page, Enumerable.Range(0, slots).Select(i => Make<FieldGuidePlayerDroppable>("Slot" + i, page)).ToList());
+        typeof(T).GetField("SmallPaints").SetValue(page, Enumerable.Range(0, 4).Select(i => new Sprite()).ToList());
+        ((List<FieldGuidePlayerDroppable>)typeof(T).GetField("Slots").GetValue(page)).ForEach(slot => slot.gameObject.SetActive(true));
+        page.gameObject.SetActive(true);
+        return page;
+    }
+
     private static PlayerProgressionData Progression => GameScene.Controller.WorldSpaceUI.PlayerProgression.PlayerProgressionData;
 
     [Fact]
@@ -129,5 +163,77 @@ public class MultiplayerTests
         GameScene.Api.GetGameEndLeaderboard(board);
         Assert.Equal(new[] { bobSeat, ann }, board);
         Assert.Equal((1, 0, 1), (Progression.MultiplayerADayDiscovery, Progression.BeatAHumanDiscovery, Progression.LoseToAHumanDiscovery));
+    }
+
+    [Fact]
+    public void APrivateMatchFromTheTeamPageFillsTheLobbyAndSeatsTheTeamsAIOnBothClients()
+    {
+        BackendManager bob = null;
+        GameScene.Start(p =>
+        {
+            bob = Online(p, 8);
+            p.AddFriend(bob.MyPlayFabID);
+            Assert.True(FrameRunner.RunUntil(() => p.Friends.Count == 1, 600));
+            FieldGuideOnlineScroll online = Menu();
+            FrameRunner.Step();
+            online.MultiplayerScreen.AddFriend(0);
+            online.MultiplayerScreen.AddAI(AIDifficulty.Intermediate, AIPersonality.Aggressive);
+            online.MultiplayerScreen.OnStartClick();
+            List<FieldGuidePlayerDroppable> slots = online.PrivateLobbyScreen.Slots;
+            Assert.True(FrameRunner.RunUntil(() => bob.CurrentInvitation != null && slots[1].PlayerTypeText.Term == "Lobby_Invited", 1200));
+            Assert.True(online.PrivateLobbyScreen.Visible && !online.MultiplayerScreen.Visible);
+            Assert.Equal(("Host", "Bob", "The Hunter", false), (slots[0].PlayerTypeText.Term.Replace("Lobby_", ""), slots[1].PlayerName.text, slots[2].PlayerName.text, slots[3].IsActive));
+
+            bob.AcceptInvitation();
+            Assert.True(FrameRunner.RunUntil(() => slots[1].PlayerTypeText.Term == "Lobby_Joined", 600));
+            online.PrivateLobbyScreen.OnStartClick();
+            Assert.True(FrameRunner.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == PlatformManager.GAME_SCENE, 1200));
+        });
+        Assert.True(FrameRunner.RunUntil(() => !GameScene.Api.IsSaveStateNull(), 600));
+        Assert.Equal(new[] { PlayerType.Local, PlayerType.Proxy, PlayerType.AI }, GameScene.Api.Players.Select(player => player.PlayerType));
+        Assert.Equal(AIDifficulty.Intermediate, ((AIPlayer)GameScene.Api.Players[2]).Difficulty);
+
+        PlayToEnd(new Table(bob));
+        Assert.Null(Progression);
+    }
+
+    [Fact]
+    public void APlayerWhoLeavesMidGameIsPlayedOnByTheAIAndFlaggedAsForfeitedAtTheEnd()
+    {
+        BackendManager bob = null;
+        GameScene.Start(p =>
+        {
+            bob = Online(p, 24);
+            p.FindMatch();
+            Assert.True(FrameRunner.RunUntil(() => p.IsInGame, 600));
+            bob.FindMatch();
+            Assert.True(FrameRunner.RunUntil(() => p.HasMatchStarted, 3000));
+        });
+        EvoApi api = GameScene.Api;
+        Table table = new Table(bob);
+        // Bob lets his species starve until round 10, then leaves; Ann feeds hers.
+        Assert.True(GameScene.PlayUntil(() =>
+        {
+            if (bob.IsInGame && table.Api.CurrentRound < 10)
+            {
+                table.Step(false);
+            }
+            else if (bob.IsInGame)
+            {
+                bob.LeaveMatch();
+            }
+            if (api.ActivePhase == Phase.FEEDING && api.CanTakeTurn(api.GetLocalPlayer()))
+            {
+                GameScene.Controller.GetLocalPlayerBadgeContainer().GetComponentsInChildren<PSSpecies>().FirstOrDefault(badge => api.CanEatFromWateringHole(badge.Species))?.OnClick();
+            }
+            return api.ActivePhase == Phase.GAME_END;
+        }));
+        Assert.Equal((PlayerType.AI, OriginalPlayerType.Human), (api.Players[1].PlayerType, api.Players[1].OriginalType));
+
+        EndGamePipTally tally = GameScene.UI.EndGamePipTally;
+        tally.OnFFButtonClick();
+        Transform flagged = null;
+        Assert.True(FrameRunner.RunUntil(() => (flagged = tally.FinalScoresContentParent.Cast<Transform>().FirstOrDefault(row => row.GetComponentInChildren<ForfeitToolTip>().ShowToolTip)) != null, 3000));
+        Assert.Equal("Bob", flagged.GetChild(2).GetComponent<UnityEngine.UI.Text>().text);
     }
 }
