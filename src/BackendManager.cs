@@ -30,6 +30,7 @@ public class BackendManager : MonoBehaviour
     private const string COLOR_KEY = "color";
     private const string READY_KEY = "ready";
     private const string SEED_KEY = "seed";
+    private const string SEATS_KEY = "seats";
 
     private const string TEXT_MAIL = "text";
     private const string INVITE_MAIL = "invite";
@@ -180,6 +181,8 @@ public class BackendManager : MonoBehaviour
     public List<string> MatchNames => RoomPlayers.Select(p => p.NickName).ToList();
     public List<int> MatchAvatars => RoomPlayers.Select(p => PlayerProperty(p, AVATAR_KEY)).ToList();
     public List<int> MatchColors => RoomPlayers.Select(p => PlayerProperty(p, COLOR_KEY)).ToList();
+    /// <summary>The match's players as the host started it, in the room's order.</summary>
+    public List<string> MatchSeats => CurrentRoom != null && CurrentRoom.CustomProperties.TryGetValue(SEATS_KEY, out object seats) ? ((string[])seats).ToList() : MatchIDs;
     /// <summary>The seed the host drew when it started the match, the same for every client.</summary>
     public int MatchSeed => CurrentRoom != null && CurrentRoom.CustomProperties.TryGetValue(SEED_KEY, out object seed) ? (int)seed : 0;
     /// <summary>The AIs of the private game's team, from its invitation.</summary>
@@ -1304,7 +1307,7 @@ public class BackendManager : MonoBehaviour
     {
         if (IsHost && !_matchStarted)
         {
-            _photon.OpSetCustomPropertiesOfRoom(new Dictionary<string, object> { { STARTED_KEY, true }, { SEED_KEY, UnityEngine.Random.Range(0, int.MaxValue) } });
+            _photon.OpSetCustomPropertiesOfRoom(new Dictionary<string, object> { { STARTED_KEY, true }, { SEED_KEY, UnityEngine.Random.Range(0, int.MaxValue) }, { SEATS_KEY, MatchIDs.ToArray() } });
             _photon.OpSetRoomOpen(false);
         }
     }

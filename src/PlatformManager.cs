@@ -1433,6 +1433,11 @@ public class PlatformManager : MonoBehaviour
     public List<int> MatchColors => _backend.MatchColors;
 
     /// <summary>
+    /// The started match's players, in the order every client seats them.
+    /// </summary>
+    public List<string> MatchSeats => _backend.MatchSeats;
+
+    /// <summary>
     /// The seed of the started match's table, the same on every client.
     /// </summary>
     public int MatchSeed => _backend.MatchSeed;

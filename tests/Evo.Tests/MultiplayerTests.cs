@@ -169,7 +169,7 @@ public class MultiplayerTests
     public void APrivateMatchFromTheTeamPageFillsTheLobbyAndSeatsTheTeamsAIOnBothClients()
     {
         BackendManager bob = null;
-        GameScene.Start(p =>
+        PlatformManager pm = GameScene.Start(p =>
         {
             bob = Online(p, 8);
             p.AddFriend(bob.MyPlayFabID);
@@ -193,7 +193,13 @@ public class MultiplayerTests
         Assert.Equal(new[] { PlayerType.Local, PlayerType.Proxy, PlayerType.AI }, GameScene.Api.Players.Select(player => player.PlayerType));
         Assert.Equal(AIDifficulty.Intermediate, ((AIPlayer)GameScene.Api.Players[2]).Difficulty);
 
-        PlayToEnd(new Table(bob));
+        // Halfway the scene reloads, as after a lost connection: the table is dealt again and every move put back on it.
+        Table table = new Table(bob);
+        Assert.True(GameScene.PlayUntil(() => table.Step() || GameScene.Api.CurrentRound == 8));
+        PlaySpaceController before = GameScene.Controller;
+        pm.ReloadPlaySpace();
+        Assert.True(FrameRunner.RunUntil(() => GameScene.Controller != before && EvoManager.Instance.IsGameInitialized, 3000));
+        PlayToEnd(table);
         Assert.Null(Progression);
     }
 

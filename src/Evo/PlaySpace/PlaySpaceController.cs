@@ -44,6 +44,11 @@ namespace Evo.PlaySpace
         /// </summary>
         private List<string> _seatIDs;
         private int _movesPlayed;
+        /// <summary>
+        /// The moves relayed before this scene dealt the table (after a reload or a rejoin): all of
+        /// them go back on it, this player's own too.
+        /// </summary>
+        private int _movesBefore;
         private bool _shouldTimersStartOnPlayerTurn = true;
         private bool _isFoodCardArrowLooping;
         private float _nextAITurnTime;
@@ -80,7 +85,7 @@ namespace Evo.PlaySpace
                 // Every client of the match seats its humans in the room's order, then the team's
                 // AIs, and deals from the match's seed.
                 seed = platform.MatchSeed;
-                _seatIDs = platform.MatchIDs;
+                _seatIDs = platform.MatchSeats;
                 _localPlayerIndex = _seatIDs.IndexOf(platform.MyPlayFabID);
                 difficulties = platform.MatchAIDifficulties;
                 personalities = platform.MatchAIPersonalities;
@@ -138,6 +143,7 @@ namespace Evo.PlaySpace
             {
                 _evoApi.Moved += OnMoved;
                 platform.EnableBackendGameEvents();
+                _movesBefore = platform.GameMoves.Count;
             }
             UIController.InitializeUI(players, this, format, platform.IsInGame, saved != null ? saved.History : null);
             WorldSpaceUI.PlayerProgression.Initialize();
@@ -156,6 +162,10 @@ namespace Evo.PlaySpace
             {
                 _evoApi.StartGame();
             }
+            if (_seatIDs != null)
+            {
+                PlayMatchMoves(true);
+            }
             else
             {
                 _evoApi.Restore(saved);
@@ -171,25 +181,24 @@ namespace Evo.PlaySpace
         /// </summary>
         private void AddMatchHumans(PlatformManager platform, int seed, List<PlayerState> players)
         {
-            List<string> names = platform.MatchNames.ConvertAll(name => string.IsNullOrEmpty(name) ? DEFAULT_PLAYER_NAME : name);
+            List<string> ids = platform.MatchIDs;
             for (int i = 0; i < _seatIDs.Count; i++)
             {
-                Player player = new Player(i, PlayerType.Local, OriginalPlayerType.Human, names[i], _evoApi);
-                if (i != _localPlayerIndex)
-                {
-                    player = new AIPlayer(i, OriginalPlayerType.Human, AIDifficulty.Beginner, AIPersonality.Balanced, names[i], false, _evoApi) { PlayerType = PlayerType.Proxy, Controller = new AIController(seed + i) };
-                }
+                int at = ids.IndexOf(_seatIDs[i]);
+                string name = at >= 0 && !string.IsNullOrEmpty(platform.MatchNames[at]) ? platform.MatchNames[at] : DEFAULT_PLAYER_NAME;
+                Player player = i == _localPlayerIndex ? new Player(i, PlayerType.Local, OriginalPlayerType.Human, name, _evoApi)
+                    : new AIPlayer(i, OriginalPlayerType.Human, AIDifficulty.Beginner, AIPersonality.Balanced, name, false, _evoApi) { PlayerType = PlayerType.Proxy, Controller = new AIController(seed + i) };
                 _evoApi.AddPlayer(player);
-                players.Add(new PlayerState { Name = names[i], Type = player.PlayerType.ToString(), PlayerAvatar = platform.MatchAvatars[i], PlayerColor = platform.MatchColors[i] });
+                players.Add(new PlayerState { Name = name, Type = player.PlayerType.ToString(), PlayerAvatar = at >= 0 ? platform.MatchAvatars[at] : 0, PlayerColor = at >= 0 ? platform.MatchColors[at] : 0 });
             }
         }
 
         /// <summary>
-        /// The local player's moves go to the match.
+        /// The local player's moves go to the match, but for those it relayed before.
         /// </summary>
         private void OnMoved(GameMove move)
         {
-            if (move.Seat == _localPlayerIndex)
+            if (move.Seat == _localPlayerIndex && _movesPlayed >= _movesBefore)
             {
                 PlatformManager.Instance.SendGameMove(JsonUtility.ToJson(move));
             }
@@ -197,20 +206,35 @@ namespace Evo.PlaySpace
 
         /// <summary>
         /// Puts the other humans' moves on the table in the order the match relayed them, each once
-        /// the table has reached it. A human no longer in the match (left or dropped) is played on
-        /// by the AI after their last move.
+        /// the table has reached it. Catching up (a table dealt after moves were made), the
+        /// computer players take their turns between them at once, so that the player meets the
+        /// table as it stands.
         /// </summary>
-        private void PlayMatchMoves()
+        private void PlayMatchMoves(bool catchUp)
         {
             List<string> moves = PlatformManager.Instance.GameMoves;
-            for (; _movesPlayed < moves.Count; _movesPlayed++)
+            while (_movesPlayed < moves.Count)
             {
                 GameMove move = JsonUtility.FromJson<GameMove>(moves[_movesPlayed]);
-                if (_evoApi.Players[move.Seat].PlayerType == PlayerType.Proxy && !_evoApi.ApplyMove(move))
+                if ((_movesPlayed >= _movesBefore && _evoApi.Players[move.Seat].PlayerType != PlayerType.Proxy) || _evoApi.ApplyMove(move))
+                {
+                    _movesPlayed++;
+                }
+                else if (!catchUp || !ReplaceLeftPlayers(moves) && !TakeAITurn())
                 {
                     break;
                 }
             }
+            ReplaceLeftPlayers(moves);
+        }
+
+        /// <summary>
+        /// A human no longer in the match (left or dropped) is played on by the AI after their last
+        /// move. True when one was.
+        /// </summary>
+        private bool ReplaceLeftPlayers(List<string> moves)
+        {
+            bool replaced = false;
             List<string> inMatch = PlatformManager.Instance.MatchIDs;
             List<int> waiting = moves.Skip(_movesPlayed).Select(move => JsonUtility.FromJson<GameMove>(move).Seat).ToList();
             for (int i = 0; i < _seatIDs.Count; i++)
@@ -219,9 +243,10 @@ namespace Evo.PlaySpace
                 if (seat != null && seat.PlayerType == PlayerType.Proxy && !inMatch.Contains(_seatIDs[i]) && !waiting.Contains(i))
                 {
                     seat.PlayerType = PlayerType.AI;
-                    seat.IsHostedLocally = true;
+                    seat.IsHostedLocally = replaced = true;
                 }
             }
+            return replaced;
         }
 
         /// <summary>
@@ -280,7 +305,7 @@ namespace Evo.PlaySpace
             }
             if (_seatIDs != null)
             {
-                PlayMatchMoves();
+                PlayMatchMoves(false);
             }
             if (_isFoodCardArrowLooping)
             {
@@ -291,6 +316,14 @@ namespace Evo.PlaySpace
             {
                 return;
             }
+            TakeAITurn();
+        }
+
+        /// <summary>
+        /// The first computer player whose turn it is takes it; false when none can.
+        /// </summary>
+        private bool TakeAITurn()
+        {
             foreach (IPlayer player in _evoApi.Players)
             {
                 AIPlayer ai = player as AIPlayer;
@@ -298,9 +331,10 @@ namespace Evo.PlaySpace
                 {
                     _nextAITurnTime = Time.time + AITurnDelay / PlatformManager.Instance.AnimationSpeed;
                     ai.Controller.TakeTurn(_evoApi, ai);
-                    return;
+                    return true;
                 }
             }
+            return false;
         }
 
         public CardContainer GetLocalPlayerCardContainer()
