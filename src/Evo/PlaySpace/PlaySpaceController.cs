@@ -161,10 +161,10 @@ namespace Evo.PlaySpace
             if (saved == null)
             {
                 _evoApi.StartGame();
-            }
-            if (_seatIDs != null)
-            {
-                PlayMatchMoves(true);
+                if (_seatIDs != null)
+                {
+                    PlayMatchMoves(true);
+                }
             }
             else
             {
