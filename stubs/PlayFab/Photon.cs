@@ -85,8 +85,20 @@ namespace Photon.Realtime
         public int MasterClientId { get; internal set; }
         public int PlayerTtl { get; internal set; }
         public Dictionary<string, object> CustomProperties { get; internal set; }
-        /// <summary>Active and inactive players by actor number.</summary>
-        public SortedDictionary<int, Player> Players { get; } = new SortedDictionary<int, Player>();
+        private readonly SortedDictionary<int, Player> _players = new SortedDictionary<int, Player>();
+
+        /// <summary>Active and inactive players by actor number; an inactive player's slot goes once the room's PlayerTtl has passed.</summary>
+        public SortedDictionary<int, Player> Players
+        {
+            get
+            {
+                foreach (Player gone in _players.Values.Where(p => p.IsInactive && PlayerTtl > 0 && Time.time - p.InactiveSince > PlayerTtl / 1000f).ToList())
+                {
+                    _players.Remove(gone.ActorNumber);
+                }
+                return _players;
+            }
+        }
         public int PlayerCount => Players.Values.Count(p => !p.IsInactive);
 
         internal int NextActor = 1;
@@ -276,10 +288,6 @@ namespace Photon.Realtime
                 {
                     OnJoinRoomFailed?.Invoke(ErrorCode.GameDoesNotExist);
                     return;
-                }
-                foreach (Player gone in room.Players.Values.Where(p => p.IsInactive && room.PlayerTtl > 0 && Time.time - p.InactiveSince > room.PlayerTtl / 1000f).ToList())
-                {
-                    room.Players.Remove(gone.ActorNumber);
                 }
                 Player slot = room.Players.Values.FirstOrDefault(p => p.IsInactive && p.UserId == UserId);
                 if (slot == null)

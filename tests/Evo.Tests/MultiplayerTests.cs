@@ -242,4 +242,30 @@ public class MultiplayerTests
         Assert.True(FrameRunner.RunUntil(() => (flagged = tally.FinalScoresContentParent.Cast<Transform>().FirstOrDefault(row => row.GetComponentInChildren<ForfeitToolTip>().ShowToolTip)) != null, 3000));
         Assert.Equal("Bob", flagged.GetChild(2).GetComponent<UnityEngine.UI.Text>().text);
     }
+
+    [Fact]
+    public void AGuestWhoAcceptsWaitsInTheLobbyUntilTheHostStartsThenPlaysTheSecondSeat()
+    {
+        BackendManager bob = null;
+        GameScene.Start(p =>
+        {
+            bob = Online(p, 8);
+            FieldGuideOnlineScroll online = Menu();
+            bob.SendPrivateGameInvite(new List<string> { p.MyPlayFabID });
+            Assert.True(FrameRunner.RunUntil(() => p.CurrentInvitation != null, 1200));
+            p.AcceptInvitation();
+            List<FieldGuidePlayerDroppable> slots = online.PrivateLobbyScreen.Slots;
+            Assert.True(FrameRunner.RunUntil(() => online.PrivateLobbyScreen.Visible && slots[1].PlayerTypeText.Term == "Lobby_Joined", 600));
+            Assert.Equal(("Lobby_Host", "Bob"), (slots[0].PlayerTypeText.Term, slots[0].PlayerName.text));
+
+            online.PrivateLobbyScreen.OnStartClick();
+            FrameRunner.Run(60);
+            Assert.False(p.HasMatchStarted);
+            bob.StartMatch();
+            Assert.True(FrameRunner.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == PlatformManager.GAME_SCENE, 1200));
+        });
+        Assert.True(FrameRunner.RunUntil(() => !GameScene.Api.IsSaveStateNull(), 600));
+        Assert.Equal(new[] { PlayerType.Proxy, PlayerType.Local }, GameScene.Api.Players.Select(player => player.PlayerType));
+        PlayToEnd(new Table(bob));
+    }
 }
