@@ -27,9 +27,9 @@ public class MultiplayerTests
 
         internal Table(BackendManager bob)
         {
-            int seed = bob.MatchSeed, seat = bob.MatchIDs.IndexOf(bob.MyPlayFabID);
+            int seed = bob.MatchSeed, seat = bob.MatchSeats.IndexOf(bob.MyPlayFabID);
             Api = new EvoApi(GameFormat.MP, -1, seat, seed);
-            for (int i = 0; i < bob.MatchIDs.Count; i++)
+            for (int i = 0; i < bob.MatchSeats.Count; i++)
             {
                 Api.AddPlayer(new Player(i, i == seat ? PlayerType.Local : PlayerType.Proxy, OriginalPlayerType.Human, bob.MatchNames[i], Api));
             }
@@ -115,10 +115,15 @@ public class MultiplayerTests
         online.gameObject.SetActive(true);
         FieldGuideMainMenu main = m.MainMenu = Make<FieldGuideMainMenu>("MainMenu");
         main.FieldGuideManager = m;
-        main.NewsView = Make<EvoNewsView>("News", main);
-        main.NewsView.Container = Child(main.NewsView, "Rows");
-        main.NewsView.DefaultItem = Make<EvoNewsLineView>("Row", main.NewsView);
-        main.NewsView.gameObject.SetActive(true);
+        EvoNewsView news = main.NewsView = Make<EvoNewsView>("News", main);
+        news.Container = Child(news, "Rows");
+        news.DefaultItem = Make<EvoNewsLineView>("Row", news);
+        EvoNewsAnnouncement announce = Make<EvoNewsAnnouncement>("Announcement", news.DefaultItem);
+        announce.Parent = news;
+        announce.gameObject.SetActive(true);
+        typeof(EvoNewsLineView).GetField("AnnounceTemplate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(news.DefaultItem, announce);
+        news.DefaultItem.gameObject.SetActive(true);
+        news.gameObject.SetActive(true);
         main.gameObject.SetActive(true);
         return online;
     }

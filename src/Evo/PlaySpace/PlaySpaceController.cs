@@ -80,10 +80,10 @@ namespace Evo.PlaySpace
                     personalities.Add(AIPersonality.Balanced);
                 }
             }
-            else if (platform.IsInGame && platform.HasMatchStarted)
+            else if (platform.IsInGame && platform.HasMatchStarted && platform.MatchSeats.Contains(platform.MyPlayFabID))
             {
                 // Every client of the match seats its humans in the room's order, then the team's
-                // AIs, and deals from the match's seed.
+                // AIs, and deals from the match's seed (the room must be reached for them).
                 seed = platform.MatchSeed;
                 _seatIDs = platform.MatchSeats;
                 _localPlayerIndex = _seatIDs.IndexOf(platform.MyPlayFabID);
