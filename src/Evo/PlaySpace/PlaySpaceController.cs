@@ -38,6 +38,17 @@ namespace Evo.PlaySpace
         private const string DEFAULT_PLAYER_NAME = "Player";
 
         private EvoApi _evoApi;
+        private int _localPlayerIndex = LOCAL_PLAYER_INDEX;
+        /// <summary>
+        /// In a match, the PlayFab ids of its humans in their seats' order; null in a game of one.
+        /// </summary>
+        private List<string> _seatIDs;
+        private int _movesPlayed;
+        /// <summary>
+        /// The moves relayed before this scene dealt the table (after a reload or a rejoin): all of
+        /// them go back on it, this player's own too.
+        /// </summary>
+        private int _movesBefore;
         private bool _shouldTimersStartOnPlayerTurn = true;
         private bool _isFoodCardArrowLooping;
         private float _nextAITurnTime;
@@ -69,6 +80,16 @@ namespace Evo.PlaySpace
                     personalities.Add(AIPersonality.Balanced);
                 }
             }
+            else if (platform.IsInGame && platform.HasMatchStarted && platform.MatchSeats.Contains(platform.MyPlayFabID))
+            {
+                // Every client of the match seats its humans in the room's order, then the team's
+                // AIs, and deals from the match's seed (the room must be reached for them).
+                seed = platform.MatchSeed;
+                _seatIDs = platform.MatchSeats;
+                _localPlayerIndex = _seatIDs.IndexOf(platform.MyPlayFabID);
+                difficulties = platform.MatchAIDifficulties;
+                personalities = platform.MatchAIPersonalities;
+            }
             else
             {
                 seed = Random.Range(0, int.MaxValue);
@@ -84,32 +105,46 @@ namespace Evo.PlaySpace
                 personalities = saved.Players.Skip(1).Select(player => player.Personality).ToList();
             }
 
-            GameFormat format = IsSequenceMode ? GameFormat.Sequence : GameFormat.SinglePlayer;
-            _evoApi = new EvoApi(format, IsSequenceMode ? platform.SelectedSequenceIndex : -1, LOCAL_PLAYER_INDEX, seed);
+            GameFormat format = IsSequenceMode ? GameFormat.Sequence : (_seatIDs != null ? GameFormat.MP : GameFormat.SinglePlayer);
+            _evoApi = new EvoApi(format, IsSequenceMode ? platform.SelectedSequenceIndex : -1, _localPlayerIndex, seed);
             manager.EvoAPI = _evoApi;
             manager.PlaySpaceController = this;
-            manager.LocalPlayerIndex = LOCAL_PLAYER_INDEX;
+            manager.LocalPlayerIndex = _localPlayerIndex;
             manager.GameController = new GameController(_evoApi);
 
             List<PlayerState> players = new List<PlayerState>();
-            string name = string.IsNullOrEmpty(platform.PlayerAlias) ? DEFAULT_PLAYER_NAME : platform.PlayerAlias;
-            _evoApi.AddPlayer(new Player(LOCAL_PLAYER_INDEX, PlayerType.Local, OriginalPlayerType.Human, name, _evoApi));
-            players.Add(new PlayerState { Name = name, Type = PlayerType.Local.ToString(), PlayerAvatar = platform.ProfilePicture, PlayerColor = platform.ProfileColor, Wins = platform.StatWinsTotal, Elo = platform.StatElo });
+            if (_seatIDs != null)
+            {
+                AddMatchHumans(platform, seed, players);
+            }
+            else
+            {
+                string name = string.IsNullOrEmpty(platform.PlayerAlias) ? DEFAULT_PLAYER_NAME : platform.PlayerAlias;
+                _evoApi.AddPlayer(new Player(LOCAL_PLAYER_INDEX, PlayerType.Local, OriginalPlayerType.Human, name, _evoApi));
+                players.Add(new PlayerState { Name = name, Type = PlayerType.Local.ToString(), PlayerAvatar = platform.ProfilePicture, PlayerColor = platform.ProfileColor, Wins = platform.StatWinsTotal, Elo = platform.StatElo });
+            }
             for (int i = 0; i < difficulties.Count; i++)
             {
-                AIPlayer ai = new AIPlayer(i + 1, OriginalPlayerType.AI, difficulties[i], personalities[i], personalities[i] + " " + (i + 1), true, _evoApi);
-                ai.Controller = new AIController(seed + i + 1);
+                int seat = _evoApi.Players.Count;
+                AIPlayer ai = new AIPlayer(seat, OriginalPlayerType.AI, difficulties[i], personalities[i], personalities[i] + " " + seat, true, _evoApi);
+                ai.Controller = new AIController(seed + seat);
                 _evoApi.AddPlayer(ai);
                 players.Add(new PlayerState { Name = ai.PlayerName, Type = PlayerType.AI.ToString(), Difficulty = difficulties[i].ToString(), Personality = personalities[i].ToString() });
             }
             for (int i = 0; i < _evoApi.Players.Count; i++)
             {
-                BadgeContainers[i].Initialize(_evoApi.Players[i], i == LOCAL_PLAYER_INDEX);
+                BadgeContainers[i].Initialize(_evoApi.Players[i], i == _localPlayerIndex);
                 CardContainers[i].Initialize(_evoApi.Players[i]);
             }
 
             _evoApi.PhaseChanged += OnPhaseChanged;
             _evoApi.TurnChanged += OnTurnChanged;
+            if (_seatIDs != null)
+            {
+                _evoApi.Moved += OnMoved;
+                platform.EnableBackendGameEvents();
+                _movesBefore = platform.GameMoves.Count;
+            }
             UIController.InitializeUI(players, this, format, platform.IsInGame, saved != null ? saved.History : null);
             WorldSpaceUI.PlayerProgression.Initialize();
             SetFoodCardArrowLooping(false);
@@ -126,6 +161,10 @@ namespace Evo.PlaySpace
             if (saved == null)
             {
                 _evoApi.StartGame();
+                if (_seatIDs != null)
+                {
+                    PlayMatchMoves(true);
+                }
             }
             else
             {
@@ -133,6 +172,81 @@ namespace Evo.PlaySpace
                 ShowPhase();
                 OnTurnChanged();
             }
+        }
+
+        /// <summary>
+        /// The match's humans: this device's player local, the others proxies whose moves come
+        /// from the match. A proxy is an AI seat hosted elsewhere, so that the AI can play on for a
+        /// human who leaves.
+        /// </summary>
+        private void AddMatchHumans(PlatformManager platform, int seed, List<PlayerState> players)
+        {
+            List<string> ids = platform.MatchIDs;
+            for (int i = 0; i < _seatIDs.Count; i++)
+            {
+                int at = ids.IndexOf(_seatIDs[i]);
+                string name = at >= 0 && !string.IsNullOrEmpty(platform.MatchNames[at]) ? platform.MatchNames[at] : DEFAULT_PLAYER_NAME;
+                Player player = i == _localPlayerIndex ? new Player(i, PlayerType.Local, OriginalPlayerType.Human, name, _evoApi)
+                    : new AIPlayer(i, OriginalPlayerType.Human, AIDifficulty.Beginner, AIPersonality.Balanced, name, false, _evoApi) { PlayerType = PlayerType.Proxy, Controller = new AIController(seed + i) };
+                _evoApi.AddPlayer(player);
+                players.Add(new PlayerState { Name = name, Type = player.PlayerType.ToString(), PlayerAvatar = at >= 0 ? platform.MatchAvatars[at] : 0, PlayerColor = at >= 0 ? platform.MatchColors[at] : 0 });
+            }
+        }
+
+        /// <summary>
+        /// The local player's moves go to the match, but for those it relayed before.
+        /// </summary>
+        private void OnMoved(GameMove move)
+        {
+            if (move.Seat == _localPlayerIndex && _movesPlayed >= _movesBefore)
+            {
+                PlatformManager.Instance.SendGameMove(JsonUtility.ToJson(move));
+            }
+        }
+
+        /// <summary>
+        /// Puts the other humans' moves on the table in the order the match relayed them, each once
+        /// the table has reached it. Catching up (a table dealt after moves were made), the
+        /// computer players take their turns between them at once, so that the player meets the
+        /// table as it stands.
+        /// </summary>
+        private void PlayMatchMoves(bool catchUp)
+        {
+            List<string> moves = PlatformManager.Instance.GameMoves;
+            while (_movesPlayed < moves.Count)
+            {
+                GameMove move = JsonUtility.FromJson<GameMove>(moves[_movesPlayed]);
+                if ((_movesPlayed >= _movesBefore && _evoApi.Players[move.Seat].PlayerType != PlayerType.Proxy) || _evoApi.ApplyMove(move))
+                {
+                    _movesPlayed++;
+                }
+                else if (!catchUp || !ReplaceLeftPlayers(moves) && !TakeAITurn())
+                {
+                    break;
+                }
+            }
+            ReplaceLeftPlayers(moves);
+        }
+
+        /// <summary>
+        /// A human no longer in the match (left or dropped) is played on by the AI after their last
+        /// move. True when one was.
+        /// </summary>
+        private bool ReplaceLeftPlayers(List<string> moves)
+        {
+            bool replaced = false;
+            List<string> inMatch = PlatformManager.Instance.MatchIDs;
+            List<int> waiting = moves.Skip(_movesPlayed).Select(move => JsonUtility.FromJson<GameMove>(move).Seat).ToList();
+            for (int i = 0; i < _seatIDs.Count; i++)
+            {
+                AIPlayer seat = _evoApi.Players[i] as AIPlayer;
+                if (seat != null && seat.PlayerType == PlayerType.Proxy && !inMatch.Contains(_seatIDs[i]) && !waiting.Contains(i))
+                {
+                    seat.PlayerType = PlayerType.AI;
+                    seat.IsHostedLocally = replaced = true;
+                }
+            }
+            return replaced;
         }
 
         /// <summary>
@@ -159,7 +273,8 @@ namespace Evo.PlaySpace
         /// </summary>
         private void SaveGame()
         {
-            if (!EvoManager.Instance.IsGameInitialized)
+            // A match is kept by the server, not in the save.
+            if (!EvoManager.Instance.IsGameInitialized || _seatIDs != null)
             {
                 return;
             }
@@ -188,6 +303,10 @@ namespace Evo.PlaySpace
             {
                 return;
             }
+            if (_seatIDs != null)
+            {
+                PlayMatchMoves(false);
+            }
             if (_isFoodCardArrowLooping)
             {
                 FoodCardArrow.UpdateArrow(Camera.main.WorldToScreenPoint(UIController.DiscardDroppable.transform.position));
@@ -197,6 +316,14 @@ namespace Evo.PlaySpace
             {
                 return;
             }
+            TakeAITurn();
+        }
+
+        /// <summary>
+        /// The first computer player whose turn it is takes it; false when none can.
+        /// </summary>
+        private bool TakeAITurn()
+        {
             foreach (IPlayer player in _evoApi.Players)
             {
                 AIPlayer ai = player as AIPlayer;
@@ -204,19 +331,20 @@ namespace Evo.PlaySpace
                 {
                     _nextAITurnTime = Time.time + AITurnDelay / PlatformManager.Instance.AnimationSpeed;
                     ai.Controller.TakeTurn(_evoApi, ai);
-                    return;
+                    return true;
                 }
             }
+            return false;
         }
 
         public CardContainer GetLocalPlayerCardContainer()
         {
-            return CardContainers[LOCAL_PLAYER_INDEX];
+            return CardContainers[_localPlayerIndex];
         }
 
         public BadgeContainer GetLocalPlayerBadgeContainer()
         {
-            return BadgeContainers[LOCAL_PLAYER_INDEX];
+            return BadgeContainers[_localPlayerIndex];
         }
 
         public void SetShouldTimersStartOnPlayerTurn(bool shouldStart)
