@@ -142,14 +142,15 @@ public class MultiplayerTests
     private static PlayerProgressionData Progression => GameScene.Controller.WorldSpaceUI.PlayerProgression.PlayerProgressionData;
 
     [Fact]
-    public void AQuickMatchFoundWhilePlayingAloneIsDealtAlikeOnBothClientsAndCountsAsMultiplayer()
+    public void TheTeamPageWithNoFriendSearchesAQuickMatchWhileThePlayerPlaysAloneThenDealsItAlikeOnBothClients()
     {
         BackendManager bob = null;
-        PlatformManager pm = GameScene.Start(p =>
-        {
-            bob = Online(p, 8);
-            p.FindMatch();
-        });
+        PlatformManager pm = GameScene.Start(p => bob = Online(p, 8));
+        pm.LoadMainMenu();
+        Assert.True(FrameRunner.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE, 1200));
+        PlaySpaceController before = GameScene.Controller;
+        Menu().MultiplayerScreen.OnStartClick();
+        Assert.True(FrameRunner.RunUntil(() => GameScene.Controller != before && EvoManager.Instance.IsGameInitialized, 3000));
         BackgroundMatchmaker search = GameScene.UI.BackgroundMatchmaker;
         Assert.True(search.SearchingPanel.activeSelf);
         Assert.Equal(GameFormat.SinglePlayer, GameScene.Api.GetCurrentGameFormat());
