@@ -24,7 +24,7 @@ using static SceneParts;
 [Collection("FrameRunner")]
 public class FieldGuideTests
 {
-    private FieldGuideManager _m;
+    private static FieldGuideManager _m;
 
     private static PlatformManager PM => PlatformManager.Instance;
 
@@ -65,21 +65,21 @@ public class FieldGuideTests
         return slot;
     }
 
-    private static T ScrollPage<T>(FieldGuideScroll scroll, string name, bool slots) where T : FieldGuideScrollPage
+    private static T ScrollPage<T>(FieldGuideScroll scroll, string name, int slots) where T : FieldGuideScrollPage
     {
         T page = Make<T>(name, scroll);
         page.Parent = scroll;
-        if (slots)
+        if (slots > 0)
         {
-            Set(page, "Slots", Enumerable.Range(0, 3).Select(i => Slot(page, i)).ToList());
+            Set(page, "Slots", Enumerable.Range(0, slots).Select(i => Slot(page, i)).ToList());
             Set(page, "SmallPaints", Sprites("Paint", 4));
         }
         page.gameObject.SetActive(true);
         return page;
     }
 
-    /// <summary>The menu scene's field guide, showing its main menu page.</summary>
-    private FieldGuideManager Menu()
+    /// <summary>The menu scene's field guide, showing its main menu page; its team and quick-play pages hold three slots, its lobby four.</summary>
+    internal static FieldGuideManager Menu()
     {
         new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
         FieldGuideManager m = _m = Make<FieldGuideManager>("FieldGuide");
@@ -122,13 +122,13 @@ public class FieldGuideTests
 
         FieldGuideLocalScroll local = m.LocalScroll = Make<FieldGuideLocalScroll>("LocalScroll", m);
         local.Manager = m;
-        local.MainPage = ScrollPage<FieldGuideLocalMainPage>(local, "Main", false);
-        local.QuickplayScreen = ScrollPage<FieldGuideQuickPlay>(local, "QuickPlay", true);
+        local.MainPage = ScrollPage<FieldGuideLocalMainPage>(local, "Main", 0);
+        local.QuickplayScreen = ScrollPage<FieldGuideQuickPlay>(local, "QuickPlay", 3);
         local.gameObject.SetActive(true);
         FieldGuideOnlineScroll online = m.OnlineScroll = Make<FieldGuideOnlineScroll>("OnlineScroll", m);
         online.Manager = m;
-        online.MultiplayerScreen = ScrollPage<FieldGuideMultiplayer>(online, "Multiplayer", true);
-        online.PrivateLobbyScreen = ScrollPage<FieldGuidePrivateLobby>(online, "Lobby", true);
+        online.MultiplayerScreen = ScrollPage<FieldGuideMultiplayer>(online, "Multiplayer", 3);
+        online.PrivateLobbyScreen = ScrollPage<FieldGuidePrivateLobby>(online, "Lobby", 4);
         online.gameObject.SetActive(true);
 
         m.Paywall = Make<PaywallScreen>("Paywall", m);
@@ -504,7 +504,7 @@ public class FieldGuideTests
         Assert.True(FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.CAMPAIGN_SCENE, 600));
 
         m = Menu();
-        FieldGuideSinglePlayerExplore explore = ScrollPage<FieldGuideSinglePlayerExplore>(m.LocalScroll, "Explore", false);
+        FieldGuideSinglePlayerExplore explore = ScrollPage<FieldGuideSinglePlayerExplore>(m.LocalScroll, "Explore", 0);
         explore.OnTutorialClick(2);
         Assert.Equal((EvoSequence.SequenceType.Tutorial, 2, 0), (PM.SelectedSequenceType, PM.SelectedSequenceIndex, PM.SelectedSequencePart));
         Assert.True(FrameRunner.RunUntil(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.LOADING_SCENE, 600));

@@ -100,45 +100,6 @@ public class MultiplayerTests
         return JsonUtility.ToJson(save);
     }
 
-    /// <summary>The menu's main page and online scroll, its team page holding three slots and its lobby four.</summary>
-    private static FieldGuideOnlineScroll Menu()
-    {
-        new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
-        FieldGuideManager m = Make<FieldGuideManager>("FieldGuide");
-        m.PlayerAvatars = Asset<PlayerAvatarManager>();
-        m.PlayerAvatars.PlayerSprites = Enumerable.Range(0, 35).Select(i => new Sprite()).ToList();
-        m.PlayerAvatars.PrimaryColors = m.PlayerAvatars.SecondaryColors = Enumerable.Repeat(Color.white, 20).ToList();
-        FieldGuideOnlineScroll online = m.OnlineScroll = Make<FieldGuideOnlineScroll>("OnlineScroll");
-        online.Manager = m;
-        online.MultiplayerScreen = Page<FieldGuideMultiplayer>(online, 3);
-        online.PrivateLobbyScreen = Page<FieldGuidePrivateLobby>(online, 4);
-        online.gameObject.SetActive(true);
-        FieldGuideMainMenu main = m.MainMenu = Make<FieldGuideMainMenu>("MainMenu");
-        main.FieldGuideManager = m;
-        EvoNewsView news = main.NewsView = Make<EvoNewsView>("News", main);
-        news.Container = Child(news, "Rows");
-        news.DefaultItem = Make<EvoNewsLineView>("Row", news);
-        EvoNewsAnnouncement announce = Make<EvoNewsAnnouncement>("Announcement", news.DefaultItem);
-        announce.Parent = news;
-        announce.gameObject.SetActive(true);
-        typeof(EvoNewsLineView).GetField("AnnounceTemplate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(news.DefaultItem, announce);
-        news.DefaultItem.gameObject.SetActive(true);
-        news.gameObject.SetActive(true);
-        main.gameObject.SetActive(true);
-        return online;
-    }
-
-    private static T Page<T>(FieldGuideOnlineScroll online, int slots) where T : FieldGuideScrollPage
-    {
-        T page = Make<T>(typeof(T).Name, online);
-        page.Parent = online;
-        typeof(T).GetField("Slots").SetValue(page, Enumerable.Range(0, slots).Select(i => Make<FieldGuidePlayerDroppable>("Slot" + i, page)).ToList());
-        typeof(T).GetField("SmallPaints").SetValue(page, Enumerable.Range(0, 4).Select(i => new Sprite()).ToList());
-        ((List<FieldGuidePlayerDroppable>)typeof(T).GetField("Slots").GetValue(page)).ForEach(slot => slot.gameObject.SetActive(true));
-        page.gameObject.SetActive(true);
-        return page;
-    }
-
     private static PlayerProgressionData Progression => GameScene.Controller.WorldSpaceUI.PlayerProgression.PlayerProgressionData;
 
     [Fact]
@@ -149,7 +110,7 @@ public class MultiplayerTests
         pm.LoadMainMenu();
         Assert.True(FrameRunner.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE, 1200));
         PlaySpaceController before = GameScene.Controller;
-        Menu().MultiplayerScreen.OnStartClick();
+        FieldGuideTests.Menu().OnlineScroll.MultiplayerScreen.OnStartClick();
         Assert.True(FrameRunner.RunUntil(() => GameScene.Controller != before && EvoManager.Instance.IsGameInitialized, 3000));
         BackgroundMatchmaker search = GameScene.UI.BackgroundMatchmaker;
         Assert.True(search.SearchingPanel.activeSelf);
@@ -180,7 +141,7 @@ public class MultiplayerTests
             bob = Online(p, 8);
             p.AddFriend(bob.MyPlayFabID);
             Assert.True(FrameRunner.RunUntil(() => p.Friends.Count == 1, 600));
-            FieldGuideOnlineScroll online = Menu();
+            FieldGuideOnlineScroll online = FieldGuideTests.Menu().OnlineScroll;
             FrameRunner.Step();
             online.MultiplayerScreen.AddFriend(0);
             online.MultiplayerScreen.AddAI(AIDifficulty.Intermediate, AIPersonality.Aggressive);
@@ -256,7 +217,7 @@ public class MultiplayerTests
         GameScene.Start(p =>
         {
             bob = Online(p, 8);
-            FieldGuideOnlineScroll online = Menu();
+            FieldGuideOnlineScroll online = FieldGuideTests.Menu().OnlineScroll;
             bob.SendPrivateGameInvite(new List<string> { p.MyPlayFabID });
             Assert.True(FrameRunner.RunUntil(() => p.CurrentInvitation != null, 1200));
             p.AcceptInvitation();

@@ -64,7 +64,7 @@ namespace Evo.FieldGuide
         private Action _alertCancel;
         private bool _passwordReset;
 
-        private readonly Vector3 GAME_CAMERA_POSITION = new Vector3(-500.0f, -240.0f, -750.0f);
+        public static readonly Vector3 GAME_CAMERA_POSITION = new Vector3(-500.0f, -240.0f, -750.0f);
 
         private const float CAMERA_MOVE_TIME = 0.5f;
         private const string BOOK_DROP_SFX = "Book Drop";

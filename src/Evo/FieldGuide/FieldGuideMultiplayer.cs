@@ -83,7 +83,7 @@ namespace Evo.FieldGuide
             else
             {
                 PlatformManager.Instance.FindMatch();
-                Parent.Manager.LoadGameScene(new Vector3(-500.0f, -240.0f, -750.0f));
+                Parent.Manager.LoadGameScene(FieldGuideManager.GAME_CAMERA_POSITION);
             }
         }
 

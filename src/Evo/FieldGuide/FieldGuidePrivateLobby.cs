@@ -88,7 +88,7 @@ namespace Evo.FieldGuide
             if (PlatformManager.Instance.HasMatchStarted && !_starting)
             {
                 _starting = true;
-                Parent.Manager.LoadGameScene(new Vector3(-500.0f, -240.0f, -750.0f));
+                Parent.Manager.LoadGameScene(FieldGuideManager.GAME_CAMERA_POSITION);
             }
         }
 

@@ -62,7 +62,7 @@ namespace Evo.FieldGuide
         public void OnStartClick()
         {
             PlatformManager.Instance.SelectedSequenceType = EvoSequence.SequenceType.None;
-            Parent.Manager.LoadGameScene(new Vector3(-500.0f, -240.0f, -750.0f));
+            Parent.Manager.LoadGameScene(FieldGuideManager.GAME_CAMERA_POSITION);
         }
 
         public string GetNameKey(AIDifficulty difficulty, AIPersonality personality)
