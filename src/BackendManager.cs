@@ -1163,13 +1163,15 @@ public class BackendManager : MonoBehaviour
         AcceptedInvitation = null;
     }
 
-    public void LeaveMatch()
+    /// <summary>Leaves the match; inactive when the player let the turn clock run out, which the game scene shows as a kick.</summary>
+    public void LeaveMatch(bool inactive = false)
     {
         if (CurrentRoom != null)
         {
             _photon.OpLeaveRoom(false);
         }
         EndMatch();
+        InactivityKick = inactive;
     }
 
     /// <summary>Rejoins the match this account left running (HasActiveGame).</summary>

@@ -1368,10 +1368,10 @@ public class PlatformManager : MonoBehaviour
         _backend.RejoinGame();
     }
 
-    public void LeaveMatch()
+    public void LeaveMatch(bool inactive = false)
     {
         Screen.sleepTimeout = SleepTimeout.SystemSetting;
-        _backend.LeaveMatch();
+        _backend.LeaveMatch(inactive);
     }
 
     public void RejectRejoinRequest()

@@ -211,6 +211,27 @@ public class MultiplayerTests
     }
 
     [Fact]
+    public void APlayerWhoLetsTheTurnClockRunOutIsRemovedForInactivityAndSentToTheMenu()
+    {
+        BackendManager bob = null;
+        PlatformManager pm = GameScene.Start(p =>
+        {
+            bob = Online(p, 24);
+            p.SetCustomPlayerSettings(20, false, false, false, 0, 0);
+            Assert.True(FrameRunner.RunUntil(() => p.OptionTurnTime == 20, 600));
+            p.FindMatch();
+            Assert.True(FrameRunner.RunUntil(() => p.IsInGame, 600));
+            bob.FindMatch();
+            Assert.True(FrameRunner.RunUntil(() => p.HasMatchStarted, 3000));
+        });
+        Table table = new Table(bob);
+        Assert.True(FrameRunner.RunUntil(() => !table.Step() && GameScene.UI.DisconnectAlert.activeSelf, 3000));
+        Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation(PlaySpaceUI.DISCONNECT_INACTIVE), GameScene.UI.DisconnectText.GetComponent<TMPro.TMP_Text>().text);
+        Assert.False(pm.IsInGame || pm.HasActiveGame || bob.MatchIDs.Contains(pm.MyPlayFabID));
+        Assert.True(FrameRunner.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE, 1200));
+    }
+
+    [Fact]
     public void AGuestWhoAcceptsWaitsInTheLobbyUntilTheHostStartsThenPlaysTheSecondSeat()
     {
         BackendManager bob = null;

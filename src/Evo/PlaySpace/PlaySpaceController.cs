@@ -565,7 +565,7 @@ namespace Evo.PlaySpace
 
         private void StartLocalTimer()
         {
-            if (_shouldTimersStartOnPlayerTurn && PlatformManager.Instance.IsInGame)
+            if (_shouldTimersStartOnPlayerTurn && _seatIDs != null && PlatformManager.Instance.IsInGame)
             {
                 TurnTimer.StartTimer(PlatformManager.Instance.OptionTurnTime);
             }

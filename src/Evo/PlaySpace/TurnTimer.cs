@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Evo.PlaySpace
 {
     /// <summary>
-    /// The local player's turn clock in an online match: when it runs out, the turn is confirmed as
-    /// if the player had pressed the button.
+    /// The local player's turn clock in an online match: when it runs out, the player leaves the
+    /// match for inactivity and the others play on with the AI in the seat.
     /// </summary>
     public class TurnTimer : EvoBehavior
     {
@@ -32,7 +32,7 @@ namespace Evo.PlaySpace
             if (TimeLeft <= 0f)
             {
                 IsRunning = false;
-                EvoManager.Instance.PlaySpaceController.UIController.OnConfirmPlayerAction();
+                PlatformManager.Instance.LeaveMatch(true);
             }
         }
     }
