@@ -214,7 +214,7 @@ public class PlaySpaceTests
     }
 
     [Fact]
-    public void AnAcceptedInvitationLeavesForTheMenuAndALostOnlineGameShowsTheAlertUntilTheMenu()
+    public void AnAcceptedInvitationLeavesForTheMenuAndALostOnlineGameShowsTheAlertUntilTheMenuWhoseResumeAlertRejoinsIt()
     {
         BackendManager bob = null;
         PlatformManager pm = GameScene.Start(m =>
@@ -244,6 +244,14 @@ public class PlaySpaceTests
         FrameRunner.RunSeconds(60f);
         InScene(PlatformManager.MENU_SCENE);
         Assert.True(pm.HasActiveGame && !pm.IsInGame);
+
+        // Back online, the resume alert's yes rejoins the match and opens its game scene.
+        PlayFab.PlayFabServer.Refuse = false;
+        Evo.FieldGuide.FieldGuideManager menu = FieldGuideTests.Menu();
+        menu.ResumeMultiAlert();
+        menu.OnAlertConfirm();
+        InScene(PlatformManager.GAME_SCENE);
+        Assert.True(pm.IsInGame && pm.HasMatchStarted);
     }
 
     [Fact]

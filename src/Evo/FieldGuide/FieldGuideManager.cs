@@ -178,7 +178,11 @@ namespace Evo.FieldGuide
 
         public void ResumeMultiAlert()
         {
-            ShowAlert(LocalizationManager.GetTermTranslation(RESUME_MULTI), PlatformManager.Instance.RejoinGame, PlatformManager.Instance.RejectRejoinRequest);
+            ShowAlert(LocalizationManager.GetTermTranslation(RESUME_MULTI), () =>
+            {
+                PlatformManager.Instance.RejoinGame();
+                LoadGameScene(GAME_CAMERA_POSITION);
+            }, PlatformManager.Instance.RejectRejoinRequest);
         }
 
         /// <summary>
