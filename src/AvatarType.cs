@@ -1,12 +1,12 @@
 /// <summary>
-/// Which art set SpeciesAvatarManager draws a species avatar from; any type without a set of its
-/// own gets the omnivore art.
+/// Which art set SpeciesAvatarManager draws a species avatar from. Visible is the omnivore art with
+/// its colour variants and Locked the outline, as the ranking shows unlocked and locked species.
 /// </summary>
 public enum AvatarType
 {
     Omnivore,
     Carnivore,
     Outline,
-    Visible,
-    Locked
+    Visible = Omnivore,
+    Locked = Outline
 }

@@ -440,6 +440,8 @@ public class FieldGuideTests
         PM.UnlockAvatar(3);
         FieldGuideManager m = Menu();
         FieldGuideSpeciesAvatar picker = m.SpeciesAvatarPicker;
+        SpeciesAvatarManager art = m.SpeciesAvatars;
+        (art.OmnivoreVariantOneSprites, art.OmnivoreVariantTwoSprites, art.OmnivoreVariantThreeSprites, art.OutlineSprites) = (Sprites("One", 26), Sprites("Two", 26), Sprites("Three", 26), Sprites("Outline", 26));
         m.SetSpeciesAvatarEnabled(true);
         FrameRunner.Run(1);
 
@@ -447,12 +449,13 @@ public class FieldGuideTests
         Assert.Equal(24 * 4, buttons.Count);
         Assert.True(buttons.Single(b => b.AvatarIndex == 3 && b.AvatarColorIndex == 2).AvatarButton.interactable);
         Assert.False(buttons.First(b => b.AvatarIndex == 5).AvatarButton.interactable);
+        Assert.Equal("Outline5", buttons.First(b => b.AvatarIndex == 5).AvatarImage.sprite.name);
         buttons.First(b => b.AvatarIndex == 5).OnAvatarClick();
         Assert.Equal(0, PM.SelectedAvatar);
 
         buttons.Single(b => b.AvatarIndex == 3 && b.AvatarColorIndex == 2).OnAvatarClick();
         Assert.Equal((3, 2), (PM.SelectedAvatar, PM.SelectedAvatarColor));
-        Assert.Equal(m.SpeciesAvatars.GetAvatarSprite(3, AvatarType.Visible, 2), m.SpeciesAvatar.sprite);
+        Assert.Equal("Two3", m.SpeciesAvatar.sprite.name);
         Assert.False(picker.gameObject.activeSelf);
 
         m.SetSpeciesAvatarEnabled(true);
