@@ -1563,6 +1563,11 @@ public class PlatformManager : MonoBehaviour
         }
         else
         {
+            // Newer server data also replaces the creature database read before this login.
+            if(newVersion > _saveFile.DataVersion)
+            {
+                CreatureCreatorLocalDatabase = _backend.CreatureCreatorDatabase;
+            }
             _saveFile.ReconcileSaveFileWithServer(newVersion, serverData);
             
             // check whether onboarded via name entry on install/logout 

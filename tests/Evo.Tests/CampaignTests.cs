@@ -206,12 +206,18 @@ public class CampaignTests : IDisposable
     {
         CampaignInitialScreen screen = FirstRunChoice();
         AddAnn();
+        CreatureCreatorDatabase hers = new CreatureCreatorDatabase();
+        hers.CreatureCreatorData[5].IsUnlocked = true;
+        (PlayFabServer.Accounts[0].Data["creature_creator_database"], PlayFabServer.Accounts[0].DataVersion) = (JsonUtility.ToJson(hers), 2u);
+        // This device's creatures, read already (as a game's end reads them), give way to the account's.
+        Assert.False(PM.CreatureCreatorDatabase.CreatureCreatorData[5].IsUnlocked);
         screen.OnLoginPanelClick();
         screen.EmailLogin = "ann@mail.org";
         screen.PasswordLogin = "secret1";
         screen.OnAccountLogin();
 
         Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.MENU_SCENE));
+        Assert.True(PM.CreatureCreatorDatabase.CreatureCreatorData[5].IsUnlocked);
         Assert.True(PM.IsLoggedIn);
         Assert.True(PM.Onboarded);
         Assert.Equal(4, PM.TutorialProgress);
