@@ -207,7 +207,7 @@ public class MultiplayerTests
         tally.OnFFButtonClick();
         Transform flagged = null;
         Assert.True(FrameRunner.RunUntil(() => (flagged = tally.FinalScoresContentParent.Cast<Transform>().FirstOrDefault(row => row.GetComponentInChildren<ForfeitToolTip>().ShowToolTip)) != null, 3000));
-        Assert.Equal("Bob", flagged.GetChild(2).GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("Bob AI", flagged.GetChild(2).GetComponent<UnityEngine.UI.Text>().text);
     }
 
     [Fact]

@@ -244,6 +244,7 @@ namespace Evo.PlaySpace
                 {
                     seat.PlayerType = PlayerType.AI;
                     seat.IsHostedLocally = replaced = true;
+                    UIController.EndGamePipTally.SetNameOnPlayerDrop(seat);
                 }
             }
             return replaced;
