@@ -138,8 +138,12 @@ public class PlaySpaceTests
             Local.Hand.Add(new Card(CardType.Foraging, 1));
             Assert.True(Api.IncreaseBodySize(Local, Local.Hand.Last(), hunter.Species));
         }
+        // A hungry plant eater with Intelligence is offered its discard as the feeding turn starts, beside other food.
+        Local.Hand.AddRange(new[] { new Card(CardType.Foraging, 1), new Card(CardType.Intelligence, 1) });
+        Assert.True(Api.AddSpecies(Local, Local.Hand[^2]) && Api.PlayTrait(Local, Local.Hand.Last(), Local.Species.Last()));
         UI.OnConfirmPlayerAction();
         Assert.True(Until(() => Api.ActivePhase == Phase.FEEDING && Api.CanTakeTurn(Local), 3000));
+        Assert.Equal(("Discard for intelligence or feed another species.", true), (UI.StatusBarText.text, UI.DiscardDroppable.gameObject.activeSelf));
         Func<float> lift = () => hunter.SpeciesAnimator.CarnivoreAnimator.transform.localPosition.y;
         hunter.OnClick();
         FrameRunner.RunSeconds(1f);

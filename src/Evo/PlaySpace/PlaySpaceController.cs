@@ -552,11 +552,11 @@ namespace Evo.PlaySpace
                 GetLocalPlayerBadgeContainer().SetNewSpeciesButtonsActive(true);
                 GetLocalPlayerCardContainer().SetEnabled(true);
             }
-            else if (current.HasOnlyHungryIntelligentOmnivoresToFeed())
+            else if (current.HasHungryOmnivoresWithAvailableIntelligenceFood())
             {
                 IsIntelligenceActive = true;
                 UIController.EnableIntelligenceDiscard(true);
-                UIController.DiscardDroppable.SetupMultipleCardDropForOmnivoreIntelligence(true);
+                UIController.DiscardDroppable.SetupMultipleCardDropForOmnivoreIntelligence(current.HasOnlyHungryIntelligentOmnivoresToFeed());
             }
             else
             {
