@@ -291,7 +291,7 @@ public class PlaySpaceTests
         Assert.False(banner.ObjectAnimator.enabled);
 
         PlaySpaceSettings menu = (PlaySpaceSettings)UI.PlaySpaceSettingsButton.SettingsMenu;
-        Assert.True(UI.PlaySpaceSettingsButton.gameObject.activeSelf);
+        Assert.True(UI.PlaySpaceSettingsButton.gameObject.activeSelf && UI.PlaySpaceSettingsButton.transform.localScale == Vector3.one);
         UI.PlaySpaceSettingsButton.OnSettingsClick();
         Assert.True(menu.IsSettingsOpen && menu.ScreenBlocker.gameObject.activeSelf);
         menu.OnMenuOpenFinished();

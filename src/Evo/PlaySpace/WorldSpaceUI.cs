@@ -63,6 +63,8 @@ namespace Evo.PlaySpace
         public void SetEndTurnButtonEnabled(bool enabled)
         {
             EndTurnButton.SetActive(enabled);
+            // The pause menu button shows in the end-turn button's place while that is hidden.
+            _playSpace.UIController.PlaySpaceSettingsButton.transform.localScale = enabled ? new Vector3(0f, 0f, 1f) : Vector3.one;
         }
 
         public void SetUndoButtonEnabled(bool enabled)
