@@ -823,6 +823,8 @@ public class BackendManager : MonoBehaviour
         }, () => Cache(manager =>
         {
             manager.OfflineGamesCache.Add(resultState);
+            manager.OfflineRankingCache = resultState.Ranking;
+            manager.OfflinePointsCache = resultState.Points;
             manager.OfflineRanking = true;
         }));
     }

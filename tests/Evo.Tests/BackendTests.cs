@@ -256,6 +256,7 @@ public class BackendTests
         PlayFabServer.Refuse = true;
         manager.OnRegisterSPGame(new GameResultState { Won = true, Ranking = 23, Points = 1 });
         FrameRunner.Run(5);
+        Assert.Equal((23, 1), (manager.StatRanking, manager.StatPoints));
 
         PlayFabServer.Refuse = false;
         manager = StartTests.Boot();
