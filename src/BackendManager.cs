@@ -836,7 +836,16 @@ public class BackendManager : MonoBehaviour
     private void Heartbeat()
     {
         _nextHeartbeat = Time.time + HEARTBEAT_TIME;
-        _client.GetPlayerStatistics(new GetPlayerStatisticsRequest(), Ok<GetPlayerStatisticsResult>(result => ReadStats(result.Statistics)), OnQuietError);
+        // Back online after the server was out of reach: what was kept meanwhile is sent now.
+        bool wasOffline = !_online;
+        _client.GetPlayerStatistics(new GetPlayerStatisticsRequest(), Ok<GetPlayerStatisticsResult>(result =>
+        {
+            ReadStats(result.Statistics);
+            if (wasOffline)
+            {
+                SendOfflineChanges();
+            }
+        }), OnQuietError);
         _client.GetTitleNews(new GetTitleNewsRequest(), Ok<GetTitleNewsResult>(result => NewsItems = result.News.OrderBy(n => n.Timestamp).Select(n => new PlayFabNewsItem
         {
             ID = int.TryParse(n.NewsId, out int id) ? id : 0,

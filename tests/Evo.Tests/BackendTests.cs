@@ -196,6 +196,13 @@ public class BackendTests
         Assert.True(Until(() => manager.UserInformationComplete));
         Assert.Equal("annie@mail.org", manager.Email);
         Assert.Equal("annie@mail.org", Account(manager.MyPlayFabID).ContactEmail);
+
+        PlayFabServer.Refuse = true;
+        manager.PlayerAlias = "Ann";
+        Assert.True(Until(() => manager.HasPlayFabError));
+        PlayFabServer.Refuse = false;
+        FrameRunner.RunSeconds(31f);
+        Assert.Equal("Ann", Account(manager.MyPlayFabID).DisplayName);
     }
 
     [Fact]
