@@ -196,6 +196,13 @@ public class BackendTests
         Assert.True(Until(() => manager.UserInformationComplete));
         Assert.Equal("annie@mail.org", manager.Email);
         Assert.Equal("annie@mail.org", Account(manager.MyPlayFabID).ContactEmail);
+
+        PlayFabServer.Refuse = true;
+        manager.PlayerAlias = "Ann";
+        Assert.True(Until(() => manager.HasPlayFabError));
+        PlayFabServer.Refuse = false;
+        FrameRunner.RunSeconds(31f);
+        Assert.Equal("Ann", Account(manager.MyPlayFabID).DisplayName);
     }
 
     [Fact]
@@ -256,6 +263,7 @@ public class BackendTests
         PlayFabServer.Refuse = true;
         manager.OnRegisterSPGame(new GameResultState { Won = true, Ranking = 23, Points = 1 });
         FrameRunner.Run(5);
+        Assert.Equal((23, 1), (manager.StatRanking, manager.StatPoints));
 
         PlayFabServer.Refuse = false;
         manager = StartTests.Boot();
