@@ -121,8 +121,10 @@ public class CampaignInitialScreen : MonoBehaviour
 	    }
 	    else if (_passwordReset && PlatformManager.Instance.HasPlayFabError)
 	    {
+		    _passwordReset = false;
 		    ResetButton.gameObject.SetActive(true);
 		    ResetBackButton.gameObject.SetActive(true);
+		    DisplayError(PlatformManager.Instance.PlayFabErrorMessage, 5.0f, ResetErrorText);
 	    }
     }
 
@@ -200,6 +202,7 @@ public class CampaignInitialScreen : MonoBehaviour
     {
 	    _displayError = false;
 	    LoginErrorText.color = new Color(LoginErrorText.color.r, LoginErrorText.color.g, LoginErrorText.color.b, 0.0f);
+	    ResetErrorText.color = new Color(ResetErrorText.color.r, ResetErrorText.color.g, ResetErrorText.color.b, 0.0f);
     }
 
     private void DisplayReset()

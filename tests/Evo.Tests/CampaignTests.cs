@@ -247,6 +247,13 @@ public class CampaignTests : IDisposable
         // The reset timer counts down once the error shown before has gone.
         FrameRunner.RunSeconds(10.1f);
         Assert.Equal("Password_Reset", screen.ResetInstructions.Term);
+
+        // An address with no account: the server's error shows and the buttons come back.
+        screen.EmailReset = "bob@mail.org";
+        screen.OnResetPassword();
+        Assert.True(Until(() => screen.ResetButton.gameObject.activeSelf));
+        Assert.Equal(PM.PlayFabErrorMessage, screen.ResetErrorText.text);
+        Assert.Equal(1f, screen.ResetErrorText.color.a);
     }
 
     [Fact]
@@ -387,8 +394,7 @@ public class CampaignTests : IDisposable
         Assert.Equal(2, PM.SelectedSequenceIndex);
         Assert.Equal(0, PM.SelectedSequencePart);
         Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.LOADING_SCENE));
-        Assert.True(Until(() => PM.LoadProgress >= 0.9f));
-        PM.LoadAllowSceneActivation = true;
+        // Out of a live game the scene activates without waiting for the loading screen.
         Assert.True(Until(() => SceneManager.GetActiveScene().buildIndex == PlatformManager.GAME_SCENE));
     }
 
