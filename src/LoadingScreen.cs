@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The loading scene's script. PlatformManager holds the game scene's activation back at 0.9; once
-/// the scene is loaded that far this lets it go.
+/// The loading scene's script. PlatformManager holds a live game's scene activation back at 0.9;
+/// once the scene is loaded that far this lets it go.
 /// </summary>
 public class LoadingScreen : MonoBehaviour
 {

@@ -644,7 +644,7 @@ public class PlatformManager : MonoBehaviour
                 
                 if(!IsInGame)
                 {
-                    _inMenu = false;
+                    _inMenu = true;
                     DarkTonic.MasterAudio.MasterAudio.StartPlaylist(MENU_PLAYLIST, MENU_SONG);
                 } // or will load game if coming in from menu
             }
@@ -654,7 +654,7 @@ public class PlatformManager : MonoBehaviour
                 // Activation is held back while in a live game, unless the background matchmaker
                 // path applies, so the loader can gate it through LoadAllowSceneActivation. While
                 // held, isDone stays false and this coroutine waits until that setter releases it.
-                _loadSync.allowSceneActivation = (!IsInGame || _bgMatchmaker) ? false : true;
+                _loadSync.allowSceneActivation = (IsInGame && !_bgMatchmaker) ? false : true;
                 
                 while(!_loadSync.isDone)
                 {

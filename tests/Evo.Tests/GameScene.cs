@@ -47,11 +47,7 @@ internal static class GameScene
 
     private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        if (scene.buildIndex == PlatformManager.LOADING_SCENE)
-        {
-            new GameObject("Loading").AddComponent<LoadingScreen>();
-        }
-        else if (scene.buildIndex == PlatformManager.GAME_SCENE)
+        if (scene.buildIndex == PlatformManager.GAME_SCENE)
         {
             GameObject eye = new GameObject("Main Camera", typeof(Camera));
             eye.tag = "MainCamera";

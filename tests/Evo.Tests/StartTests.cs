@@ -30,7 +30,18 @@ public class StartTests
         FrameRunner.Step();
         AsyncOperation scene0 = SceneManager.LoadSceneAsync(PlatformManager.INITIALIZATION_SCENE);
         FrameRunner.RunUntil(() => scene0.isDone);
+        SceneManager.sceneLoaded -= LoadingScene;
+        SceneManager.sceneLoaded += LoadingScene;
         return new GameObject("PlatformManager").AddComponent<PlatformManager>();
+    }
+
+    /// <summary>The loading scene holds its script, which lets a held game scene go.</summary>
+    private static void LoadingScene(Scene scene, LoadSceneMode mode)
+    {
+        if (scene.buildIndex == PlatformManager.LOADING_SCENE)
+        {
+            new GameObject("Loading").AddComponent<LoadingScreen>();
+        }
     }
 
     internal static int FirstScene()
@@ -112,7 +123,7 @@ public class StartTests
         manager.SelectedBiome = Biome.Desert;
 
         manager = Boot();
-        Assert.Equal(PlatformManager.LOADING_SCENE, FirstScene());
+        Assert.Equal(PlatformManager.GAME_SCENE, FirstScene());
         Assert.Equal(Biome.Pastoral, manager.SelectedBiome);
         Assert.Equal(EvoSequence.SequenceType.Tutorial, manager.SelectedSequenceType);
         Assert.Equal(2, manager.SelectedSequenceIndex);
