@@ -244,8 +244,8 @@ public class CommonSettings : MonoBehaviour
         {
             _resolutionIsConfirming = true;
             _resolutionTime = Time.time;
-            _oldResolutionWidth = Screen.currentResolution.width;
-            _oldResolutionHeight = Screen.currentResolution.height;
+            _oldResolutionWidth = Screen.width;
+            _oldResolutionHeight = Screen.height;
             _oldResolutionFull = Screen.fullScreen;
             ResolutionConfirm.gameObject.SetActive(true);
         }
@@ -261,8 +261,8 @@ public class CommonSettings : MonoBehaviour
         {
             _resolutionIsConfirming = true;
             _resolutionTime = Time.time;
-            _oldResolutionWidth = Screen.currentResolution.width;
-            _oldResolutionHeight = Screen.currentResolution.height;
+            _oldResolutionWidth = Screen.width;
+            _oldResolutionHeight = Screen.height;
             _oldResolutionFull = Screen.fullScreen;
             bool isFullScreen = !Screen.fullScreen;
             Screen.fullScreen = isFullScreen;
