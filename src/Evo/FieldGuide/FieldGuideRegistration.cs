@@ -175,21 +175,15 @@ namespace Evo.FieldGuide
         }
 
         /// <summary>
-        /// Hides only the text of the form currently selected, so switching forms while an error is
-        /// showing leaves the other form's text visible.
+        /// Hides the text of both forms, so an error shown on one form is hidden even after the
+        /// user has switched to the other.
         /// </summary>
         private void HideError()
         {
             _displayError = false;
 
-            if (_hasExistingAccount == true)
-            {
-                LoginErrorText.color = new Color(LoginErrorText.color.r, LoginErrorText.color.g, LoginErrorText.color.b, 0.0f);
-            }
-            else
-            {
-                RegisterErrorText.color = new Color(RegisterErrorText.color.r, RegisterErrorText.color.g, RegisterErrorText.color.b, 0.0f);
-            }
+            LoginErrorText.color = new Color(LoginErrorText.color.r, LoginErrorText.color.g, LoginErrorText.color.b, 0.0f);
+            RegisterErrorText.color = new Color(RegisterErrorText.color.r, RegisterErrorText.color.g, RegisterErrorText.color.b, 0.0f);
         }
 
         /// <summary>

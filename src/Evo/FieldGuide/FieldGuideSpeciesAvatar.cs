@@ -60,10 +60,11 @@ namespace Evo.FieldGuide
                 }
             }
 
-            // The starting page comes from the flat variant index. For example, species 3 with 4
-            // variants and colour 2 gives (12 + 2) / 12 = page 1. This assumes that no hidden
-            // species come before the selected one.
-            _currentPage = (_selectedAvatar * SpeciesAvatars.NumVariants + _selectedColor) / (GRID_WIDTH * GRID_HEIGHT);
+            // The starting page comes from the selected button's place among the shown buttons: the
+            // species shown before it (the first RANK_AVATARS, then the unlocked ones) times the
+            // variants, plus its colour. For example, species 3 with 4 variants and colour 2 gives
+            // (12 + 2) / 12 = page 1.
+            _currentPage = ((Mathf.Min(_selectedAvatar, RANK_AVATARS) + _unlockedAvatars.FindAll(a => a >= RANK_AVATARS && a < _selectedAvatar).Count) * SpeciesAvatars.NumVariants + _selectedColor) / (GRID_WIDTH * GRID_HEIGHT);
 
             Vector2 startPos = (TemplateButton.transform as RectTransform).anchoredPosition;
             int buttonCount = 0;
@@ -108,7 +109,7 @@ namespace Evo.FieldGuide
             LeftButton.gameObject.SetActive(buttonCount > GRID_WIDTH * GRID_HEIGHT);
             RightButton.gameObject.SetActive(buttonCount > GRID_WIDTH * GRID_HEIGHT);
 
-            ButtonContainer.anchoredPosition = new Vector2(-680 * ((_selectedAvatar * SpeciesAvatars.NumVariants + _selectedColor) / (GRID_WIDTH * GRID_HEIGHT)), ButtonContainer.anchoredPosition.y);
+            ButtonContainer.anchoredPosition = new Vector2(-680 * _currentPage, ButtonContainer.anchoredPosition.y);
         }
 
         public void SelectAvatar(int selectedAvatar, int selectedColor)
@@ -132,7 +133,7 @@ namespace Evo.FieldGuide
 
         /// <summary>
         /// Going left from page 0 wraps to the last page. The literal 12 is the page size, 4*3. The
-        /// last page is worked out from _maxShownAvatar, not from the button count.
+        /// last page is worked out from the button count.
         /// </summary>
         public void OnLeftClick()
         {
@@ -142,7 +143,7 @@ namespace Evo.FieldGuide
             }
             else
             {
-                _currentPage = Mathf.FloorToInt(_maxShownAvatar * SpeciesAvatars.NumVariants / (GRID_WIDTH * GRID_HEIGHT));
+                _currentPage = (_currentAvatars.Count - 1) / (GRID_WIDTH * GRID_HEIGHT);
             }
 
             ButtonContainer.DOAnchorPosX(-(GRID_WIDTH * BUTTON_WIDTH) * _currentPage, TWEEN_TIME);
@@ -150,9 +151,9 @@ namespace Evo.FieldGuide
 
         public void OnRightClick()
         {
-            // Moves forward while the next page's first index stays at or below _maxShownAvatar *
-            // NumVariants, and wraps to 0 past the end.
-            if ((_currentPage + 1) * 12 <= _maxShownAvatar * SpeciesAvatars.NumVariants)
+            // Moves forward while the next page's first index is below the button count, and wraps
+            // to 0 past the end.
+            if ((_currentPage + 1) * 12 < _currentAvatars.Count)
             {
                 _currentPage++;
             }
