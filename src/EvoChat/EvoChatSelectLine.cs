@@ -139,6 +139,9 @@ namespace EvoChat
 
         private void UpdateDataSource()
         {
+            // With no full list the shown lines stay; before Start, Start makes them the full list.
+            if (_fullDataSource == null)
+                return;
             // Begin and End batch the clear and refill, so the list refreshes once.
             DataSource.BeginUpdate();
             DataSource.Clear();
@@ -180,10 +183,12 @@ namespace EvoChat
 
         public void ClearSelected()
         {
-            for (int i = 0; i < DataSource.Count; i++)
+            // Rows the filter hides are cleared too, so none stays selected once shown again.
+            ObservableList<EvoChatSelectLine> lines = _fullDataSource ?? DataSource;
+            for (int i = 0; i < lines.Count; i++)
             {
                 // Only the flags are cleared. The caller must redraw the rows.
-                DataSource[i].Selected = false;
+                lines[i].Selected = false;
             }
         }
     }

@@ -49,6 +49,9 @@ namespace EvoChat
 
         private void UpdateDataSource()
         {
+            // With no full list the shown lines stay; before Start, Start makes them the full list.
+            if (_fullDataSource == null)
+                return;
             // Wrapping the clear and refill makes the list refresh once instead of per item.
             DataSource.BeginUpdate();
             DataSource.Clear();

@@ -136,7 +136,7 @@ namespace EvoNews
                 switch (_lineType) {
                     case EvoNewsLineType.Announcement:
                         // Async lines create no component. In that case CurrentComponent stays
-                        // null after MovedToCache, and the SetData call below depends on that.
+                        // null after MovedToCache, and the row binds nothing below.
                         CurrentComponent = AnnounceTemplate.IInstance(transform);
                         break;
 
@@ -145,7 +145,9 @@ namespace EvoNews
                 }
             }
 
-            CurrentComponent.SetData(item);
+            if (CurrentComponent != null) {
+                CurrentComponent.SetData(item);
+            }
         }
 
         public override void MovedToCache()
@@ -180,8 +182,7 @@ namespace EvoNews
                     _fullDataSource.OnChange += UpdateDataSource;
                 }
                 // Assigning a new source unhooks the old one first, so a previous list's changes
-                // no longer rebuild this view. A null assignment would then fail inside
-                // UpdateDataSource.
+                // no longer rebuild this view. A null assignment leaves the shown lines as they are.
                 UpdateDataSource();
             }
         }
@@ -203,6 +204,10 @@ namespace EvoNews
         /// </summary>
         private void UpdateDataSource()
         {
+            // With no full source the shown lines stay; before Start, Start makes them the source.
+            if (_fullDataSource == null) {
+                return;
+            }
             DataSource.BeginUpdate();
             DataSource.Clear();
             if (_filter != null) {
@@ -548,8 +553,10 @@ public class OnboardingScreen : MonoBehaviour
         }
         else if (_passwordReset && PlatformManager.Instance.HasPlayFabError)
         {
+            _passwordReset = false;
             ResetButton.gameObject.SetActive(true);
             ResetBackButton.gameObject.SetActive(true);
+            DisplayError(PlatformManager.Instance.PlayFabErrorMessage, 5f, ResetErrorText);
         }
         else if (_addingExternalAccount && PlatformManager.Instance.LinkedActionComplete)
         {
@@ -779,16 +786,16 @@ public class OnboardingScreen : MonoBehaviour
         EvoAnalytics.LogCustomEvent("onboardFacebook");
 
         _addingExternalAccount = true;
-        RegisterButton.gameObject.SetActive(true);
-        LoginAttemptButton.gameObject.SetActive(true);
-        FacebookButton.gameObject.SetActive(true);
-        SkipButton.gameObject.SetActive(true);
+        RegisterButton.gameObject.SetActive(false);
+        LoginAttemptButton.gameObject.SetActive(false);
+        FacebookButton.gameObject.SetActive(false);
+        SkipButton.gameObject.SetActive(false);
         PlatformManager.Instance.LinkFacebook();
     }
 
     /// <summary>
-    /// Errors are shown by setting alpha to 1 and hidden by setting it to 0. HideError clears only
-    /// LoginErrorText, whatever errorText was used here.
+    /// Errors are shown by setting alpha to 1 and hidden by setting it to 0. HideError clears both
+    /// LoginErrorText and ResetErrorText, the texts used here.
     /// </summary>
     private void DisplayError(string errorMsg, float displayTime, TextMeshProUGUI errorText)
     {
@@ -802,6 +809,7 @@ public class OnboardingScreen : MonoBehaviour
     {
         _displayError = false;
         LoginErrorText.color = new Color(LoginErrorText.color.r, LoginErrorText.color.g, LoginErrorText.color.b, 0);
+        ResetErrorText.color = new Color(ResetErrorText.color.r, ResetErrorText.color.g, ResetErrorText.color.b, 0);
     }
 
     private void DisplayReset()

@@ -22,6 +22,7 @@ namespace EvoRanking
 		public EasyLayout.EasyLayout Layout;
 	    public Image IndexCardImage;
 	    public Sprite TwoDiscoveriesSprite;
+	    private Sprite _indexCardSprite;
 
 	    public float MaxWidth = 652;
 		// buffer to span off-screen
@@ -54,9 +55,13 @@ namespace EvoRanking
 			PlayerAvatar.SetAvatar(PlayerAvatarManager.GetAvatarSprite(PlatformManager.Instance.ProfilePicture), 
 	            PlayerAvatarManager.GetPrimaryColor(PlatformManager.Instance.ProfileColor), 
 	            PlayerAvatarManager.GetSecondaryColor(PlatformManager.Instance.ProfileColor));
-	        // Rank 1: two Discoveries
+	        // Rank 1: two Discoveries; other ranks show the card the row was made with
+	        if (_indexCardSprite == null)
+	            _indexCardSprite = IndexCardImage.sprite;
 	        if (item.PlayerCurrentRank == PlatformManager.Instance.MaxRankingTotal)
 	            IndexCardImage.sprite = TwoDiscoveriesSprite;
+	        else
+	            IndexCardImage.sprite = _indexCardSprite;
 	        // Set Discoveries
 	        for (int i = 1; i <= 4; i++)
 			{

@@ -69,10 +69,15 @@ namespace EvoRanking
 
 		/// <summary>
 		/// Rebuilds the visible list within one BeginUpdate/EndUpdate, so the view refreshes once
-		/// instead of once per item. FullDataSource must be set.
+		/// instead of once per item. Without FullDataSource the shown lines stay; Start makes them
+		/// the full list.
 		/// </summary>
 		void UpdateDataSource()
 		{
+			if (_fullDataSource == null)
+			{
+				return;
+			}
 			DataSource.BeginUpdate();
 			DataSource.Clear();
 			if (_filter != null)

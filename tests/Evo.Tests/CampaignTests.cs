@@ -263,6 +263,11 @@ public class CampaignTests : IDisposable
         FrameRunner.RunSeconds(5.1f);
         Assert.Equal("Password_Reset", screen.ResetInstructions.Term);
         Assert.Equal("bob@mail.org", screen.ResetEmailField.text);
+        // An address with no account shows the server's error.
+        screen.EmailReset = "zed@mail.org";
+        screen.OnResetPassword();
+        Assert.True(Until(() => screen.ResetButton.gameObject.activeSelf));
+        Assert.Equal(PM.PlayFabErrorMessage, screen.ResetErrorText.text);
     }
 
     [Fact]

@@ -99,6 +99,14 @@ public class ListScreensTests
         Assert.False(outgoing.gameObject.activeSelf);
         view.Filter = null;
         Assert.Same(incoming, Rows<EvoChatLineView>(view)[0].GetComponentInChildren<EvoChatLineIncoming>());
+
+        // A filter set before Start applies to the lines placed before it.
+        EvoChatView early = ChatList(avatars);
+        early.DataSource.Add(new EvoChatLine { Incoming = true, Message = "Hi" });
+        early.DataSource.Add(new EvoChatLine { Message = "Yo" });
+        early.Filter = line => !line.Incoming;
+        FrameRunner.Step();
+        Assert.Equal("Yo", Assert.Single(Rows<EvoChatLineView>(early)).GetComponentInChildren<EvoChatLineOutgoing>().Message.text);
     }
 
     [Fact]
@@ -135,6 +143,11 @@ public class ListScreensTests
 
         items[2].OnClick();
         Assert.Equal(new[] { false, false, true, false }, items.Select(i => i.Background.enabled));
+        // Selecting while the filter hides the selected friend leaves one selected once shown.
+        view.Filter = line => line.Username != "Cy";
+        items[0].OnClick();
+        view.Filter = null;
+        Assert.Equal(new[] { true, false, false, false }, view.DataSource.Select(line => line.Selected));
     }
 
     [Fact]
@@ -178,6 +191,9 @@ public class ListScreensTests
         Assert.True(view.DataSource[0].Selected);
         Assert.All(titles, t => Assert.Equal(FontStyles.Normal, t.fontStyle));
         Assert.All(titles, t => Assert.Equal(153, t.faceColor.a));
+        // An async line has no announcement to show.
+        view.DataSource.Add(new EvoNewsLine { ID = 3, LineType = EvoNewsLineType.Async });
+        Assert.Null(Rows<EvoNewsLineView>(view)[3].CurrentComponent);
     }
 
     [Fact]
