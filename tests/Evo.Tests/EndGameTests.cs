@@ -350,6 +350,15 @@ public class EndGameTests
         showcase.OnClickCloseButton();
         Assert.False(showcase.gameObject.activeSelf);
 
+        // The next game ending on the same panel pages its own creatures from the first.
+        showcase.OnGameEndEvent();
+        showcase.ShowUnlockedCreatures(1f, 19, 1);
+        Assert.True(showcase.gameObject.activeSelf);
+        Assert.Equal("CC_Carnivore_Climbing_PackHunting_19", showcase.CreatureSketch.sprite.name);
+        Assert.False(showcase.LeftArrow.gameObject.activeSelf);
+        showcase.OnClickCloseButton();
+        Assert.Equal("CC_Burrowing_LongNeck_Cooperation_1", showcase.CreatureSketch.sprite.name);
+
         StartTests.Boot();
         Assert.True(JsonUtility.FromJson<CreatureCreatorDatabase>(PlayFabServer.Accounts.Single().Data["creature_creator_database"]).CreatureCreatorData[0].IsUnlocked);
         Assert.Equal(new[] { 0 }, PM.CreatureCreatorDatabase.CreatureCreatorData.Where(c => c.IsUnlocked).Select(c => c.ProgressionLevel));

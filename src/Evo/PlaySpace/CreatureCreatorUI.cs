@@ -103,15 +103,13 @@ namespace Evo.PlaySpace
         void EnableRelevantButtons()
         {
             // Check if the left arrow needs to be shown
-            if (_currentShowcaseIndex > 0)
-                LeftArrow.gameObject.SetActive(true);
+            LeftArrow.gameObject.SetActive(_currentShowcaseIndex > 0);
 
-            // The right arrow shows when a page already visited lies ahead or one more page is
-            // still pending.
+            // The right arrow shows only when a page already visited lies ahead or one more page
+            // is still pending.
             bool showRightArrow = _currentShowcaseIndex < _showcasedCreatureIndexList.Count - 1 && _showcasedCreatureIndexList.Count > 1;
             showRightArrow |= HasUnregisteredUnlocks() || HasUnregisteredSightings();
-            if (showRightArrow)
-                RightArrow.gameObject.SetActive(true);
+            RightArrow.gameObject.SetActive(showRightArrow);
         }
 
         void NewCreatureCreatorSetup()
@@ -144,7 +142,7 @@ namespace Evo.PlaySpace
 
             _showcasedCreatureIndexList.Add(creatureIndex);
             _showcasedCreatureUnlocked.Add(unlocked);
-            _currentShowcaseIndex++;
+            _currentShowcaseIndex = _showcasedCreatureIndexList.Count - 1;
 
             SetCommissionedText(creatureIndex);
             CreatureSketch.sprite = CreatureCreatorRealTimeLoader.GetCreatureCreatorImage(creatureIndex);
@@ -216,8 +214,14 @@ namespace Evo.PlaySpace
                 return;
             }
 
-            // Cleared first so a later game does not keep combos from the previous game.
+            // Cleared first so a later game does not keep combos, pages or counts from the previous
+            // game.
             _unlockedTraitCombos.Clear();
+            _showcasedCreatureIndexList.Clear();
+            _showcasedCreatureUnlocked.Clear();
+            _currentShowcaseIndex = -1;
+            _sightedCreatureShown = _unlockedCreaturesShown = 0;
+            _sightedCreatureRegistered = _unlockedCreaturesRegistered = 0;
             stats.GetUnlockableTraitCombinations(_unlockedTraitCombos);
 
             CreatureCreatorDatabase ccDatabase = PlatformManager.Instance.CreatureCreatorDatabase;
@@ -241,10 +245,10 @@ namespace Evo.PlaySpace
             // Ranking
             if (HasUnlocksLeft() || HasSightingsLeft())
             {
-                // Brings the registered counts in line with the shown counts before showing the
-                // next page, so the look-ahead stays one page ahead.
-                _sightedCreatureRegistered = _sightedCreatureShown;
-                _unlockedCreaturesRegistered = _unlockedCreaturesShown;
+                // Registers the next page over the shown counts (sightings first, as
+                // ShowUnlockedCreatures does), so the look-ahead stays one page ahead.
+                _sightedCreatureRegistered = _sightedCreatureShown + (HasSightingsLeft() ? 1 : 0);
+                _unlockedCreaturesRegistered = _unlockedCreaturesShown + (HasSightingsLeft() ? 0 : 1);
                 ShowNextUnlockedCreature();
                 return;
             }

@@ -109,9 +109,9 @@ namespace Evo.PlaySpace
 
             if (dashes.Count < numDashes)
             {
-                // The bound is re-evaluated as dashes grows, so this adds about half the gap per
-                // call; later calls close the rest.
-                for (int i = 0; i < numDashes - dashes.Count; i++)
+                // The gap is taken before the loop, so the whole gap is added in this call.
+                int numToAdd = numDashes - dashes.Count;
+                for (int i = 0; i < numToAdd; i++)
                 {
                     if (dashPool.Count < 1)
                     {
