@@ -25,20 +25,20 @@ namespace EvoChat
         /// </summary>
         public int CompareTo(EvoChatSelectLine other)
         {
-            bool messageEmpty = !string.IsNullOrEmpty(Message);
-            bool otherMessageEmpty = !string.IsNullOrEmpty(other.Message);
+            bool hasMessage = !string.IsNullOrEmpty(Message);
+            bool otherHasMessage = !string.IsNullOrEmpty(other.Message);
 
             // Neither line has a message, so they are ordered by username. A null Username here
             // would throw.
-            if (!messageEmpty && !otherMessageEmpty)
+            if (!hasMessage && !otherHasMessage)
             {
                 return Username.CompareTo(other.Username);
             }
-            else if (messageEmpty && !otherMessageEmpty)
+            else if (hasMessage && !otherHasMessage)
             {
                 return -1; // Message placed before no-message
             }
-            else if (!messageEmpty && otherMessageEmpty)
+            else if (!hasMessage && otherHasMessage)
             {
                 return 1; // No-message placed after message
             }
