@@ -35,7 +35,7 @@ namespace EvoChat
                 Message.gameObject.SetActive(true);
                 Time.gameObject.SetActive(true);
                 Message.text = item.Message;
-                Time.text = ParseTime(item.Time);
+                Time.text = FormatTime(item.Time);
             }
             else
             {
@@ -59,7 +59,7 @@ namespace EvoChat
             }
         }
 
-        private string ParseTime(DateTime time)
+        private string FormatTime(DateTime time)
         {
             // Today's messages show the time. Earlier messages show the weekday while fewer than 8
             // whole days lie between them and today's midnight, for example 8 days ago at noon.
