@@ -52,8 +52,8 @@ namespace Core.API
         {
             if (obj is Card)
             {
-                Card c = obj as Card;
-                return Index - c.Index;
+                Card other = obj as Card;
+                return Index - other.Index;
             }
 
             return 0;
