@@ -51,8 +51,8 @@ namespace Core.API
         {
             if (!IsFull())
             {
-                int c = GetCurrentCapacity();
-                if (c >= quantity)
+                int space = GetCurrentCapacity();
+                if (space >= quantity)
                 {
                     food += quantity;
                     // A negative quantity passes the space check and subtracts food, so the count
