@@ -272,17 +272,17 @@ namespace Core.API
             return _aiPersonalities[index];
         }
 
-        public void AddAI(AIDifficulty difficulty, AIPersonality type)
+        public void AddAI(AIDifficulty difficulty, AIPersonality personality)
         {
             _aiDifficulties.Add(difficulty);
-            _aiPersonalities.Add(type);
+            _aiPersonalities.Add(personality);
             Save();
         }
 
-        public void ReplaceAI(int index, AIDifficulty difficulty, AIPersonality type)
+        public void ReplaceAI(int index, AIDifficulty difficulty, AIPersonality personality)
         {
             _aiDifficulties[index] = difficulty;
-            _aiPersonalities[index] = type;
+            _aiPersonalities[index] = personality;
             Save();
         }
 
