@@ -327,7 +327,7 @@ public class BackendManager : MonoBehaviour
             {
                 UpdateAvatarData();
             }
-            if (manager.OfflineCamapign)
+            if (manager.OfflineCampaign)
             {
                 UpdateCampaignProgress();
             }
@@ -675,7 +675,7 @@ public class BackendManager : MonoBehaviour
     public void UpdateCampaignProgress()
     {
         PlatformManager manager = PlatformManager.Instance;
-        Upload(CampaignData(manager), offline => manager.OfflineCamapign = offline);
+        Upload(CampaignData(manager), offline => manager.OfflineCampaign = offline);
     }
 
     public void UpdateAvatarData()

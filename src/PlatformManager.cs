@@ -2462,7 +2462,7 @@ public class PlatformManager : MonoBehaviour
     /// <summary>
     /// Gets or sets whether we are currently using offline data.
     /// </summary>
-    public bool OfflineCamapign
+    public bool OfflineCampaign
     {
         get { return _saveFile.OfflineCampaign; }
         set { _saveFile.OfflineCampaign = value; }
