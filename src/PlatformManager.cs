@@ -1796,13 +1796,13 @@ public class PlatformManager : MonoBehaviour
     public bool ReloadSavedSequence
     {
         get { return _saveFile.ReloadSavedSequence; }
-        // Turning this on also selects sequence type 1 and the saved index. Turning it off sets
-        // type 0 and index -1.
+        // Turning this on also selects the Tutorial sequence type and the saved index. Turning it
+        // off sets type None and index -1.
         set 
         {
             _saveFile.ReloadSavedSequence = value;
             // Turn saved selected type state.
-            _saveFile.SelectedSequenceType = value ? 1 : 0;
+            _saveFile.SelectedSequenceType = value ? (int)EvoSequence.SequenceType.Tutorial : (int)EvoSequence.SequenceType.None;
             _saveFile.SelectedSequenceIndex = value ? _saveFile.SavedSequenceIndex : -1;
         }
     }
