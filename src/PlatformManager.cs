@@ -583,8 +583,8 @@ public class PlatformManager : MonoBehaviour
         if(sceneToLoad != GAME_SCENE)
         {
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
-            AsyncOperation preloadSync = SceneManager.LoadSceneAsync(sceneToLoad);
-            while (!preloadSync.isDone)
+            AsyncOperation sceneSync = SceneManager.LoadSceneAsync(sceneToLoad);
+            while (!sceneSync.isDone)
             {
                 yield return _waitEndOfFrame;
             }
