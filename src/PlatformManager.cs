@@ -654,7 +654,7 @@ public class PlatformManager : MonoBehaviour
                 // Activation is held back while in a live game, unless the background matchmaker
                 // path applies, so the loader can gate it through LoadAllowSceneActivation. While
                 // held, isDone stays false and this coroutine waits until that setter releases it.
-                _loadSync.allowSceneActivation = (IsInGame && !_bgMatchmaker) ? false : true;
+                _loadSync.allowSceneActivation = !(IsInGame && !_bgMatchmaker);
                 
                 while(!_loadSync.isDone)
                 {
