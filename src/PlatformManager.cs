@@ -219,7 +219,6 @@ public class PlatformManager : MonoBehaviour
 
             // Insure the platform manager always stays active.
             DontDestroyOnLoad(gameObject);
-            return;
         }
     }
 
@@ -293,7 +292,6 @@ public class PlatformManager : MonoBehaviour
         _nextQuitAttempt = Time.time + QUIT_TIME;
         _quitting = true;
         Application.CancelQuit();
-        return;
     }
 
     /// <summary>
@@ -390,7 +388,6 @@ public class PlatformManager : MonoBehaviour
         
         _nextQuitAttempt = Time.time + QUIT_TIME;
         _quitting = true;
-        return;
     }
     
     private static void HandleNotificationOpened(OSNotificationOpenedResult result)
