@@ -219,7 +219,6 @@ public class PlatformManager : MonoBehaviour
 
             // Insure the platform manager always stays active.
             DontDestroyOnLoad(gameObject);
-            return;
         }
     }
 
@@ -293,7 +292,6 @@ public class PlatformManager : MonoBehaviour
         _nextQuitAttempt = Time.time + QUIT_TIME;
         _quitting = true;
         Application.CancelQuit();
-        return;
     }
 
     /// <summary>
@@ -390,7 +388,6 @@ public class PlatformManager : MonoBehaviour
         
         _nextQuitAttempt = Time.time + QUIT_TIME;
         _quitting = true;
-        return;
     }
     
     private static void HandleNotificationOpened(OSNotificationOpenedResult result)
@@ -583,8 +580,8 @@ public class PlatformManager : MonoBehaviour
         if(sceneToLoad != GAME_SCENE)
         {
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
-            AsyncOperation preloadSync = SceneManager.LoadSceneAsync(sceneToLoad);
-            while (!preloadSync.isDone)
+            AsyncOperation sceneSync = SceneManager.LoadSceneAsync(sceneToLoad);
+            while (!sceneSync.isDone)
             {
                 yield return _waitEndOfFrame;
             }
@@ -654,7 +651,7 @@ public class PlatformManager : MonoBehaviour
                 // Activation is held back while in a live game, unless the background matchmaker
                 // path applies, so the loader can gate it through LoadAllowSceneActivation. While
                 // held, isDone stays false and this coroutine waits until that setter releases it.
-                _loadSync.allowSceneActivation = (IsInGame && !_bgMatchmaker) ? false : true;
+                _loadSync.allowSceneActivation = !(IsInGame && !_bgMatchmaker);
                 
                 while(!_loadSync.isDone)
                 {
@@ -1796,13 +1793,13 @@ public class PlatformManager : MonoBehaviour
     public bool ReloadSavedSequence
     {
         get { return _saveFile.ReloadSavedSequence; }
-        // Turning this on also selects sequence type 1 and the saved index. Turning it off sets
-        // type 0 and index -1.
+        // Turning this on also selects the Tutorial sequence type and the saved index. Turning it
+        // off sets type None and index -1.
         set 
         {
             _saveFile.ReloadSavedSequence = value;
             // Turn saved selected type state.
-            _saveFile.SelectedSequenceType = value ? 1 : 0;
+            _saveFile.SelectedSequenceType = value ? (int)EvoSequence.SequenceType.Tutorial : (int)EvoSequence.SequenceType.None;
             _saveFile.SelectedSequenceIndex = value ? _saveFile.SavedSequenceIndex : -1;
         }
     }
@@ -2462,7 +2459,7 @@ public class PlatformManager : MonoBehaviour
     /// <summary>
     /// Gets or sets whether we are currently using offline data.
     /// </summary>
-    public bool OfflineCamapign
+    public bool OfflineCampaign
     {
         get { return _saveFile.OfflineCampaign; }
         set { _saveFile.OfflineCampaign = value; }
