@@ -26,7 +26,7 @@ namespace Evo.FieldGuide
             PlatformManager.Instance.SelectedSequenceIndex = index;
             PlatformManager.Instance.SelectedSequencePart = 0;
 
-            Parent.Manager.LoadGameScene(new Vector3(-500.0f, -240.0f, -750.0f));
+            Parent.Manager.LoadGameScene(FieldGuideManager.GAME_CAMERA_POSITION);
         }
 
         public void BackButtonToMainMenu()
