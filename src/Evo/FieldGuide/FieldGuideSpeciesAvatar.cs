@@ -95,7 +95,7 @@ namespace Evo.FieldGuide
                         newButton.AvatarImage.sprite = SpeciesAvatars.GetAvatarSprite(idx, newButton.AvatarButton.interactable ? AvatarType.Visible : AvatarType.Locked, cdx);
                         newButton.Background.sprite = idx == _selectedAvatar && cdx == _selectedColor ? SelectedBackground : DefaultBackground;
 
-                        (newButton.transform as RectTransform).anchoredPosition3D = new Vector3(startPos.x + BUTTON_WIDTH * (buttonCount % GRID_WIDTH) + 680 * (buttonCount / (GRID_HEIGHT * GRID_WIDTH)), startPos.y - BUTTON_HEIGHT * ((buttonCount / GRID_WIDTH) % GRID_HEIGHT), 0.0f);
+                        (newButton.transform as RectTransform).anchoredPosition3D = new Vector3(startPos.x + BUTTON_WIDTH * (buttonCount % GRID_WIDTH) + GRID_WIDTH * BUTTON_WIDTH * (buttonCount / (GRID_HEIGHT * GRID_WIDTH)), startPos.y - BUTTON_HEIGHT * ((buttonCount / GRID_WIDTH) % GRID_HEIGHT), 0.0f);
                         newButton.transform.localScale = Vector3.one;
 
                         buttonCount++;
@@ -109,7 +109,7 @@ namespace Evo.FieldGuide
             LeftButton.gameObject.SetActive(buttonCount > GRID_WIDTH * GRID_HEIGHT);
             RightButton.gameObject.SetActive(buttonCount > GRID_WIDTH * GRID_HEIGHT);
 
-            ButtonContainer.anchoredPosition = new Vector2(-680 * _currentPage, ButtonContainer.anchoredPosition.y);
+            ButtonContainer.anchoredPosition = new Vector2(-(GRID_WIDTH * BUTTON_WIDTH) * _currentPage, ButtonContainer.anchoredPosition.y);
         }
 
         public void SelectAvatar(int selectedAvatar, int selectedColor)
@@ -132,12 +132,12 @@ namespace Evo.FieldGuide
         }
 
         /// <summary>
-        /// Going left from page 0 wraps to the last page. The literal 12 is the page size, 4*3. The
+        /// Going left from page 0 wraps to the last page. The page size is GRID_WIDTH * GRID_HEIGHT. The
         /// last page is worked out from the button count.
         /// </summary>
         public void OnLeftClick()
         {
-            if ((_currentPage - 1) * 12 >= 0)
+            if ((_currentPage - 1) * (GRID_WIDTH * GRID_HEIGHT) >= 0)
             {
                 _currentPage--;
             }
@@ -153,7 +153,7 @@ namespace Evo.FieldGuide
         {
             // Moves forward while the next page's first index is below the button count, and wraps
             // to 0 past the end.
-            if ((_currentPage + 1) * 12 < _currentAvatars.Count)
+            if ((_currentPage + 1) * (GRID_WIDTH * GRID_HEIGHT) < _currentAvatars.Count)
             {
                 _currentPage++;
             }
