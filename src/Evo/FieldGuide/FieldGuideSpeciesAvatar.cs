@@ -48,15 +48,15 @@ namespace Evo.FieldGuide
 
             // The first RANK_AVATARS species are always shown, locked or not; species after them
             // appear only once unlocked. _maxShownAvatar is the highest index shown.
-            for (int a = 0; a < SpeciesAvatars.AvatarCount; a++)
+            for (int avatar = 0; avatar < SpeciesAvatars.AvatarCount; avatar++)
             {
-                if (PlatformManager.Instance.IsAvatarUnlocked(a) == true)
+                if (PlatformManager.Instance.IsAvatarUnlocked(avatar) == true)
                 {
-                    _unlockedAvatars.Add(a);
+                    _unlockedAvatars.Add(avatar);
                 }
-                if (a < RANK_AVATARS || _unlockedAvatars.Contains(a) == true)
+                if (avatar < RANK_AVATARS || _unlockedAvatars.Contains(avatar) == true)
                 {
-                    _maxShownAvatar = a;
+                    _maxShownAvatar = avatar;
                 }
             }
 
@@ -68,11 +68,11 @@ namespace Evo.FieldGuide
 
             Vector2 startPos = (TemplateButton.transform as RectTransform).anchoredPosition;
             int buttonCount = 0;
-            for (int idx = 0; idx <= _maxShownAvatar; idx++)
+            for (int avatar = 0; avatar <= _maxShownAvatar; avatar++)
             {
-                if (idx < RANK_AVATARS || _unlockedAvatars.Contains(idx) == true)
+                if (avatar < RANK_AVATARS || _unlockedAvatars.Contains(avatar) == true)
                 {
-                    for (int cdx = 0; cdx < SpeciesAvatars.NumVariants; cdx++)
+                    for (int color = 0; color < SpeciesAvatars.NumVariants; color++)
                     {
                         FieldGuideAvatarSelectButton newButton = Instantiate(TemplateButton.gameObject).GetComponent<FieldGuideAvatarSelectButton>();
                         _currentAvatars.Add(newButton);
@@ -82,18 +82,18 @@ namespace Evo.FieldGuide
                         newButton.transform.parent = TemplateButton.transform.parent;
 
                         newButton.SpeciesParent = this;
-                        newButton.AvatarIndex = idx;
-                        newButton.AvatarColorIndex = cdx;
+                        newButton.AvatarIndex = avatar;
+                        newButton.AvatarColorIndex = color;
 
-                        newButton.AvatarButton.interactable = _unlockedAvatars.Contains(idx);
+                        newButton.AvatarButton.interactable = _unlockedAvatars.Contains(avatar);
                         newButton.AvatarButton.image.raycastTarget = newButton.AvatarButton.interactable;
                         // Exactly one of the two buttons is clickable, so a locked avatar routes
                         // to LockedButton.
                         newButton.LockedButton.interactable = !newButton.AvatarButton.interactable;
                         newButton.LockedButton.image.raycastTarget = newButton.LockedButton.interactable;
 
-                        newButton.AvatarImage.sprite = SpeciesAvatars.GetAvatarSprite(idx, newButton.AvatarButton.interactable ? AvatarType.Visible : AvatarType.Locked, cdx);
-                        newButton.Background.sprite = idx == _selectedAvatar && cdx == _selectedColor ? SelectedBackground : DefaultBackground;
+                        newButton.AvatarImage.sprite = SpeciesAvatars.GetAvatarSprite(avatar, newButton.AvatarButton.interactable ? AvatarType.Visible : AvatarType.Locked, color);
+                        newButton.Background.sprite = avatar == _selectedAvatar && color == _selectedColor ? SelectedBackground : DefaultBackground;
 
                         (newButton.transform as RectTransform).anchoredPosition3D = new Vector3(startPos.x + BUTTON_WIDTH * (buttonCount % GRID_WIDTH) + GRID_WIDTH * BUTTON_WIDTH * (buttonCount / (GRID_HEIGHT * GRID_WIDTH)), startPos.y - BUTTON_HEIGHT * ((buttonCount / GRID_WIDTH) % GRID_HEIGHT), 0.0f);
                         newButton.transform.localScale = Vector3.one;
