@@ -48,15 +48,15 @@ namespace Evo.FieldGuide
 
             // The first RANK_AVATARS species are always shown, locked or not; species after them
             // appear only once unlocked. _maxShownAvatar is the highest index shown.
-            for (int a = 0; a < SpeciesAvatars.AvatarCount; a++)
+            for (int avatar = 0; avatar < SpeciesAvatars.AvatarCount; avatar++)
             {
-                if (PlatformManager.Instance.IsAvatarUnlocked(a) == true)
+                if (PlatformManager.Instance.IsAvatarUnlocked(avatar) == true)
                 {
-                    _unlockedAvatars.Add(a);
+                    _unlockedAvatars.Add(avatar);
                 }
-                if (a < RANK_AVATARS || _unlockedAvatars.Contains(a) == true)
+                if (avatar < RANK_AVATARS || _unlockedAvatars.Contains(avatar) == true)
                 {
-                    _maxShownAvatar = a;
+                    _maxShownAvatar = avatar;
                 }
             }
 
@@ -68,11 +68,11 @@ namespace Evo.FieldGuide
 
             Vector2 startPos = (TemplateButton.transform as RectTransform).anchoredPosition;
             int buttonCount = 0;
-            for (int idx = 0; idx <= _maxShownAvatar; idx++)
+            for (int avatar = 0; avatar <= _maxShownAvatar; avatar++)
             {
-                if (idx < RANK_AVATARS || _unlockedAvatars.Contains(idx) == true)
+                if (avatar < RANK_AVATARS || _unlockedAvatars.Contains(avatar) == true)
                 {
-                    for (int cdx = 0; cdx < SpeciesAvatars.NumVariants; cdx++)
+                    for (int color = 0; color < SpeciesAvatars.NumVariants; color++)
                     {
                         FieldGuideAvatarSelectButton newButton = Instantiate(TemplateButton.gameObject).GetComponent<FieldGuideAvatarSelectButton>();
                         _currentAvatars.Add(newButton);
@@ -82,20 +82,20 @@ namespace Evo.FieldGuide
                         newButton.transform.parent = TemplateButton.transform.parent;
 
                         newButton.SpeciesParent = this;
-                        newButton.AvatarIndex = idx;
-                        newButton.AvatarColorIndex = cdx;
+                        newButton.AvatarIndex = avatar;
+                        newButton.AvatarColorIndex = color;
 
-                        newButton.AvatarButton.interactable = _unlockedAvatars.Contains(idx);
+                        newButton.AvatarButton.interactable = _unlockedAvatars.Contains(avatar);
                         newButton.AvatarButton.image.raycastTarget = newButton.AvatarButton.interactable;
                         // Exactly one of the two buttons is clickable, so a locked avatar routes
                         // to LockedButton.
                         newButton.LockedButton.interactable = !newButton.AvatarButton.interactable;
                         newButton.LockedButton.image.raycastTarget = newButton.LockedButton.interactable;
 
-                        newButton.AvatarImage.sprite = SpeciesAvatars.GetAvatarSprite(idx, newButton.AvatarButton.interactable ? AvatarType.Visible : AvatarType.Locked, cdx);
-                        newButton.Background.sprite = idx == _selectedAvatar && cdx == _selectedColor ? SelectedBackground : DefaultBackground;
+                        newButton.AvatarImage.sprite = SpeciesAvatars.GetAvatarSprite(avatar, newButton.AvatarButton.interactable ? AvatarType.Visible : AvatarType.Locked, color);
+                        newButton.Background.sprite = avatar == _selectedAvatar && color == _selectedColor ? SelectedBackground : DefaultBackground;
 
-                        (newButton.transform as RectTransform).anchoredPosition3D = new Vector3(startPos.x + BUTTON_WIDTH * (buttonCount % GRID_WIDTH) + 680 * (buttonCount / (GRID_HEIGHT * GRID_WIDTH)), startPos.y - BUTTON_HEIGHT * ((buttonCount / GRID_WIDTH) % GRID_HEIGHT), 0.0f);
+                        (newButton.transform as RectTransform).anchoredPosition3D = new Vector3(startPos.x + BUTTON_WIDTH * (buttonCount % GRID_WIDTH) + GRID_WIDTH * BUTTON_WIDTH * (buttonCount / (GRID_HEIGHT * GRID_WIDTH)), startPos.y - BUTTON_HEIGHT * ((buttonCount / GRID_WIDTH) % GRID_HEIGHT), 0.0f);
                         newButton.transform.localScale = Vector3.one;
 
                         buttonCount++;
@@ -109,7 +109,7 @@ namespace Evo.FieldGuide
             LeftButton.gameObject.SetActive(buttonCount > GRID_WIDTH * GRID_HEIGHT);
             RightButton.gameObject.SetActive(buttonCount > GRID_WIDTH * GRID_HEIGHT);
 
-            ButtonContainer.anchoredPosition = new Vector2(-680 * _currentPage, ButtonContainer.anchoredPosition.y);
+            ButtonContainer.anchoredPosition = new Vector2(-(GRID_WIDTH * BUTTON_WIDTH) * _currentPage, ButtonContainer.anchoredPosition.y);
         }
 
         public void SelectAvatar(int selectedAvatar, int selectedColor)
@@ -132,12 +132,12 @@ namespace Evo.FieldGuide
         }
 
         /// <summary>
-        /// Going left from page 0 wraps to the last page. The literal 12 is the page size, 4*3. The
+        /// Going left from page 0 wraps to the last page. The page size is GRID_WIDTH * GRID_HEIGHT. The
         /// last page is worked out from the button count.
         /// </summary>
         public void OnLeftClick()
         {
-            if ((_currentPage - 1) * 12 >= 0)
+            if ((_currentPage - 1) * (GRID_WIDTH * GRID_HEIGHT) >= 0)
             {
                 _currentPage--;
             }
@@ -153,7 +153,7 @@ namespace Evo.FieldGuide
         {
             // Moves forward while the next page's first index is below the button count, and wraps
             // to 0 past the end.
-            if ((_currentPage + 1) * 12 < _currentAvatars.Count)
+            if ((_currentPage + 1) * (GRID_WIDTH * GRID_HEIGHT) < _currentAvatars.Count)
             {
                 _currentPage++;
             }
