@@ -1,6 +1,7 @@
 using Evo.UI;
 using I2.Loc;
 using TMPro;
+using Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -92,10 +93,10 @@ public class CampaignInitialScreen : MonoBehaviour
             
             // Progress 0 to 3 becomes 4 with a cached value of 3. Higher progress is left
             // unchanged.
-            if (PlatformManager.Instance.TutorialProgress <= 3)
+            if (PlatformManager.Instance.TutorialProgress <= (int)TutorialProgress.FightZone)
             {
-                PlatformManager.Instance.TutorialProgress = 4;
-                PlatformManager.Instance.TutorialProgressCached = 3;
+                PlatformManager.Instance.TutorialProgress = (int)TutorialProgress.Complete;
+                PlatformManager.Instance.TutorialProgressCached = (int)TutorialProgress.FightZone;
             }
 
             PlatformManager.Instance.LoadMainMenu(false);
