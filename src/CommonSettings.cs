@@ -96,14 +96,14 @@ public class CommonSettings : MonoBehaviour
         MasterMixer.SetFloat("VolumeBGM", LinearToDB(PlatformManager.Instance.MusicVolume));
         MasterMixer.SetFloat("VolumeSFX", LinearToDB(PlatformManager.Instance.SFXVolume));
         ZoomDropdown.value = (int)PlatformManager.Instance.AutoZoom;
-        int q = QualitySettings.GetQualityLevel();
+        int qualityLevel = QualitySettings.GetQualityLevel();
         // Setting QualityDropdown.value fires OnQualityChange, but _initializing is already false
         // here, so the guard keeps the Android resolution adjustment from running when the level
         // already matches.
-        if (q != QualityDropdown.value)
+        if (qualityLevel != QualityDropdown.value)
         {
-            QualityDropdown.value = q;
-            PlatformManager.Instance.AdjustAndroidResolutionBasedOnQualitySetting(q);
+            QualityDropdown.value = qualityLevel;
+            PlatformManager.Instance.AdjustAndroidResolutionBasedOnQualitySetting(qualityLevel);
         }
         // Any animation speed other than exactly 1 shows as the second option, matching the 1.5
         // that OnSpeedChange stores.
@@ -324,13 +324,13 @@ public class CommonSettings : MonoBehaviour
     {
         if (!_initializing)
         {
-            int q = QualitySettings.GetQualityLevel();
+            int oldQualityLevel = QualitySettings.GetQualityLevel();
             QualitySettings.SetQualityLevel(selectedOption);
             // Dynamic plants are on only at the lowest quality option, index 0.
             PlatformManager.Instance.DynamicPlantsEnabled = (selectedOption == 0) ? true : false;
-            // q is read before SetQualityLevel so the Android resolution is adjusted only when the
-            // level really changes.
-            if (q != selectedOption)
+            // oldQualityLevel is read before SetQualityLevel so the Android resolution is adjusted
+            // only when the level really changes.
+            if (oldQualityLevel != selectedOption)
             {
                 PlatformManager.Instance.AdjustAndroidResolutionBasedOnQualitySetting(selectedOption);
             }
