@@ -42,11 +42,11 @@ public sealed class FieldGuideSettings : CommonSettings
         // Options are rebuilt in translated text; order must stay Low, Medium, High so each index
         // matches its quality level.
         QualityDropdown.ClearOptions();
-        List<string> o = new List<string>();
-        o.Add(LocalizationManager.GetTermTranslation("Quality_Low"));
-        o.Add(LocalizationManager.GetTermTranslation("Quality_Medium"));
-        o.Add(LocalizationManager.GetTermTranslation("Quality_High"));
-        QualityDropdown.AddOptions(o);
+        List<string> qualityOptions = new List<string>();
+        qualityOptions.Add(LocalizationManager.GetTermTranslation("Quality_Low"));
+        qualityOptions.Add(LocalizationManager.GetTermTranslation("Quality_Medium"));
+        qualityOptions.Add(LocalizationManager.GetTermTranslation("Quality_High"));
+        QualityDropdown.AddOptions(qualityOptions);
 
         if (AIPlaysFaceUp != null)
         {
