@@ -71,8 +71,8 @@ public class BiomeSelector : MonoBehaviour
 
         // The prefab path is built from the enum name, e.g. index 2 loads "Biomes/Biome_Jungle",
         // so prefab names must match the enum members exactly.
-        BiomeDataSet _biomeDataSet = Instantiate(Resources.Load<BiomeDataSet>("Biomes/Biome_" + (Biome)newBiomeIndex));
-        _biomeDataSet.gameObject.transform.SetParent(transform);
+        BiomeDataSet biomeDataSet = Instantiate(Resources.Load<BiomeDataSet>("Biomes/Biome_" + (Biome)newBiomeIndex));
+        biomeDataSet.gameObject.transform.SetParent(transform);
 
         int qualIndex = QualitySettings.GetQualityLevel();
 
@@ -80,18 +80,18 @@ public class BiomeSelector : MonoBehaviour
         // effects.
         if (qualIndex > 1)
         {
-            _biomeDataSet.ToggleBareBones(false);
+            biomeDataSet.ToggleBareBones(false);
         }
         else
         {
-            _biomeDataSet.ToggleBareBones(true);
+            biomeDataSet.ToggleBareBones(true);
         }
 
         Debug.LogWarning("Quality Level: " + qualIndex);
 
         // In bare-bones mode the plants are disabled, so DynamicTerrain is detached from them
         // rather than left pointing at inactive objects.
-        if (_biomeDataSet.IsBareBones)
+        if (biomeDataSet.IsBareBones)
         {
             DynamicTerrainControl.TerrainRenderer = null;
             DynamicTerrainControl.DynamicPlantsParent = null;
@@ -100,8 +100,8 @@ public class BiomeSelector : MonoBehaviour
         }
         else
         {
-            DynamicTerrainControl.TerrainRenderer = _biomeDataSet.TerrainRenderer;
-            DynamicTerrainControl.DynamicPlantsParent = _biomeDataSet.DynamicPlants;
+            DynamicTerrainControl.TerrainRenderer = biomeDataSet.TerrainRenderer;
+            DynamicTerrainControl.DynamicPlantsParent = biomeDataSet.DynamicPlants;
             DynamicTerrainControl.DynamicPlantsEnabled = true;
             DynamicTerrainControl.AssignDynamicPlants();
         }
