@@ -58,13 +58,13 @@ public class BiomeSelector : MonoBehaviour
         {
             // Cases follow the Biome enum values: 0 Desert, 1 Pastoral, 2 Jungle. Any other index
             // plays no biome ambience.
-            case 0:
+            case (int)Biome.Desert:
                 MasterAudio.PlaySoundAndForget(SFX_DESERT, 1f);
                 break;
-            case 2:
+            case (int)Biome.Jungle:
                 MasterAudio.PlaySoundAndForget(SFX_JUNGLE, 1f);
                 break;
-            case 1:
+            case (int)Biome.Pastoral:
                 MasterAudio.PlaySoundAndForget(SFX_PASTORAL, 1f);
                 break;
         }
