@@ -145,13 +145,11 @@ public class AspectRatioAdjuster : MonoBehaviour
 
     public float GetZoomInDistance()
     {
-        float distance = AspectRatioDataSets[AspectRatioTypeIndex].ZoomDistance;
-        return distance;
+        return AspectRatioDataSets[AspectRatioTypeIndex].ZoomDistance;
     }
 
     public float GetZoomOutDistance()
     {
-        float distance = AspectRatioDataSets[AspectRatioTypeIndex].NormalDistance;
-        return distance;
+        return AspectRatioDataSets[AspectRatioTypeIndex].NormalDistance;
     }
 }
