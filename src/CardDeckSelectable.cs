@@ -44,7 +44,7 @@ public class CardDeckSelectable : Selectable {
             else
             {
                 isTerm = false;
-                text = GetTermText(WORD_ROUND) + ": " + evoAPI.CurrentRound + ", " + GetTermText(WORD_CARDS) + ": " + _cardDeck.NumberOfCards; ;
+                text = GetTermText(WORD_ROUND) + ": " + evoAPI.CurrentRound + ", " + GetTermText(WORD_CARDS) + ": " + _cardDeck.NumberOfCards;
             }
 
             if (EvoManager.Instance.PlaySpaceController != null)
