@@ -327,7 +327,7 @@ public class CommonSettings : MonoBehaviour
             int oldQualityLevel = QualitySettings.GetQualityLevel();
             QualitySettings.SetQualityLevel(selectedOption);
             // Dynamic plants are on only at the lowest quality option, index 0.
-            PlatformManager.Instance.DynamicPlantsEnabled = (selectedOption == 0) ? true : false;
+            PlatformManager.Instance.DynamicPlantsEnabled = selectedOption == 0;
             // oldQualityLevel is read before SetQualityLevel so the Android resolution is adjusted
             // only when the level really changes.
             if (oldQualityLevel != selectedOption)
