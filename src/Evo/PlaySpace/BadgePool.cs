@@ -43,7 +43,7 @@ namespace Evo.PlaySpace
         {
             for (int i = 0; i < count; ++i)
             {
-                GameObject newSpeciesGO = Instantiate(BadgePrefab) as GameObject;
+                GameObject newSpeciesGO = Instantiate(BadgePrefab);
                 newSpeciesGO.SetActive(false);
                 SpeciesList.Add(newSpeciesGO.GetComponent<PSSpecies>());
             }
