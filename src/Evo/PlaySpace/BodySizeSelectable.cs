@@ -1,4 +1,5 @@
 using System.Collections;
+using Core.API;
 using UnityEngine;
 using Evo.PlaySpace;
 using I2.Loc;
@@ -118,12 +119,12 @@ public class BodySizeSelectable : SpeciesSelectable
 
     private bool ShowDefenseToolTip()
     {
-        if (Species.Species.HasFaceUpTrait("HardShell"))
+        if (Species.Species.HasFaceUpTrait(CardType.HardShell))
             return true;
 
         // Face-down traits count only on the local player's own species, so opponents' hidden
         // cards are never revealed.
-        if(Species.Species.HasTrait("HardShell") && Species.BadgeContainer.IsLocalPlayerContainer())
+        if(Species.Species.HasTrait(CardType.HardShell) && Species.BadgeContainer.IsLocalPlayerContainer())
             return true;
 
         return false;
@@ -131,10 +132,10 @@ public class BodySizeSelectable : SpeciesSelectable
 
     private bool ShowAttackToolTip()
     {
-        if (Species.Species.HasFaceUpTrait("PackHunting") && Species.Species.HasFaceUpTrait("Carnivore"))
+        if (Species.Species.HasFaceUpTrait(CardType.PackHunting) && Species.Species.HasFaceUpTrait(CardType.Carnivore))
             return true;
 
-        if (Species.Species.HasTrait("PackHunting") && Species.Species.HasTrait("Carnivore") && Species.BadgeContainer.IsLocalPlayerContainer())
+        if (Species.Species.HasTrait(CardType.PackHunting) && Species.Species.HasTrait(CardType.Carnivore) && Species.BadgeContainer.IsLocalPlayerContainer())
             return true;
 
         return false;
