@@ -325,12 +325,12 @@ namespace Evo.PlaySpace
             string filename = "share-" + DateTime.Now.ToString("MMddyyyy-HHmmss") + ".png";
             string screenshotPath = Path.Combine(Application.temporaryCachePath, filename);
 
-            Texture2D ss = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-            ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-            ss.Apply();
-            File.WriteAllBytes(screenshotPath, ss.EncodeToPNG());
+            Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+            screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+            screenshot.Apply();
+            File.WriteAllBytes(screenshotPath, screenshot.EncodeToPNG());
             // Destroy frees the texture memory once the PNG has been written.
-            Destroy(ss);
+            Destroy(screenshot);
 
             NativeShare imageShare = new NativeShare();
             imageShare.AddFile(screenshotPath);

@@ -824,13 +824,13 @@ namespace Evo.PlaySpace
             // same file.
             string filename = "share-" + System.DateTime.Now.ToString("MMddyyyy-HHmmss") + ".png";
             string screenshotPath = System.IO.Path.Combine(Application.temporaryCachePath, filename);
-            Texture2D ss = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-            ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-            ss.Apply();
+            Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+            screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+            screenshot.Apply();
             //Encode texture into PNG
-            System.IO.File.WriteAllBytes(screenshotPath, ss.EncodeToPNG());
+            System.IO.File.WriteAllBytes(screenshotPath, screenshot.EncodeToPNG());
             //Destroy texture
-            Object.Destroy(ss);
+            Object.Destroy(screenshot);
 
             NativeShare imageShare = new NativeShare();
             imageShare.AddFile(screenshotPath);
