@@ -312,7 +312,7 @@ namespace Evo.PlaySpace
                 EndGameNameTemplates[i].CurrentHorizontalStackPosition = 13;
             }
 
-            StartCoroutine(CountPipsForPlayersMethod3(speedMultiplier));
+            StartCoroutine(CountPipsForPlayers(speedMultiplier));
         }
 
         // Moves one pip from the gameobject world to the UI rect transform pip stacker
@@ -495,7 +495,7 @@ namespace Evo.PlaySpace
         }
 
         // Pips will Count at rate of 1 per 0.1f, 1 per 0.25f between types
-        private IEnumerator CountPipsForPlayersMethod3(float speedMultiplier)
+        private IEnumerator CountPipsForPlayers(float speedMultiplier)
         {
             yield return new WaitForSeconds(1.0f / _speedMultiplier);
 
