@@ -251,14 +251,14 @@ namespace Evo.PlaySpace
             for (int i = 0; i < _numberOfPlayers; i++)
             {
                 GameObject nameTemplate = Instantiate(EndGameNameTemplatePrefab);
-                RectTransform _transform = nameTemplate.GetComponent<RectTransform>();
-                _transform.SetParent(FinalScoresContentParent);
-                _transform.localPosition = Vector3.zero;
-                _transform.rotation = Quaternion.identity;
+                RectTransform nameplateTransform = nameTemplate.GetComponent<RectTransform>();
+                nameplateTransform.SetParent(FinalScoresContentParent);
+                nameplateTransform.localPosition = Vector3.zero;
+                nameplateTransform.rotation = Quaternion.identity;
                 // Rows are spaced 160 units apart starting at 265. The same formula is reused when
                 // rows are re-sorted, so the two must stay in step.
-                _transform.anchoredPosition = new Vector2(0, 265.0f - (i * 160.0f));
-                _transform.localScale = Vector3.one;
+                nameplateTransform.anchoredPosition = new Vector2(0, 265.0f - (i * 160.0f));
+                nameplateTransform.localScale = Vector3.one;
 
                 EndGameNameTemplates.Add(new EndGamePipTallyNameTemplate());
 
@@ -266,18 +266,18 @@ namespace Evo.PlaySpace
                 // order. PlayerIndex ties a nameplate back to the player's data because PlayerData
                 // is re-sorted later.
                 EndGameNameTemplates[i].PlayerIndex = _endGameOrder[i];
-                EndGameNameTemplates[i].ParentTransform = _transform;
+                EndGameNameTemplates[i].ParentTransform = nameplateTransform;
 
                 EndGamePipTallyPlayerData playerInfo = PlayerData[_endGameOrder[i]];
 
                 // Child indices 2 to 11 are tied to the prefab's hierarchy order; reordering
                 // children in EndGameNameTemplatePrefab breaks these lookups.
-                EndGameNameTemplates[i].PlayerNameText = _transform.GetChild(2).GetComponent<Text>();
+                EndGameNameTemplates[i].PlayerNameText = nameplateTransform.GetChild(2).GetComponent<Text>();
                 EndGameNameTemplates[i].PlayerNameText.text = playerInfo.PlayerName;
-                EndGameNameTemplates[i].AvatarLogic = _transform.GetChild(3).GetChild(0).GetComponent<ColorAvatar>();
+                EndGameNameTemplates[i].AvatarLogic = nameplateTransform.GetChild(3).GetChild(0).GetComponent<ColorAvatar>();
                 EndGameNameTemplates[i].AvatarLogic.SetAvatar(playerInfo.AvatarPicture, playerInfo.AvatarColorPrimary, playerInfo.AvatarColorSecondary);
-                EndGameNameTemplates[i].RankingSprite = _transform.GetChild(4).GetComponent<Image>();
-                EndGameNameTemplates[i].Pipstack = _transform.GetChild(5).GetComponent<Image>();
+                EndGameNameTemplates[i].RankingSprite = nameplateTransform.GetChild(4).GetComponent<Image>();
+                EndGameNameTemplates[i].Pipstack = nameplateTransform.GetChild(5).GetComponent<Image>();
                 // Get the blank 2D texture made on runtime by the manager
                 EndGameNameTemplates[i].TextureInstance = Instantiate(PipstackTextureBase);
                 // Pass in the shader asset that allows us to edit the main texture
@@ -286,12 +286,12 @@ namespace Evo.PlaySpace
                 EndGameNameTemplates[i].Pipstack.material.mainTexture = EndGameNameTemplates[i].TextureInstance;
                 EndGameNameTemplates[i].TransferPipTransform = EndGameNameTemplates[i].Pipstack.transform.GetChild(0).GetComponent<RectTransform>();
                 EndGameNameTemplates[i].TransferPip = EndGameNameTemplates[i].TransferPipTransform.GetComponent<Image>();
-                EndGameNameTemplates[i].TraitsCircleTotalText = _transform.GetChild(6).GetChild(0).GetComponent<Text>();
-                EndGameNameTemplates[i].PopulationCircleTotalText = _transform.GetChild(7).GetChild(0).GetComponent<Text>();
-                EndGameNameTemplates[i].MeatFoodCircleTotalText = _transform.GetChild(8).GetChild(0).GetComponent<Text>();
-                EndGameNameTemplates[i].PlantFoodCircleTotalText = _transform.GetChild(9).GetChild(0).GetComponent<Text>();
-                EndGameNameTemplates[i].EqualsSign = _transform.GetChild(10).GetComponent<RectTransform>();
-                EndGameNameTemplates[i].TotalPointsUIText = _transform.GetChild(11).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].TraitsCircleTotalText = nameplateTransform.GetChild(6).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].PopulationCircleTotalText = nameplateTransform.GetChild(7).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].MeatFoodCircleTotalText = nameplateTransform.GetChild(8).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].PlantFoodCircleTotalText = nameplateTransform.GetChild(9).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].EqualsSign = nameplateTransform.GetChild(10).GetComponent<RectTransform>();
+                EndGameNameTemplates[i].TotalPointsUIText = nameplateTransform.GetChild(11).GetChild(0).GetComponent<Text>();
                 EndGameNameTemplates[i].TotalPointsUIText.text = (0).ToString();
 
                 EndGameNameTemplates[i].FoodBagSpawnPoint = new GameObject().AddComponent<RectTransform>();
