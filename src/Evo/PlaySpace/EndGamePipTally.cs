@@ -301,13 +301,12 @@ namespace Evo.PlaySpace
                 EndGameNameTemplates[i].FoodBagSpawnPoint.localScale = Vector3.one;
                 Transform playerBags = PointsBagsInWorld[_endGameOrder[i]];
                 // Converts the bag's world position to a canvas position scaled to a reference
-                // height of 1080. Despite their names, screenWidth holds the vertical fraction and
-                // screenHeight the horizontal one. Example: a point at half width on a 16:9 camera
-                // gives x = 0.5 * 1920 = 960.
+                // height of 1080. Example: a point at half width on a 16:9 camera gives
+                // x = 0.5 * 1920 = 960.
                 var screenSpace = _mainCamera.WorldToScreenPoint(playerBags.position + Vector3.forward);
-                float screenWidth = (float)screenSpace.y / Screen.height;
-                float screenHeight = (float)screenSpace.x / Screen.width;
-                EndGameNameTemplates[i].FoodBagSpawnPoint.anchoredPosition = new Vector2((screenHeight * (1080f * _mainCamera.aspect)), (screenWidth * 1080f));
+                float verticalFraction = (float)screenSpace.y / Screen.height;
+                float horizontalFraction = (float)screenSpace.x / Screen.width;
+                EndGameNameTemplates[i].FoodBagSpawnPoint.anchoredPosition = new Vector2((horizontalFraction * (1080f * _mainCamera.aspect)), (verticalFraction * 1080f));
 
                 EndGameNameTemplates[i].CurrentHorizontalStackPosition = 13;
             }
