@@ -304,8 +304,8 @@ namespace Evo.PlaySpace
                 // height of 1080. Example: a point at half width on a 16:9 camera gives
                 // x = 0.5 * 1920 = 960.
                 var screenSpace = _mainCamera.WorldToScreenPoint(playerBags.position + Vector3.forward);
-                float verticalFraction = (float)screenSpace.y / Screen.height;
-                float horizontalFraction = (float)screenSpace.x / Screen.width;
+                float verticalFraction = screenSpace.y / Screen.height;
+                float horizontalFraction = screenSpace.x / Screen.width;
                 EndGameNameTemplates[i].FoodBagSpawnPoint.anchoredPosition = new Vector2((horizontalFraction * (1080f * _mainCamera.aspect)), (verticalFraction * 1080f));
 
                 EndGameNameTemplates[i].CurrentHorizontalStackPosition = 13;
