@@ -516,7 +516,7 @@ namespace Evo.PlaySpace
                     if (PlayerData[EndGameNameTemplates[nameTemplateIndex].PlayerIndex].TotalTraits > i)
                     {
                         IncreasePipCount(nameTemplateIndex);
-                        SendPip(nameTemplateIndex, 0, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
+                        SendPip(nameTemplateIndex, (int)PipType.TraitsPiptype, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
                     }
                 }
                 MasterAudio.PlaySoundAndForget(SFX_PIP);
@@ -554,7 +554,7 @@ namespace Evo.PlaySpace
                     if (PlayerData[EndGameNameTemplates[nameTemplateIndex].PlayerIndex].TotalPopulation > i)
                     {
                         IncreasePipCount(nameTemplateIndex);
-                        SendPip(nameTemplateIndex, 1, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
+                        SendPip(nameTemplateIndex, (int)PipType.PopulationPiptype, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
                     }
                 }
                 MasterAudio.PlaySoundAndForget(SFX_PIP);
@@ -591,7 +591,7 @@ namespace Evo.PlaySpace
                     if (PlayerData[EndGameNameTemplates[nameTemplateIndex].PlayerIndex].TotalMeatFood > i)
                     {
                         IncreasePipCount(nameTemplateIndex);
-                        SendPip(nameTemplateIndex, 2, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
+                        SendPip(nameTemplateIndex, (int)PipType.MeatPiptype, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
                     }
                 }
                 MasterAudio.PlaySoundAndForget(SFX_PIP);
@@ -628,7 +628,7 @@ namespace Evo.PlaySpace
                     if (PlayerData[EndGameNameTemplates[nameTemplateIndex].PlayerIndex].TotalPlantFood > i)
                     {
                         IncreasePipCount(nameTemplateIndex);
-                        SendPip(nameTemplateIndex, 3, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
+                        SendPip(nameTemplateIndex, (int)PipType.PlantPiptype, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
                     }
                 }
                 MasterAudio.PlaySoundAndForget(SFX_PIP);
