@@ -780,10 +780,10 @@ namespace Evo.PlaySpace
         public void AutoSwitchToDiscoveriesTab(float speedMultiplier)
         {
             // Build the tween based on the progression queue
-            var seqeunceOfProgression = DiscoveriesTab.OnEndGameDiscoveriesTally( speedMultiplier );
+            var sequenceOfProgression = DiscoveriesTab.OnEndGameDiscoveriesTally( speedMultiplier );
 
             // If sequence exists: wait, switch over to discoveries if there is progression, animate tween, then finish
-            if( seqeunceOfProgression != null )
+            if( sequenceOfProgression != null )
             {
                 var completeSequenceOfEvents = DOTween.Sequence();
 
@@ -792,7 +792,7 @@ namespace Evo.PlaySpace
                 if (DiscoveriesTab.PlayerHasProgression())
                     completeSequenceOfEvents.AppendCallback(() => { DiscoveriesTab.OnButtonClick(true); });
 
-                completeSequenceOfEvents.Append(seqeunceOfProgression);
+                completeSequenceOfEvents.Append(sequenceOfProgression);
 
                 // The completion hook runs only after the whole sequence finishes, so killing the
                 // sequence early also skips it.
