@@ -66,7 +66,7 @@ namespace Evo.PlaySpace
         private Vector2 BOTTOM_CARD_POSITION = new Vector2(260f, -180f);
         private Vector3 FRONT_ROTATION = Vector3.zero;
         private Vector3 BACK_ROTATION = new Vector3(0f, 0f, -3);
-        private Vector3 TRANSISTION_ROTATION = new Vector3(0f, 0f, -1.5f);
+        private Vector3 TRANSITION_ROTATION = new Vector3(0f, 0f, -1.5f);
         private float DIP_Y = -2.5f;
 
         private List<RectTransform> _newDiscoveries = new List<RectTransform>();
@@ -154,7 +154,7 @@ namespace Evo.PlaySpace
 
             // set rank information, cards, etc.
             SetCurrentIndexCardBasedOnRank();
-            SetNextDisocveryRequirementText(_ranking);
+            SetNextDiscoveryRequirementText(_ranking);
 
             // Rank 1 has its own avatar. Every other rank maps to MaxRankingTotal - rank; for
             // example, with a total of 25, rank 10 uses avatar 15.
@@ -291,9 +291,9 @@ namespace Evo.PlaySpace
         /// Sequence for discoveries being added to the list
         /// </summary>
         /// <returns></returns>
-        private Sequence DiscoveryPipsSpawnAndTweenToNewDiscoveries(float speedMultplier)
+        private Sequence DiscoveryPipsSpawnAndTweenToNewDiscoveries(float speedMultiplier)
         {
-            float moveTime = DISCOVERY_LARGE_SCALE / speedMultplier;
+            float moveTime = DISCOVERY_LARGE_SCALE / speedMultiplier;
             // One counter is shared across all discovery types so the stagger continues from one
             // type to the next.
             int discoveryListCounter = 0; // total discoveries do not have a 1:1 with _newDiscoveries, we need a counter to place each discovery Pip into its current location
@@ -433,8 +433,8 @@ namespace Evo.PlaySpace
             int pipToTransferIndex = 0; // the counter for transferring discoveries (Case 2) 
 
             // Get a list of positions we can use to tween to when we are subtracting pips
-            List<Vector3> newDisocveryPositionList = new List<Vector3>();
-            GetListOfNewGainedDiscoveryPositions(newDisocveryPositionList);
+            List<Vector3> newDiscoveryPositionList = new List<Vector3>();
+            GetListOfNewGainedDiscoveryPositions(newDiscoveryPositionList);
 
             // Loses before gaining, progress
             // Discoveries that need to be removed across all discoveries
@@ -454,7 +454,7 @@ namespace Evo.PlaySpace
                 for (int i = 0; i < difference; i++)
                 {
                     // If we have enough new destinations to move to...
-                    pipSequence.Append(PipToCurrentRankSubtractionSequence(_lostDiscoveries, _newDiscoveries[i], i, newDisocveryPositionList[i], speedMultiplier, i, false));
+                    pipSequence.Append(PipToCurrentRankSubtractionSequence(_lostDiscoveries, _newDiscoveries[i], i, newDiscoveryPositionList[i], speedMultiplier, i, false));
                 }
             }
 
@@ -526,7 +526,7 @@ namespace Evo.PlaySpace
             // and then a rise while sliding sideways.
             discoverySequence.Insert(0f, list[count].DOMoveX(CurrentRankDiscovery[_pointsShown].position.x, time)); // since we cannot Join (Y presedence), insert
 
-            List<RectTransform> CurrentDiscoveryListTouse = _rankProgressed ? NextRankDiscovery : CurrentRankDiscovery;
+            List<RectTransform> discoveryListToUse = _rankProgressed ? NextRankDiscovery : CurrentRankDiscovery;
 
             // This slot assignment and the _pointsShown increment below run while the sequence is
             // being built, not while it plays. All later bookkeeping in the tally therefore sees
@@ -535,7 +535,7 @@ namespace Evo.PlaySpace
             discoverySequence.AppendCallback(OnPromoteSFX);
             // The slot is taken now: by the time the callback fires, _pointsShown has moved on.
             int slot = _pointsShown;
-            discoverySequence.AppendCallback(() => { list[count].SetParent(CurrentDiscoveryListTouse[slot]); });
+            discoverySequence.AppendCallback(() => { list[count].SetParent(discoveryListToUse[slot]); });
 
             _pointsShown++;
 
@@ -687,7 +687,7 @@ namespace Evo.PlaySpace
         {
             // The requirement text is updated from _ranking when the shuffle is built, which
             // reflects the rank already reached.
-            SetNextDisocveryRequirementText(_ranking);
+            SetNextDiscoveryRequirementText(_ranking);
 
             // animate shuffle sequence
             float rotateTime = 1f / speedMultiplier;
@@ -698,9 +698,9 @@ namespace Evo.PlaySpace
             if (_rankProgressed)
             {
                 rotateSequence.Append(NextIndexCard.DOAnchorPos(BOTTOM_CARD_POSITION, rotateTime / 2f));
-                rotateSequence.Join(NextIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+                rotateSequence.Join(NextIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
                 rotateSequence.Join(CurrentIndexCard.DOAnchorPos(TOP_CARD_POSITION, rotateTime / 2f));
-                rotateSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+                rotateSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
                 // Swapping sibling indices halfway through, while the cards are apart, changes
                 // which card draws on top. Later siblings render over earlier ones.
                 rotateSequence.AppendCallback(() =>
@@ -721,9 +721,9 @@ namespace Evo.PlaySpace
             else
             {                
                 rotateSequence.Append(CurrentIndexCard.DOAnchorPos(BOTTOM_CARD_POSITION, rotateTime / 2f));
-                rotateSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+                rotateSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
                 rotateSequence.Join(NextIndexCard.DOAnchorPos(TOP_CARD_POSITION, rotateTime / 2f));
-                rotateSequence.Join(NextIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+                rotateSequence.Join(NextIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
                 rotateSequence.AppendCallback(() =>
                 {
                     int currentCardIndex = CurrentIndexCard.GetSiblingIndex();
@@ -818,7 +818,7 @@ namespace Evo.PlaySpace
             // instantiate pips to match the current rank
             shuffleSequence.AppendCallback(() =>
             {
-                SetNextDisocveryRequirementText(_ranking);
+                SetNextDiscoveryRequirementText(_ranking);
                 for (int i = 0; i < 4; i++)
                 {
                     // The demoted card is shown full: four gain pips are spawned into
@@ -833,9 +833,9 @@ namespace Evo.PlaySpace
 
             // front card to top, back card to bottom
             shuffleSequence.Append(CurrentIndexCard.DOAnchorPos(TOP_CARD_POSITION, rotateTime / 2f));
-            shuffleSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+            shuffleSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
             shuffleSequence.Join(NextIndexCard.DOAnchorPos(BOTTOM_CARD_POSITION, rotateTime / 2f));
-            shuffleSequence.Join(NextIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+            shuffleSequence.Join(NextIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
 
             // back card to next position (front)
             shuffleSequence.AppendCallback(() => 
@@ -924,7 +924,7 @@ namespace Evo.PlaySpace
         /// <summary>
         /// Switches requirement text based on rank
         /// </summary>
-        private void SetNextDisocveryRequirementText(int rank)
+        private void SetNextDiscoveryRequirementText(int rank)
         {
             string winAgainstTermAI = string.Empty;
             bool hasAIRequirement = true;
