@@ -474,8 +474,6 @@ namespace Evo.PlaySpace
                 // an immediate demotion check.
                 int currentIndex = _pointsShown - 1; // starting from current points ONLY because this comes after adding new discoveries
 
-                int difference = playerProgressionData.LoseToAHumanDiscovery - lostDiscoveryCounter;
-
                 for (int i = lostDiscoveryCounter; i < playerProgressionData.LoseToAHumanDiscovery; i++)
                 {
                     // An empty card means there is nothing left to take at this rank. The next
