@@ -103,11 +103,11 @@ namespace Evo.PlaySpace
 
             _gameEndLeaderboard.Clear();
             IPlayer localPlayer = EvoManager.Instance.EvoAPI.GetLocalPlayer();
-            int player_count = EvoManager.Instance.EvoAPI.Players.Count;
+            int playerCount = EvoManager.Instance.EvoAPI.Players.Count;
 
             // No progression for games with fewer than two players or when the local player is
             // controlled by AI.
-            if (player_count < 2 || localPlayer.IsAI())
+            if (playerCount < 2 || localPlayer.IsAI())
             {
                 return;
             }
