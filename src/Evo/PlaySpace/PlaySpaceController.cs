@@ -184,12 +184,12 @@ namespace Evo.PlaySpace
             List<string> ids = platform.MatchIDs;
             for (int i = 0; i < _seatIDs.Count; i++)
             {
-                int at = ids.IndexOf(_seatIDs[i]);
-                string name = at >= 0 && !string.IsNullOrEmpty(platform.MatchNames[at]) ? platform.MatchNames[at] : DEFAULT_PLAYER_NAME;
+                int matchIndex = ids.IndexOf(_seatIDs[i]);
+                string name = matchIndex >= 0 && !string.IsNullOrEmpty(platform.MatchNames[matchIndex]) ? platform.MatchNames[matchIndex] : DEFAULT_PLAYER_NAME;
                 Player player = i == _localPlayerIndex ? new Player(i, PlayerType.Local, OriginalPlayerType.Human, name, _evoApi)
                     : new AIPlayer(i, OriginalPlayerType.Human, AIDifficulty.Beginner, AIPersonality.Balanced, name, false, _evoApi) { PlayerType = PlayerType.Proxy, Controller = new AIController(seed + i) };
                 _evoApi.AddPlayer(player);
-                players.Add(new PlayerState { Name = name, Type = player.PlayerType.ToString(), PlayerAvatar = at >= 0 ? platform.MatchAvatars[at] : 0, PlayerColor = at >= 0 ? platform.MatchColors[at] : 0 });
+                players.Add(new PlayerState { Name = name, Type = player.PlayerType.ToString(), PlayerAvatar = matchIndex >= 0 ? platform.MatchAvatars[matchIndex] : 0, PlayerColor = matchIndex >= 0 ? platform.MatchColors[matchIndex] : 0 });
             }
         }
 
