@@ -316,12 +316,12 @@ namespace Evo.PlaySpace
 			if (wasCanceled)
 			{
 				DiscardDroppable.OnCancel();
-				IPlayer localIPlayer = EvoManager.Instance.EvoAPI.GetLocalPlayer();
+				IPlayer localPlayer = EvoManager.Instance.EvoAPI.GetLocalPlayer();
 				// Cancelling returns to omnivore intelligence discard while hungry omnivores can
 				// still use it.
-				if(localIPlayer.HasHungryOmnivoresWithAvailableIntelligenceFood())
+				if(localPlayer.HasHungryOmnivoresWithAvailableIntelligenceFood())
 				{
-					DiscardDroppable.SetupMultipleCardDropForOmnivoreIntelligence(localIPlayer.HasOnlyHungryIntelligentOmnivoresToFeed());
+					DiscardDroppable.SetupMultipleCardDropForOmnivoreIntelligence(localPlayer.HasOnlyHungryIntelligentOmnivoresToFeed());
 				}
 			}
 			if (_intelligentAttacker != null)
