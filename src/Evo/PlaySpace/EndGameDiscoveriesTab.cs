@@ -509,31 +509,31 @@ namespace Evo.PlaySpace
         /// <summary>
         /// Sequence for adding _newDiscoveries Pip's to the discoveries gained
         /// </summary>
-        private Sequence PipToCurrentRankAdditionSequence(List<RectTransform> list, float speedMultiplier, int count)
+        private Sequence PipToCurrentRankAdditionSequence(List<RectTransform> list, float speedMultiplier, int pipIndex)
         {
             Sequence discoverySequence = DOTween.Sequence();
             float time = 0.5f / speedMultiplier;
 
             // The pip dips to DIP_Y and grows, then rises to the slot while shrinking to
             // SCALE_APPLY. Each half takes time / 2.
-            discoverySequence.Append(list[count].DOMoveY(DIP_Y, time / 2f));
-            discoverySequence.Join(list[count].DOScale(SCALE_GROW, time / 2f));
-            discoverySequence.Append(list[count].DOMoveY(CurrentRankDiscovery[_pointsShown].position.y, time / 2f));
-            discoverySequence.Join(list[count].DOScale(SCALE_APPLY, time / 2f));
+            discoverySequence.Append(list[pipIndex].DOMoveY(DIP_Y, time / 2f));
+            discoverySequence.Join(list[pipIndex].DOScale(SCALE_GROW, time / 2f));
+            discoverySequence.Append(list[pipIndex].DOMoveY(CurrentRankDiscovery[_pointsShown].position.y, time / 2f));
+            discoverySequence.Join(list[pipIndex].DOScale(SCALE_APPLY, time / 2f));
             // X uses Insert at time 0 over the full time, so it runs across both Y halves: a dip
             // and then a rise while sliding sideways.
-            discoverySequence.Insert(0f, list[count].DOMoveX(CurrentRankDiscovery[_pointsShown].position.x, time)); // since we cannot Join (Y presedence), insert
+            discoverySequence.Insert(0f, list[pipIndex].DOMoveX(CurrentRankDiscovery[_pointsShown].position.x, time)); // since we cannot Join (Y presedence), insert
 
             List<RectTransform> discoveryListToUse = _rankProgressed ? NextRankDiscovery : CurrentRankDiscovery;
 
             // This slot assignment and the _pointsShown increment below run while the sequence is
             // being built, not while it plays. All later bookkeeping in the tally therefore sees
             // the final counts before any animation has run.
-            _currentDiscoveries[_pointsShown] = list[count];
+            _currentDiscoveries[_pointsShown] = list[pipIndex];
             discoverySequence.AppendCallback(OnPromoteSFX);
             // The slot is taken now: by the time the callback fires, _pointsShown has moved on.
             int slot = _pointsShown;
-            discoverySequence.AppendCallback(() => { list[count].SetParent(discoveryListToUse[slot]); });
+            discoverySequence.AppendCallback(() => { list[pipIndex].SetParent(discoveryListToUse[slot]); });
 
             _pointsShown++;
 
@@ -556,7 +556,7 @@ namespace Evo.PlaySpace
         /// <summary>
         /// Sequence for subtraction of discoveries from existing discoveries
         /// </summary>
-        private Sequence PipToCurrentRankSubtractionSequence(List<RectTransform> list, RectTransform transformToRemove, int discoveryToRemoveIndex, Vector3 tweenPosition, float speedMultiplier, int count, bool isRemovingFromCurrentDiscoveries)
+        private Sequence PipToCurrentRankSubtractionSequence(List<RectTransform> list, RectTransform transformToRemove, int discoveryToRemoveIndex, Vector3 tweenPosition, float speedMultiplier, int pipIndex, bool isRemovingFromCurrentDiscoveries)
         {
             Sequence discoverySequence = DOTween.Sequence();
             float time = 0.5f / speedMultiplier;
@@ -565,27 +565,27 @@ namespace Evo.PlaySpace
             {
                 // When a pip is taken from the rank card, the loss pip follows the same
                 // dip-and-rise path as an addition, then grows and fades out.
-                discoverySequence.Append(list[count].DOMoveY(DIP_Y, time / 2f));
-                discoverySequence.Join(list[count].DOScale(SCALE_GROW, time / 2f));
-                discoverySequence.Append(list[count].DOMoveY(tweenPosition.y, time / 2f));
-                discoverySequence.Join(list[count].DOScale(SCALE_APPLY, time / 2f));
-                discoverySequence.Insert(0f, list[count].DOMoveX(tweenPosition.x, time)); // since we cannot Join (Y presedence), insert
-                discoverySequence.Append(list[count].DOScale(SCALE_GROW, time / 2f));
-                discoverySequence.Join(list[count].GetComponent<Image>().DOColor(Color.clear, time / 2f));
+                discoverySequence.Append(list[pipIndex].DOMoveY(DIP_Y, time / 2f));
+                discoverySequence.Join(list[pipIndex].DOScale(SCALE_GROW, time / 2f));
+                discoverySequence.Append(list[pipIndex].DOMoveY(tweenPosition.y, time / 2f));
+                discoverySequence.Join(list[pipIndex].DOScale(SCALE_APPLY, time / 2f));
+                discoverySequence.Insert(0f, list[pipIndex].DOMoveX(tweenPosition.x, time)); // since we cannot Join (Y presedence), insert
+                discoverySequence.Append(list[pipIndex].DOScale(SCALE_GROW, time / 2f));
+                discoverySequence.Join(list[pipIndex].GetComponent<Image>().DOColor(Color.clear, time / 2f));
             }
             else
             {
                 // When a pip cancels a new gain, the loss pip moves straight onto that gain pip's
                 // position, then grows and fades.
-                discoverySequence.Append(list[count].DOMove(tweenPosition, time));
-                discoverySequence.Append(list[count].DOScale(SCALE_GROW, time / 2f));
-                discoverySequence.Join(list[count].GetComponent<Image>().DOColor(Color.clear, time / 2f));
+                discoverySequence.Append(list[pipIndex].DOMove(tweenPosition, time));
+                discoverySequence.Append(list[pipIndex].DOScale(SCALE_GROW, time / 2f));
+                discoverySequence.Join(list[pipIndex].GetComponent<Image>().DOColor(Color.clear, time / 2f));
             }
 
             discoverySequence.AppendCallback(OnDemoteSFX);
             // The removed pip is hidden rather than destroyed, so the indices in
             // _currentDiscoveries and _newDiscoveries stay valid.
-            discoverySequence.AppendCallback(() => { RemoveDiscovery(list[count], transformToRemove, discoveryToRemoveIndex, isRemovingFromCurrentDiscoveries); });
+            discoverySequence.AppendCallback(() => { RemoveDiscovery(list[pipIndex], transformToRemove, discoveryToRemoveIndex, isRemovingFromCurrentDiscoveries); });
             return discoverySequence;
         }
 
