@@ -147,11 +147,11 @@ namespace Evo.PlaySpace
                 {
                     // Enum.Parse throws if an AI player's Difficulty or Personality string does
                     // not name a member of its enum.
-                    Core.API.AIDifficulty Difficulty = (Core.API.AIDifficulty)System.Enum.Parse(typeof(Core.API.AIDifficulty), players[i].Difficulty);
-                    Core.API.AIPersonality Personality = (Core.API.AIPersonality)System.Enum.Parse(typeof(Core.API.AIPersonality), players[i].Personality);
-                    PlayerData[i].AvatarPicture = PlayerAvatars.GetAIAvatarSprite(Difficulty, Personality, 0);
-                    PlayerData[i].AvatarColorPrimary = PlayerAvatars.GetAIPrimaryColor(Difficulty, Personality);
-                    PlayerData[i].AvatarColorSecondary = PlayerAvatars.GetAISecondaryColor(Difficulty, Personality);
+                    Core.API.AIDifficulty difficulty = (Core.API.AIDifficulty)System.Enum.Parse(typeof(Core.API.AIDifficulty), players[i].Difficulty);
+                    Core.API.AIPersonality personality = (Core.API.AIPersonality)System.Enum.Parse(typeof(Core.API.AIPersonality), players[i].Personality);
+                    PlayerData[i].AvatarPicture = PlayerAvatars.GetAIAvatarSprite(difficulty, personality, 0);
+                    PlayerData[i].AvatarColorPrimary = PlayerAvatars.GetAIPrimaryColor(difficulty, personality);
+                    PlayerData[i].AvatarColorSecondary = PlayerAvatars.GetAISecondaryColor(difficulty, personality);
                 }
                 else
                 {
