@@ -957,8 +957,8 @@ namespace Evo.PlaySpace
 
             // This string is built even when it is unused. It is only prefixed when
             // hasAIRequirement is set.
-            string AIRequirement = LocalizationManager.GetTermTranslation(TERM_RANK_BEAT) + " " + LocalizationManager.GetTermTranslation(winAgainstTermAI) + "\n" + LocalizationManager.GetTermTranslation(WORD_OR) + "\n";
-            NextDiscoveryText.text = (hasAIRequirement ? AIRequirement : string.Empty) + LocalizationManager.GetTermTranslation(TERM_RANK_MULTIPLAYER);
+            string aiRequirement = LocalizationManager.GetTermTranslation(TERM_RANK_BEAT) + " " + LocalizationManager.GetTermTranslation(winAgainstTermAI) + "\n" + LocalizationManager.GetTermTranslation(WORD_OR) + "\n";
+            NextDiscoveryText.text = (hasAIRequirement ? aiRequirement : string.Empty) + LocalizationManager.GetTermTranslation(TERM_RANK_MULTIPLAYER);
         }
 
         public void OnClickRankingInformation()
