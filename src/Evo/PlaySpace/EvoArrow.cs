@@ -192,9 +192,9 @@ namespace Evo.PlaySpace
             dashes[index].localPosition = dashes[index].localPosition + new Vector3(animOffset * (dashLength + dashOffset), 0, 0);
         }
 
-        void SetDashTransparency(Renderer r, float alpha)
+        void SetDashTransparency(Renderer dashRenderer, float alpha)
         {
-            r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, alpha);
+            dashRenderer.material.color = new Color(dashRenderer.material.color.r, dashRenderer.material.color.g, dashRenderer.material.color.b, alpha);
 
         }
 
