@@ -333,9 +333,9 @@ namespace Evo.PlaySpace
         private Vector3 WorldToSpline(Vector3 worldPos, out Vector3 lookAtPoint)
         {
             float len = (target - transform.position).magnitude;
-            float pos = (worldPos - transform.position).magnitude;
-            Vector3 pointOnPath = spline.getPointOnPath(pos / len);
-            lookAtPoint = spline.getPointOnPath(pos / len + 0.01f);
+            float distance = (worldPos - transform.position).magnitude;
+            Vector3 pointOnPath = spline.getPointOnPath(distance / len);
+            lookAtPoint = spline.getPointOnPath(distance / len + 0.01f);
 
             return pointOnPath;
         }
