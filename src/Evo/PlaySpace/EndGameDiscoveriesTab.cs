@@ -66,7 +66,7 @@ namespace Evo.PlaySpace
         private Vector2 BOTTOM_CARD_POSITION = new Vector2(260f, -180f);
         private Vector3 FRONT_ROTATION = Vector3.zero;
         private Vector3 BACK_ROTATION = new Vector3(0f, 0f, -3);
-        private Vector3 TRANSISTION_ROTATION = new Vector3(0f, 0f, -1.5f);
+        private Vector3 TRANSITION_ROTATION = new Vector3(0f, 0f, -1.5f);
         private float DIP_Y = -2.5f;
 
         private List<RectTransform> _newDiscoveries = new List<RectTransform>();
@@ -154,7 +154,7 @@ namespace Evo.PlaySpace
 
             // set rank information, cards, etc.
             SetCurrentIndexCardBasedOnRank();
-            SetNextDisocveryRequirementText(_ranking);
+            SetNextDiscoveryRequirementText(_ranking);
 
             // Rank 1 has its own avatar. Every other rank maps to MaxRankingTotal - rank; for
             // example, with a total of 25, rank 10 uses avatar 15.
@@ -291,9 +291,9 @@ namespace Evo.PlaySpace
         /// Sequence for discoveries being added to the list
         /// </summary>
         /// <returns></returns>
-        private Sequence DiscoveryPipsSpawnAndTweenToNewDiscoveries(float speedMultplier)
+        private Sequence DiscoveryPipsSpawnAndTweenToNewDiscoveries(float speedMultiplier)
         {
-            float moveTime = DISCOVERY_LARGE_SCALE / speedMultplier;
+            float moveTime = DISCOVERY_LARGE_SCALE / speedMultiplier;
             // One counter is shared across all discovery types so the stagger continues from one
             // type to the next.
             int discoveryListCounter = 0; // total discoveries do not have a 1:1 with _newDiscoveries, we need a counter to place each discovery Pip into its current location
@@ -433,8 +433,8 @@ namespace Evo.PlaySpace
             int pipToTransferIndex = 0; // the counter for transferring discoveries (Case 2) 
 
             // Get a list of positions we can use to tween to when we are subtracting pips
-            List<Vector3> newDisocveryPositionList = new List<Vector3>();
-            GetListOfNewGainedDiscoveryPositions(newDisocveryPositionList);
+            List<Vector3> newDiscoveryPositionList = new List<Vector3>();
+            GetListOfNewGainedDiscoveryPositions(newDiscoveryPositionList);
 
             // Loses before gaining, progress
             // Discoveries that need to be removed across all discoveries
@@ -454,7 +454,7 @@ namespace Evo.PlaySpace
                 for (int i = 0; i < difference; i++)
                 {
                     // If we have enough new destinations to move to...
-                    pipSequence.Append(PipToCurrentRankSubtractionSequence(_lostDiscoveries, _newDiscoveries[i], i, newDisocveryPositionList[i], speedMultiplier, i, false));
+                    pipSequence.Append(PipToCurrentRankSubtractionSequence(_lostDiscoveries, _newDiscoveries[i], i, newDiscoveryPositionList[i], speedMultiplier, i, false));
                 }
             }
 
@@ -473,8 +473,6 @@ namespace Evo.PlaySpace
                 // on the card as it will look after promotions. At 0 points it is -1, which forces
                 // an immediate demotion check.
                 int currentIndex = _pointsShown - 1; // starting from current points ONLY because this comes after adding new discoveries
-
-                int difference = playerProgressionData.LoseToAHumanDiscovery - lostDiscoveryCounter;
 
                 for (int i = lostDiscoveryCounter; i < playerProgressionData.LoseToAHumanDiscovery; i++)
                 {
@@ -511,31 +509,31 @@ namespace Evo.PlaySpace
         /// <summary>
         /// Sequence for adding _newDiscoveries Pip's to the discoveries gained
         /// </summary>
-        private Sequence PipToCurrentRankAdditionSequence(List<RectTransform> list, float speedMultiplier, int count)
+        private Sequence PipToCurrentRankAdditionSequence(List<RectTransform> list, float speedMultiplier, int pipIndex)
         {
             Sequence discoverySequence = DOTween.Sequence();
             float time = 0.5f / speedMultiplier;
 
             // The pip dips to DIP_Y and grows, then rises to the slot while shrinking to
             // SCALE_APPLY. Each half takes time / 2.
-            discoverySequence.Append(list[count].DOMoveY(DIP_Y, time / 2f));
-            discoverySequence.Join(list[count].DOScale(SCALE_GROW, time / 2f));
-            discoverySequence.Append(list[count].DOMoveY(CurrentRankDiscovery[_pointsShown].position.y, time / 2f));
-            discoverySequence.Join(list[count].DOScale(SCALE_APPLY, time / 2f));
+            discoverySequence.Append(list[pipIndex].DOMoveY(DIP_Y, time / 2f));
+            discoverySequence.Join(list[pipIndex].DOScale(SCALE_GROW, time / 2f));
+            discoverySequence.Append(list[pipIndex].DOMoveY(CurrentRankDiscovery[_pointsShown].position.y, time / 2f));
+            discoverySequence.Join(list[pipIndex].DOScale(SCALE_APPLY, time / 2f));
             // X uses Insert at time 0 over the full time, so it runs across both Y halves: a dip
             // and then a rise while sliding sideways.
-            discoverySequence.Insert(0f, list[count].DOMoveX(CurrentRankDiscovery[_pointsShown].position.x, time)); // since we cannot Join (Y presedence), insert
+            discoverySequence.Insert(0f, list[pipIndex].DOMoveX(CurrentRankDiscovery[_pointsShown].position.x, time)); // since we cannot Join (Y presedence), insert
 
-            List<RectTransform> CurrentDiscoveryListTouse = _rankProgressed ? NextRankDiscovery : CurrentRankDiscovery;
+            List<RectTransform> discoveryListToUse = _rankProgressed ? NextRankDiscovery : CurrentRankDiscovery;
 
             // This slot assignment and the _pointsShown increment below run while the sequence is
             // being built, not while it plays. All later bookkeeping in the tally therefore sees
             // the final counts before any animation has run.
-            _currentDiscoveries[_pointsShown] = list[count];
+            _currentDiscoveries[_pointsShown] = list[pipIndex];
             discoverySequence.AppendCallback(OnPromoteSFX);
             // The slot is taken now: by the time the callback fires, _pointsShown has moved on.
             int slot = _pointsShown;
-            discoverySequence.AppendCallback(() => { list[count].SetParent(CurrentDiscoveryListTouse[slot]); });
+            discoverySequence.AppendCallback(() => { list[pipIndex].SetParent(discoveryListToUse[slot]); });
 
             _pointsShown++;
 
@@ -558,7 +556,7 @@ namespace Evo.PlaySpace
         /// <summary>
         /// Sequence for subtraction of discoveries from existing discoveries
         /// </summary>
-        private Sequence PipToCurrentRankSubtractionSequence(List<RectTransform> list, RectTransform transformToRemove, int discoveryToRemoveIndex, Vector3 tweenPosition, float speedMultiplier, int count, bool isRemovingFromCurrentDiscoveries)
+        private Sequence PipToCurrentRankSubtractionSequence(List<RectTransform> list, RectTransform transformToRemove, int discoveryToRemoveIndex, Vector3 tweenPosition, float speedMultiplier, int pipIndex, bool isRemovingFromCurrentDiscoveries)
         {
             Sequence discoverySequence = DOTween.Sequence();
             float time = 0.5f / speedMultiplier;
@@ -567,27 +565,27 @@ namespace Evo.PlaySpace
             {
                 // When a pip is taken from the rank card, the loss pip follows the same
                 // dip-and-rise path as an addition, then grows and fades out.
-                discoverySequence.Append(list[count].DOMoveY(DIP_Y, time / 2f));
-                discoverySequence.Join(list[count].DOScale(SCALE_GROW, time / 2f));
-                discoverySequence.Append(list[count].DOMoveY(tweenPosition.y, time / 2f));
-                discoverySequence.Join(list[count].DOScale(SCALE_APPLY, time / 2f));
-                discoverySequence.Insert(0f, list[count].DOMoveX(tweenPosition.x, time)); // since we cannot Join (Y presedence), insert
-                discoverySequence.Append(list[count].DOScale(SCALE_GROW, time / 2f));
-                discoverySequence.Join(list[count].GetComponent<Image>().DOColor(Color.clear, time / 2f));
+                discoverySequence.Append(list[pipIndex].DOMoveY(DIP_Y, time / 2f));
+                discoverySequence.Join(list[pipIndex].DOScale(SCALE_GROW, time / 2f));
+                discoverySequence.Append(list[pipIndex].DOMoveY(tweenPosition.y, time / 2f));
+                discoverySequence.Join(list[pipIndex].DOScale(SCALE_APPLY, time / 2f));
+                discoverySequence.Insert(0f, list[pipIndex].DOMoveX(tweenPosition.x, time)); // since we cannot Join (Y presedence), insert
+                discoverySequence.Append(list[pipIndex].DOScale(SCALE_GROW, time / 2f));
+                discoverySequence.Join(list[pipIndex].GetComponent<Image>().DOColor(Color.clear, time / 2f));
             }
             else
             {
                 // When a pip cancels a new gain, the loss pip moves straight onto that gain pip's
                 // position, then grows and fades.
-                discoverySequence.Append(list[count].DOMove(tweenPosition, time));
-                discoverySequence.Append(list[count].DOScale(SCALE_GROW, time / 2f));
-                discoverySequence.Join(list[count].GetComponent<Image>().DOColor(Color.clear, time / 2f));
+                discoverySequence.Append(list[pipIndex].DOMove(tweenPosition, time));
+                discoverySequence.Append(list[pipIndex].DOScale(SCALE_GROW, time / 2f));
+                discoverySequence.Join(list[pipIndex].GetComponent<Image>().DOColor(Color.clear, time / 2f));
             }
 
             discoverySequence.AppendCallback(OnDemoteSFX);
             // The removed pip is hidden rather than destroyed, so the indices in
             // _currentDiscoveries and _newDiscoveries stay valid.
-            discoverySequence.AppendCallback(() => { RemoveDiscovery(list[count], transformToRemove, discoveryToRemoveIndex, isRemovingFromCurrentDiscoveries); });
+            discoverySequence.AppendCallback(() => { RemoveDiscovery(list[pipIndex], transformToRemove, discoveryToRemoveIndex, isRemovingFromCurrentDiscoveries); });
             return discoverySequence;
         }
 
@@ -687,7 +685,7 @@ namespace Evo.PlaySpace
         {
             // The requirement text is updated from _ranking when the shuffle is built, which
             // reflects the rank already reached.
-            SetNextDisocveryRequirementText(_ranking);
+            SetNextDiscoveryRequirementText(_ranking);
 
             // animate shuffle sequence
             float rotateTime = 1f / speedMultiplier;
@@ -698,9 +696,9 @@ namespace Evo.PlaySpace
             if (_rankProgressed)
             {
                 rotateSequence.Append(NextIndexCard.DOAnchorPos(BOTTOM_CARD_POSITION, rotateTime / 2f));
-                rotateSequence.Join(NextIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+                rotateSequence.Join(NextIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
                 rotateSequence.Join(CurrentIndexCard.DOAnchorPos(TOP_CARD_POSITION, rotateTime / 2f));
-                rotateSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+                rotateSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
                 // Swapping sibling indices halfway through, while the cards are apart, changes
                 // which card draws on top. Later siblings render over earlier ones.
                 rotateSequence.AppendCallback(() =>
@@ -721,9 +719,9 @@ namespace Evo.PlaySpace
             else
             {                
                 rotateSequence.Append(CurrentIndexCard.DOAnchorPos(BOTTOM_CARD_POSITION, rotateTime / 2f));
-                rotateSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+                rotateSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
                 rotateSequence.Join(NextIndexCard.DOAnchorPos(TOP_CARD_POSITION, rotateTime / 2f));
-                rotateSequence.Join(NextIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+                rotateSequence.Join(NextIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
                 rotateSequence.AppendCallback(() =>
                 {
                     int currentCardIndex = CurrentIndexCard.GetSiblingIndex();
@@ -818,7 +816,7 @@ namespace Evo.PlaySpace
             // instantiate pips to match the current rank
             shuffleSequence.AppendCallback(() =>
             {
-                SetNextDisocveryRequirementText(_ranking);
+                SetNextDiscoveryRequirementText(_ranking);
                 for (int i = 0; i < 4; i++)
                 {
                     // The demoted card is shown full: four gain pips are spawned into
@@ -833,9 +831,9 @@ namespace Evo.PlaySpace
 
             // front card to top, back card to bottom
             shuffleSequence.Append(CurrentIndexCard.DOAnchorPos(TOP_CARD_POSITION, rotateTime / 2f));
-            shuffleSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+            shuffleSequence.Join(CurrentIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
             shuffleSequence.Join(NextIndexCard.DOAnchorPos(BOTTOM_CARD_POSITION, rotateTime / 2f));
-            shuffleSequence.Join(NextIndexCard.DOLocalRotate(TRANSISTION_ROTATION, rotateTime / 2f));
+            shuffleSequence.Join(NextIndexCard.DOLocalRotate(TRANSITION_ROTATION, rotateTime / 2f));
 
             // back card to next position (front)
             shuffleSequence.AppendCallback(() => 
@@ -924,7 +922,7 @@ namespace Evo.PlaySpace
         /// <summary>
         /// Switches requirement text based on rank
         /// </summary>
-        private void SetNextDisocveryRequirementText(int rank)
+        private void SetNextDiscoveryRequirementText(int rank)
         {
             string winAgainstTermAI = string.Empty;
             bool hasAIRequirement = true;
@@ -959,8 +957,8 @@ namespace Evo.PlaySpace
 
             // This string is built even when it is unused. It is only prefixed when
             // hasAIRequirement is set.
-            string AIRequirement = LocalizationManager.GetTermTranslation(TERM_RANK_BEAT) + " " + LocalizationManager.GetTermTranslation(winAgainstTermAI) + "\n" + LocalizationManager.GetTermTranslation(WORD_OR) + "\n";
-            NextDiscoveryText.text = (hasAIRequirement ? AIRequirement : string.Empty) + LocalizationManager.GetTermTranslation(TERM_RANK_MULTIPLAYER);
+            string aiRequirement = LocalizationManager.GetTermTranslation(TERM_RANK_BEAT) + " " + LocalizationManager.GetTermTranslation(winAgainstTermAI) + "\n" + LocalizationManager.GetTermTranslation(WORD_OR) + "\n";
+            NextDiscoveryText.text = (hasAIRequirement ? aiRequirement : string.Empty) + LocalizationManager.GetTermTranslation(TERM_RANK_MULTIPLAYER);
         }
 
         public void OnClickRankingInformation()

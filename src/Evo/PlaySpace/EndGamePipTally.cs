@@ -147,11 +147,11 @@ namespace Evo.PlaySpace
                 {
                     // Enum.Parse throws if an AI player's Difficulty or Personality string does
                     // not name a member of its enum.
-                    Core.API.AIDifficulty Difficulty = (Core.API.AIDifficulty)System.Enum.Parse(typeof(Core.API.AIDifficulty), players[i].Difficulty);
-                    Core.API.AIPersonality Personality = (Core.API.AIPersonality)System.Enum.Parse(typeof(Core.API.AIPersonality), players[i].Personality);
-                    PlayerData[i].AvatarPicture = PlayerAvatars.GetAIAvatarSprite(Difficulty, Personality, 0);
-                    PlayerData[i].AvatarColorPrimary = PlayerAvatars.GetAIPrimaryColor(Difficulty, Personality);
-                    PlayerData[i].AvatarColorSecondary = PlayerAvatars.GetAISecondaryColor(Difficulty, Personality);
+                    Core.API.AIDifficulty difficulty = (Core.API.AIDifficulty)System.Enum.Parse(typeof(Core.API.AIDifficulty), players[i].Difficulty);
+                    Core.API.AIPersonality personality = (Core.API.AIPersonality)System.Enum.Parse(typeof(Core.API.AIPersonality), players[i].Personality);
+                    PlayerData[i].AvatarPicture = PlayerAvatars.GetAIAvatarSprite(difficulty, personality, 0);
+                    PlayerData[i].AvatarColorPrimary = PlayerAvatars.GetAIPrimaryColor(difficulty, personality);
+                    PlayerData[i].AvatarColorSecondary = PlayerAvatars.GetAISecondaryColor(difficulty, personality);
                 }
                 else
                 {
@@ -251,14 +251,14 @@ namespace Evo.PlaySpace
             for (int i = 0; i < _numberOfPlayers; i++)
             {
                 GameObject nameTemplate = Instantiate(EndGameNameTemplatePrefab);
-                RectTransform _transform = nameTemplate.GetComponent<RectTransform>();
-                _transform.SetParent(FinalScoresContentParent);
-                _transform.localPosition = Vector3.zero;
-                _transform.rotation = Quaternion.identity;
+                RectTransform nameplateTransform = nameTemplate.GetComponent<RectTransform>();
+                nameplateTransform.SetParent(FinalScoresContentParent);
+                nameplateTransform.localPosition = Vector3.zero;
+                nameplateTransform.rotation = Quaternion.identity;
                 // Rows are spaced 160 units apart starting at 265. The same formula is reused when
                 // rows are re-sorted, so the two must stay in step.
-                _transform.anchoredPosition = new Vector2(0, 265.0f - (i * 160.0f));
-                _transform.localScale = Vector3.one;
+                nameplateTransform.anchoredPosition = new Vector2(0, 265.0f - (i * 160.0f));
+                nameplateTransform.localScale = Vector3.one;
 
                 EndGameNameTemplates.Add(new EndGamePipTallyNameTemplate());
 
@@ -266,18 +266,18 @@ namespace Evo.PlaySpace
                 // order. PlayerIndex ties a nameplate back to the player's data because PlayerData
                 // is re-sorted later.
                 EndGameNameTemplates[i].PlayerIndex = _endGameOrder[i];
-                EndGameNameTemplates[i].ParentTransform = _transform;
+                EndGameNameTemplates[i].ParentTransform = nameplateTransform;
 
                 EndGamePipTallyPlayerData playerInfo = PlayerData[_endGameOrder[i]];
 
                 // Child indices 2 to 11 are tied to the prefab's hierarchy order; reordering
                 // children in EndGameNameTemplatePrefab breaks these lookups.
-                EndGameNameTemplates[i].PlayerNameText = _transform.GetChild(2).GetComponent<Text>();
+                EndGameNameTemplates[i].PlayerNameText = nameplateTransform.GetChild(2).GetComponent<Text>();
                 EndGameNameTemplates[i].PlayerNameText.text = playerInfo.PlayerName;
-                EndGameNameTemplates[i].AvatarLogic = _transform.GetChild(3).GetChild(0).GetComponent<ColorAvatar>();
+                EndGameNameTemplates[i].AvatarLogic = nameplateTransform.GetChild(3).GetChild(0).GetComponent<ColorAvatar>();
                 EndGameNameTemplates[i].AvatarLogic.SetAvatar(playerInfo.AvatarPicture, playerInfo.AvatarColorPrimary, playerInfo.AvatarColorSecondary);
-                EndGameNameTemplates[i].RankingSprite = _transform.GetChild(4).GetComponent<Image>();
-                EndGameNameTemplates[i].Pipstack = _transform.GetChild(5).GetComponent<Image>();
+                EndGameNameTemplates[i].RankingSprite = nameplateTransform.GetChild(4).GetComponent<Image>();
+                EndGameNameTemplates[i].Pipstack = nameplateTransform.GetChild(5).GetComponent<Image>();
                 // Get the blank 2D texture made on runtime by the manager
                 EndGameNameTemplates[i].TextureInstance = Instantiate(PipstackTextureBase);
                 // Pass in the shader asset that allows us to edit the main texture
@@ -286,12 +286,12 @@ namespace Evo.PlaySpace
                 EndGameNameTemplates[i].Pipstack.material.mainTexture = EndGameNameTemplates[i].TextureInstance;
                 EndGameNameTemplates[i].TransferPipTransform = EndGameNameTemplates[i].Pipstack.transform.GetChild(0).GetComponent<RectTransform>();
                 EndGameNameTemplates[i].TransferPip = EndGameNameTemplates[i].TransferPipTransform.GetComponent<Image>();
-                EndGameNameTemplates[i].TraitsCircleTotalText = _transform.GetChild(6).GetChild(0).GetComponent<Text>();
-                EndGameNameTemplates[i].PopulationCircleTotalText = _transform.GetChild(7).GetChild(0).GetComponent<Text>();
-                EndGameNameTemplates[i].MeatFoodCircleTotalText = _transform.GetChild(8).GetChild(0).GetComponent<Text>();
-                EndGameNameTemplates[i].PlantFoodCircleTotalText = _transform.GetChild(9).GetChild(0).GetComponent<Text>();
-                EndGameNameTemplates[i].EqualsSign = _transform.GetChild(10).GetComponent<RectTransform>();
-                EndGameNameTemplates[i].TotalPointsUIText = _transform.GetChild(11).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].TraitsCircleTotalText = nameplateTransform.GetChild(6).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].PopulationCircleTotalText = nameplateTransform.GetChild(7).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].MeatFoodCircleTotalText = nameplateTransform.GetChild(8).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].PlantFoodCircleTotalText = nameplateTransform.GetChild(9).GetChild(0).GetComponent<Text>();
+                EndGameNameTemplates[i].EqualsSign = nameplateTransform.GetChild(10).GetComponent<RectTransform>();
+                EndGameNameTemplates[i].TotalPointsUIText = nameplateTransform.GetChild(11).GetChild(0).GetComponent<Text>();
                 EndGameNameTemplates[i].TotalPointsUIText.text = (0).ToString();
 
                 EndGameNameTemplates[i].FoodBagSpawnPoint = new GameObject().AddComponent<RectTransform>();
@@ -301,18 +301,17 @@ namespace Evo.PlaySpace
                 EndGameNameTemplates[i].FoodBagSpawnPoint.localScale = Vector3.one;
                 Transform playerBags = PointsBagsInWorld[_endGameOrder[i]];
                 // Converts the bag's world position to a canvas position scaled to a reference
-                // height of 1080. Despite their names, screenWidth holds the vertical fraction and
-                // screenHeight the horizontal one. Example: a point at half width on a 16:9 camera
-                // gives x = 0.5 * 1920 = 960.
+                // height of 1080. Example: a point at half width on a 16:9 camera gives
+                // x = 0.5 * 1920 = 960.
                 var screenSpace = _mainCamera.WorldToScreenPoint(playerBags.position + Vector3.forward);
-                float screenWidth = (float)screenSpace.y / Screen.height;
-                float screenHeight = (float)screenSpace.x / Screen.width;
-                EndGameNameTemplates[i].FoodBagSpawnPoint.anchoredPosition = new Vector2((screenHeight * (1080f * _mainCamera.aspect)), (screenWidth * 1080f));
+                float verticalFraction = screenSpace.y / Screen.height;
+                float horizontalFraction = screenSpace.x / Screen.width;
+                EndGameNameTemplates[i].FoodBagSpawnPoint.anchoredPosition = new Vector2((horizontalFraction * (1080f * _mainCamera.aspect)), (verticalFraction * 1080f));
 
                 EndGameNameTemplates[i].CurrentHorizontalStackPosition = 13;
             }
 
-            StartCoroutine(CountPipsForPlayersMethod3(speedMultiplier));
+            StartCoroutine(CountPipsForPlayers(speedMultiplier));
         }
 
         // Moves one pip from the gameobject world to the UI rect transform pip stacker
@@ -495,7 +494,7 @@ namespace Evo.PlaySpace
         }
 
         // Pips will Count at rate of 1 per 0.1f, 1 per 0.25f between types
-        private IEnumerator CountPipsForPlayersMethod3(float speedMultiplier)
+        private IEnumerator CountPipsForPlayers(float speedMultiplier)
         {
             yield return new WaitForSeconds(1.0f / _speedMultiplier);
 
@@ -517,7 +516,7 @@ namespace Evo.PlaySpace
                     if (PlayerData[EndGameNameTemplates[nameTemplateIndex].PlayerIndex].TotalTraits > i)
                     {
                         IncreasePipCount(nameTemplateIndex);
-                        SendPip(nameTemplateIndex, 0, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
+                        SendPip(nameTemplateIndex, (int)PipType.TraitsPiptype, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
                     }
                 }
                 MasterAudio.PlaySoundAndForget(SFX_PIP);
@@ -555,7 +554,7 @@ namespace Evo.PlaySpace
                     if (PlayerData[EndGameNameTemplates[nameTemplateIndex].PlayerIndex].TotalPopulation > i)
                     {
                         IncreasePipCount(nameTemplateIndex);
-                        SendPip(nameTemplateIndex, 1, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
+                        SendPip(nameTemplateIndex, (int)PipType.PopulationPiptype, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
                     }
                 }
                 MasterAudio.PlaySoundAndForget(SFX_PIP);
@@ -592,7 +591,7 @@ namespace Evo.PlaySpace
                     if (PlayerData[EndGameNameTemplates[nameTemplateIndex].PlayerIndex].TotalMeatFood > i)
                     {
                         IncreasePipCount(nameTemplateIndex);
-                        SendPip(nameTemplateIndex, 2, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
+                        SendPip(nameTemplateIndex, (int)PipType.MeatPiptype, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
                     }
                 }
                 MasterAudio.PlaySoundAndForget(SFX_PIP);
@@ -629,7 +628,7 @@ namespace Evo.PlaySpace
                     if (PlayerData[EndGameNameTemplates[nameTemplateIndex].PlayerIndex].TotalPlantFood > i)
                     {
                         IncreasePipCount(nameTemplateIndex);
-                        SendPip(nameTemplateIndex, 3, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
+                        SendPip(nameTemplateIndex, (int)PipType.PlantPiptype, TIMER_PER_PIP / _speedMultiplier, EndGameNameTemplates[nameTemplateIndex].TotalPoints);
                     }
                 }
                 MasterAudio.PlaySoundAndForget(SFX_PIP);
@@ -781,10 +780,10 @@ namespace Evo.PlaySpace
         public void AutoSwitchToDiscoveriesTab(float speedMultiplier)
         {
             // Build the tween based on the progression queue
-            var seqeunceOfProgression = DiscoveriesTab.OnEndGameDiscoveriesTally( speedMultiplier );
+            var sequenceOfProgression = DiscoveriesTab.OnEndGameDiscoveriesTally( speedMultiplier );
 
             // If sequence exists: wait, switch over to discoveries if there is progression, animate tween, then finish
-            if( seqeunceOfProgression != null )
+            if( sequenceOfProgression != null )
             {
                 var completeSequenceOfEvents = DOTween.Sequence();
 
@@ -793,7 +792,7 @@ namespace Evo.PlaySpace
                 if (DiscoveriesTab.PlayerHasProgression())
                     completeSequenceOfEvents.AppendCallback(() => { DiscoveriesTab.OnButtonClick(true); });
 
-                completeSequenceOfEvents.Append(seqeunceOfProgression);
+                completeSequenceOfEvents.Append(sequenceOfProgression);
 
                 // The completion hook runs only after the whole sequence finishes, so killing the
                 // sequence early also skips it.
@@ -824,13 +823,13 @@ namespace Evo.PlaySpace
             // same file.
             string filename = "share-" + System.DateTime.Now.ToString("MMddyyyy-HHmmss") + ".png";
             string screenshotPath = System.IO.Path.Combine(Application.temporaryCachePath, filename);
-            Texture2D ss = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-            ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-            ss.Apply();
+            Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+            screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+            screenshot.Apply();
             //Encode texture into PNG
-            System.IO.File.WriteAllBytes(screenshotPath, ss.EncodeToPNG());
+            System.IO.File.WriteAllBytes(screenshotPath, screenshot.EncodeToPNG());
             //Destroy texture
-            Object.Destroy(ss);
+            Object.Destroy(screenshot);
 
             NativeShare imageShare = new NativeShare();
             imageShare.AddFile(screenshotPath);

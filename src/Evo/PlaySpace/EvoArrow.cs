@@ -192,9 +192,9 @@ namespace Evo.PlaySpace
             dashes[index].localPosition = dashes[index].localPosition + new Vector3(animOffset * (dashLength + dashOffset), 0, 0);
         }
 
-        void SetDashTransparency(Renderer r, float alpha)
+        void SetDashTransparency(Renderer dashRenderer, float alpha)
         {
-            r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, alpha);
+            dashRenderer.material.color = new Color(dashRenderer.material.color.r, dashRenderer.material.color.g, dashRenderer.material.color.b, alpha);
 
         }
 
@@ -333,9 +333,9 @@ namespace Evo.PlaySpace
         private Vector3 WorldToSpline(Vector3 worldPos, out Vector3 lookAtPoint)
         {
             float len = (target - transform.position).magnitude;
-            float pos = (worldPos - transform.position).magnitude;
-            Vector3 pointOnPath = spline.getPointOnPath(pos / len);
-            lookAtPoint = spline.getPointOnPath(pos / len + 0.01f);
+            float distance = (worldPos - transform.position).magnitude;
+            Vector3 pointOnPath = spline.getPointOnPath(distance / len);
+            lookAtPoint = spline.getPointOnPath(distance / len + 0.01f);
 
             return pointOnPath;
         }
